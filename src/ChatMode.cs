@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Stored as ordinal ints, so append new members rather than reorder.
+/// </summary>
+[System.Serializable]
+public enum ChatMode {
+	ALWAYS_ON,
+	AUTOHIDE,
+	HIDE,
+	AUTOHIDE_ON
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+[System.Serializable]
+public class EnableOnStart : MonoBehaviour {
+	public GameObject[] toEnable;
+	public bool client;
+	
+	public EnableOnStart ()
+	{
+		client = true;
+	}
+	
+	public virtual void OnEnable ()
+	{
+		// Runs only when this peer's client status matches the flag, so false targets the server
+		// or offline play.
+		if (Network.isClient == client) {
+			int i = 0;
+			GameObject[] temp1_array = toEnable;
+			int length = temp1_array.Length;
+			while (i < length) {
+				temp1_array [i].SetActive (true);
+				i++;
+			}
+		} 
+	}
+	
+	public virtual void Main ()
+	{
+	}
+}

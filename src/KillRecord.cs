@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class KillRecord : MonoBehaviour {
+	public UILabel killer;
+	public UILabel killed;
+	public UILabel weapon;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TieFilledSpriteToUISlider : MonoBehaviour {
+
+	public UISlider slider;
+	public UIFilledSprite mySprite;
+
+	public virtual void Update(){
+		mySprite.fillAmount = slider.sliderValue;
+	}
+}

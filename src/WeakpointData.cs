@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WeakpointData : MonoBehaviour {
+	public UILabel multi;
+	public WeakPoint weakPoint;
+}
