@@ -11,7 +11,7 @@ public class Ast_GetRandomTexture : MonoBehaviour
     public virtual void Awake()
 	{
 		// Floor of random times length gives an index; e.g. 3 textures and 0.7 give 2.
-		rndNr = Mathf.Floor(UnityEngine.Random.value * Extensions.get_length((Array)textures));
+		rndNr = Mathf.Floor(UnityEngine.Random.value * Extensions.get_length((System.Array)textures));
 		renderer.material.mainTexture = textures[(int)rndNr];		
 	}
 	

@@ -229,7 +229,7 @@ public class BotGunner : MonoBehaviour {
 				
 				//If it's not my team it's range is less than our range * 1.5
 				if(canSeeIt && info.team != myTeam && (closestDist == -1 || targetDist < closestDist) && //If it's valid
-					!((Cloaking)(tObj.GetComponent(typeof(Cloaking))) && (Cloaking)(tObj.GetComponent(typeof(Cloaking))).GetCloaking())
+					!((Cloaking)(tObj.GetComponent(typeof(Cloaking))) && ((Cloaking)(tObj.GetComponent(typeof(Cloaking)))).GetCloaking())
 					&& targetDist <= (weaponRange * 1.5f)
 					&& TargetPriority(info.shipClass) == priority
 					&& IsObjectWithinRangeofMotion(tObj)){ //If it's the priority we're currently looking for

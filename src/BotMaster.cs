@@ -496,13 +496,13 @@ public class BotMaster : MonoBehaviour{
         switch(type)
         {
             case 0:
-                return ShipType.TORPEDO_FRIGATE;
+                return ShipType.MISSILE_FRIG;
                 
             case 1:
-                return ShipType.STEALTH_FRIGATE;
+                return ShipType.FLAK_FRIG;
             
             default:
-                return ShipType.CLOAK_FRIGATE;
+                return ShipType.BEAM_FRIG;
         }
     } 
     

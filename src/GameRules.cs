@@ -1229,9 +1229,9 @@ public class GameRules : MonoBehaviour {
 		SectorControl result_sector = 
 				(result.Find("SectorTrigger").GetComponent(typeof(SectorControl))) as SectorControl;
 		
-		AngledTurret[] turrets = result.GetComponentsInChildren<AngledTurret>();
+		TurretSpawner[] turrets = result.GetComponentsInChildren<TurretSpawner>();
 		
-		foreach(AngledTurret turret in turrets)
+		foreach(TurretSpawner turret in turrets)
 		{
 			turret.SpawnTurret(team, result_sector);
 		}

@@ -57,9 +57,9 @@ public class ResNode : MonoBehaviour
 					}
 					else
 					{
-						if (screenPos.x > (float)(Camera.GetScreenWidth() - 60))
+						if (screenPos.x > (float)(camera.GetScreenWidth() - 60))
 						{
-							screenPos.x = (float)(Camera.GetScreenWidth() - 60);
+							screenPos.x = (float)(camera.GetScreenWidth() - 60);
 						}
 					}
 					if (screenPos.y < (float)30)
@@ -68,9 +68,9 @@ public class ResNode : MonoBehaviour
 					}
 					else
 					{
-						if (screenPos.y > (float)(Camera.GetScreenHeight() - 30))
+						if (screenPos.y > (float)(camera.GetScreenHeight() - 30))
 						{
-							screenPos.y = (float)(Camera.GetScreenHeight() - 30);
+							screenPos.y = (float)(camera.GetScreenHeight() - 30);
 						}
 					}
 				}
@@ -81,28 +81,28 @@ public class ResNode : MonoBehaviour
 					bool placed = false;
 					float targetX = screenPos.x;
 					float targetY = screenPos.y;
-					float centerX = (float)(Camera.GetScreenWidth() / 2);
-					float centerY = (float)(Camera.GetScreenHeight() / 2);
+					float centerX = (float)(camera.GetScreenWidth() / 2);
+					float centerY = (float)(camera.GetScreenHeight() / 2);
 					float edgeX1 = 0f;
-					float edgeY1 = (float)Camera.GetScreenHeight();
-					float edgeX2 = (float)Camera.GetScreenWidth();
-					float edgeY2 = (float)Camera.GetScreenHeight();
+					float edgeY1 = (float)camera.GetScreenHeight();
+					float edgeX2 = (float)camera.GetScreenWidth();
+					float edgeY2 = (float)camera.GetScreenHeight();
 					// Tries the top, bottom, left and right edges in turn on the line from the
 					// screen centre to the mirrored point; the first hit in range places the
 					// label.
 					intersectX = DataUtils.IntersectX(targetX, targetY, centerX, centerY, edgeX1, edgeY1, edgeX2, edgeY2);
-					if (intersectX >= (float)0 && intersectX <= (float)Camera.GetScreenWidth() && centerY > targetY)
+					if (intersectX >= (float)0 && intersectX <= (float)camera.GetScreenWidth() && centerY > targetY)
 					{
-						screenPos.y = (float)(Camera.GetScreenHeight() - 30);
+						screenPos.y = (float)(camera.GetScreenHeight() - 30);
 						if (intersectX < (float)20)
 						{
 							screenPos.x = (float)20;
 						}
 						else
 						{
-							if (intersectX > (float)(Camera.GetScreenWidth() - 60))
+							if (intersectX > (float)(camera.GetScreenWidth() - 60))
 							{
-								screenPos.x = (float)(Camera.GetScreenWidth() - 60);
+								screenPos.x = (float)(camera.GetScreenWidth() - 60);
 							}
 							else
 							{
@@ -115,10 +115,10 @@ public class ResNode : MonoBehaviour
 					{
 						edgeX1 = 0f;
 						edgeY1 = 0f;
-						edgeX2 = (float)Camera.GetScreenWidth();
+						edgeX2 = (float)camera.GetScreenWidth();
 						edgeY2 = 0f;
 						intersectX = DataUtils.IntersectX(targetX, targetY, centerX, centerY, edgeX1, edgeY1, edgeX2, edgeY2);
-						if (intersectX >= (float)0 && intersectX <= (float)Camera.GetScreenWidth() && centerY < targetY)
+						if (intersectX >= (float)0 && intersectX <= (float)camera.GetScreenWidth() && centerY < targetY)
 						{
 							screenPos.y = (float)30;
 							if (intersectX < (float)20)
@@ -127,9 +127,9 @@ public class ResNode : MonoBehaviour
 							}
 							else
 							{
-								if (intersectX > (float)(Camera.GetScreenWidth() - 60))
+								if (intersectX > (float)(camera.GetScreenWidth() - 60))
 								{
-									screenPos.x = (float)(Camera.GetScreenWidth() - 60);
+									screenPos.x = (float)(camera.GetScreenWidth() - 60);
 								}
 								else
 								{
@@ -144,9 +144,9 @@ public class ResNode : MonoBehaviour
 						edgeX1 = 0f;
 						edgeY1 = 0f;
 						edgeX2 = 0f;
-						edgeY2 = (float)Camera.GetScreenHeight();
+						edgeY2 = (float)camera.GetScreenHeight();
 						intersectY = DataUtils.IntersectY(targetX, targetY, centerX, centerY, edgeX1, edgeY1, edgeX2, edgeY2);
-						if (intersectY >= (float)0 && intersectY <= (float)Camera.GetScreenHeight() && centerX < targetX)
+						if (intersectY >= (float)0 && intersectY <= (float)camera.GetScreenHeight() && centerX < targetX)
 						{
 							screenPos.x = (float)20;
 							if (intersectY < (float)30)
@@ -155,9 +155,9 @@ public class ResNode : MonoBehaviour
 							}
 							else
 							{
-								if (intersectY > (float)(Camera.GetScreenHeight() - 30))
+								if (intersectY > (float)(camera.GetScreenHeight() - 30))
 								{
-									screenPos.y = (float)(Camera.GetScreenHeight() - 30);
+									screenPos.y = (float)(camera.GetScreenHeight() - 30);
 								}
 								else
 								{
@@ -169,23 +169,23 @@ public class ResNode : MonoBehaviour
 					}
 					if (!placed)
 					{
-						edgeX1 = (float)Camera.GetScreenWidth();
+						edgeX1 = (float)camera.GetScreenWidth();
 						edgeY1 = 0f;
-						edgeX2 = (float)Camera.GetScreenWidth();
-						edgeY2 = (float)Camera.GetScreenHeight();
+						edgeX2 = (float)camera.GetScreenWidth();
+						edgeY2 = (float)camera.GetScreenHeight();
 						intersectY = DataUtils.IntersectY(targetX, targetY, centerX, centerY, edgeX1, edgeY1, edgeX2, edgeY2);
-						if (intersectY >= (float)0 && intersectY <= (float)Camera.GetScreenHeight() && centerX > targetX)
+						if (intersectY >= (float)0 && intersectY <= (float)camera.GetScreenHeight() && centerX > targetX)
 						{
-							screenPos.x = (float)(Camera.GetScreenWidth() - 60);
+							screenPos.x = (float)(camera.GetScreenWidth() - 60);
 							if (intersectY < (float)30)
 							{
 								screenPos.y = (float)30;
 							}
 							else
 							{
-								if (intersectY > (float)(Camera.GetScreenHeight() - 30))
+								if (intersectY > (float)(camera.GetScreenHeight() - 30))
 								{
-									screenPos.y = (float)(Camera.GetScreenHeight() - 30);
+									screenPos.y = (float)(camera.GetScreenHeight() - 30);
 								}
 								else
 								{
@@ -198,8 +198,8 @@ public class ResNode : MonoBehaviour
 				}
 				// Screen coordinates have y upward and GUI coordinates y downward, hence height
 				// minus y.
-				GUI.Label(new Rect(screenPos.x, (float)Camera.GetScreenHeight() - screenPos.y, (float)100, (float)100), this.nodeName, teamStyle);
-				GUI.Label(new Rect(screenPos.x, (float)Camera.GetScreenHeight() - screenPos.y - (float)20, (float)100, (float)100), capturePercent + "%", teamStyle2);
+				GUI.Label(new Rect(screenPos.x, (float)camera.GetScreenHeight() - screenPos.y, (float)100, (float)100), this.nodeName, teamStyle);
+				GUI.Label(new Rect(screenPos.x, (float)camera.GetScreenHeight() - screenPos.y - (float)20, (float)100, (float)100), capturePercent + "%", teamStyle2);
 			}
 		}
 	}

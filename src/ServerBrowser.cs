@@ -61,9 +61,9 @@ public class ServerBrowser : MonoBehaviour
 		HostData[] hostList = MasterServer.PollHostList();
 		int buttonIndex = 0;
 		// Keeps each created button's keys so the next button can link back to it.
-		UIButtonKeys[] createdKeys = new UIButtonKeys[((Array)hostList).Length];
+		UIButtonKeys[] createdKeys = new UIButtonKeys[((System.Array)hostList).Length];
 		HostData[] hosts = hostList;
-		int hostCount = ((Array)hosts).Length;
+		int hostCount = ((System.Array)hosts).Length;
 		int hostIndex = 0;
 		while (hostIndex < hostCount)
 		{
@@ -71,7 +71,7 @@ public class ServerBrowser : MonoBehaviour
 			string buttonText = null;
 			string addressText = "[ ";
 			int index = 0;
-			int ipCount = ((Array)hostData.ip).Length;
+			int ipCount = ((System.Array)hostData.ip).Length;
 			while (index < ipCount)
 			{
 				// Every IP gets the same port; two IPs give "[ a:p b:p / guid]".

@@ -934,6 +934,19 @@ public class ShipInfo : MonoBehaviour {
 		return targets;
 	}
 
+	// Missiles (tagged "Missile") whose MissileControl targets this ship.
+	public virtual List<Transform> GetFollowingMissiles() {
+		List<Transform> following = new List<Transform>();
+		GameObject[] missiles = GameObject.FindGameObjectsWithTag("Missile");
+		foreach(GameObject missile in missiles) {
+			MissileControl control = (MissileControl)missile.GetComponent(typeof(MissileControl));
+			if(control && control.missileTarget == transform) {
+				following.Add(missile.transform);
+			}
+		}
+		return following;
+	}
+
 	[RPC]
 	public virtual void SetShipTeam(int newTeam) {
 		team = newTeam;	

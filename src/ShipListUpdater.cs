@@ -66,7 +66,7 @@ public class ShipListUpdater : MonoBehaviour
 
 	public virtual void DeactivateRemainingList()
 	{
-		while ((listIndex < ((Array)(shipList)).Length))
+		while ((listIndex < ((System.Array)(shipList)).Length))
 		{
 			GameObject listItem = shipList[listIndex];
 			if (listItem)
@@ -103,7 +103,7 @@ public class ShipListUpdater : MonoBehaviour
 			ship = ((PendingTeamShip)(RuntimeServices.Coerce(item, typeof(PendingTeamShip))));
 			// Stops at the first match, so at most one row is used for the local pending ship; the
 			// bounds check keeps a full pool from overflowing.
-			if (((teamUI.myPendingShipId == ship.id) && (listIndex < ((Array)(shipList)).Length)))
+			if (((teamUI.myPendingShipId == ship.id) && (listIndex < ((System.Array)(shipList)).Length)))
 			{
 				CreatePendingListedShip(ship);
 				UnityRuntimeServices.Update(enumerator, ship);
@@ -190,7 +190,7 @@ public class ShipListUpdater : MonoBehaviour
 			ship = ((PendingTeamShip)(RuntimeServices.Coerce(item, typeof(PendingTeamShip))));
 			// Skips the local player's own pending ship, already drawn first, and ships of other
 			// teams.
-			if (((teamUI.myPendingShipId != ship.id) && (listIndex < ((Array)(shipList)).Length) && (ship.team == teamUI.GetLocalTeam())))
+			if (((teamUI.myPendingShipId != ship.id) && (listIndex < ((System.Array)(shipList)).Length) && (ship.team == teamUI.GetLocalTeam())))
 			{
 				CreatePendingListedShip(ship);
 				UnityRuntimeServices.Update(enumerator, ship);

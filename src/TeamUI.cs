@@ -323,7 +323,7 @@ public class TeamUI : MonoBehaviour {
 					if(!player.bot && Network.player != player.player){
 						view.RPC("InitSeat", player.player, seat, 0, ship.players[seat]);
 					}else if(player.bot){
-						GameObject seatObj = info.GetSeatObject(seat);
+						GameObject seatObj = info.GetSeatObject(seat).gameObject;
 						
 						if(info.shipType == ShipType.INTERCEPTOR){
 							seatObj.gameObject.AddComponent(typeof(BotInterceptorPilot));
