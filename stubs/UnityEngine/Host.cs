@@ -17,7 +17,7 @@ namespace UnityEngine
         {
             GameObject go = null;
             Runtime.Build(() => { go = new GameObject(name) { asset = true }; foreach (Type t in components) go.AddComponent(t); });
-            return go;
+            return Runtime.prefabs[name] = go;
         }
         public static void RegisterLevel(string name, Action build)
         {

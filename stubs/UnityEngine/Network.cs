@@ -157,6 +157,10 @@ namespace UnityEngine
         public static int maxConnections { get; set; }
         public static bool isMessageQueueRunning { get; set; } = true;
 
+        // Called at the start of each frame, and once a level has loaded.
+        internal static void Poll() { }
+        internal static void LevelLoaded() { }
+
         internal static void Reset() { peerType = NetworkPeerType.Disconnected; self = default(NetworkPlayer); nextViewId = 0; testFrames = 0; }
 
         public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)

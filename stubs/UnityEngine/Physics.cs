@@ -88,6 +88,9 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~4;
 
+        // One fixed step of the world: called by the runtime after FixedUpdate.
+        internal static void Simulate(float dt) { }
+
         public static void IgnoreLayerCollision(int a, int b) { IgnoreLayerCollision(a, b, true); }
         public static void IgnoreLayerCollision(int a, int b, bool ignore) { }
         public static void IgnoreCollision(Collider a, Collider b) { }
