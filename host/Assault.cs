@@ -172,18 +172,57 @@ namespace GameHost
             r.basePrefab = Base(r);
         }
 
-        // A structure beside a base: a ship that does not fly, with its own function.
-        static Transform Structure(string name, Type function)
+        // A ship that does not fly (a structure or a turret): its pilot controls hold it in its sector.
+        static GameObject Station(string name, float radius, float hitpoints, ShipType type, ShipClass shipClass)
         {
-            GameObject go = Prefab(name, typeof(NetworkView), typeof(Rigidbody), typeof(SphereCollider), typeof(ShipInfo), typeof(PilotControls), function);
+            GameObject go = Prefab(name, typeof(NetworkView), typeof(Rigidbody), typeof(SphereCollider), typeof(ShipInfo), typeof(PlayerControls), typeof(PilotControls));
             go.tag = "Ship";
             go.GetComponent<Rigidbody>().isKinematic = true;
-            go.GetComponent<SphereCollider>().radius = 60f;
+            go.GetComponent<Rigidbody>().useGravity = false;
+            go.GetComponent<SphereCollider>().radius = radius;
             ShipInfo info = go.GetComponent<ShipInfo>();
             info.shipName = name;
-            info.maxHitpoints = 3000f;
-            info.shipType = ShipType.MOTHER;
-            info.shipClass = ShipClass.CAPITAL;
+            info.maxHitpoints = hitpoints;
+            info.shipType = type;
+            info.shipClass = shipClass;
+            PilotControls pilot = go.GetComponent<PilotControls>();
+            pilot.controls = go.GetComponent<PlayerControls>();
+            pilot.hyperAudio = new[] { go.AddComponent<AudioSource>() };
+            return go;
+        }
+
+        // A structure beside a base, with its own function.
+        static Transform Structure(string name, Type function)
+        {
+            GameObject go = Station(name, 60f, 3000f, ShipType.MOTHER, ShipClass.CAPITAL);
+            ShipInfo info = go.GetComponent<ShipInfo>();
+            PilotControls pilot = go.GetComponent<PilotControls>();
+            Component f = go.AddComponent(function);
+            if (f is RepairStructure repair)
+            {
+                repair.info = info;
+                repair.effectOrigin = go.transform;
+                repair.effectPrefab = Prefab("Repair Beam", typeof(NetworkView), typeof(RepairEffect)).transform;
+                SphereCollider zone = Obj("RepairZone", go.transform, typeof(SphereCollider)).GetComponent<SphereCollider>();
+                zone.isTrigger = true;
+                zone.radius = repair.triggerRadius;
+            }
+            else if (f is HyperStructure hyper)
+            {
+                hyper.info = info;
+                hyper.pilotControls = pilot;
+                hyper.inhib = go.AddComponent<HyperInhibitor>();
+                hyper.inhib.botControlled = true;
+            }
+            else if (f is SensorStructure sensor)
+            {
+                sensor.info = info;
+                sensor.pilotControls = pilot;
+                sensor.jammer = go.AddComponent<SensorJammer>();
+                sensor.jammer.botControlled = true;
+                sensor.overcharge = go.AddComponent<OverchargeSensors>();
+                sensor.overcharge.botControlled = true;
+            }
             return go.transform;
         }
 
@@ -210,11 +249,12 @@ namespace GameHost
             }
             SectorTrigger(t, 2500f, false);
 
+            Transform turret = Turret();
             for (int i = 0; i < 2; i++)
             {
                 TurretSpawner spawner = Add<TurretSpawner>("Turret Spawner " + (i + 1), t);
                 spawner.transform.localPosition = new Vector3(i == 0 ? 450f : -450f, 0f, 0f);
-                spawner.turretPrefab = Turret();
+                spawner.turretPrefab = turret;
             }
 
             Transform bay = Obj("CollectorBay", t).transform;
@@ -240,16 +280,7 @@ namespace GameHost
 
         static Transform Turret()
         {
-            GameObject go = Prefab("Turret", typeof(NetworkView), typeof(Rigidbody), typeof(SphereCollider), typeof(ShipInfo), typeof(PilotControls));
-            go.tag = "Ship";
-            go.GetComponent<Rigidbody>().isKinematic = true;
-            go.GetComponent<SphereCollider>().radius = 20f;
-            ShipInfo info = go.GetComponent<ShipInfo>();
-            info.shipName = "Turret";
-            info.maxHitpoints = 1500f;
-            info.shipType = ShipType.TURRET;
-            info.shipClass = ShipClass.CORVETTE;
-            return go.transform;
+            return Station("Turret", 20f, 1500f, ShipType.TURRET, ShipClass.CORVETTE).transform;
         }
 
         // The explosions, effects and sound effects that ParticleStore and AudioStore hand out.

@@ -55,6 +55,7 @@ namespace UnityEngine
         {
             Runtime.Reset();
             Network.Reset();
+            Physics.Reset();
             Time.time = Time.fixedTime = Time.deltaTime = 0f;
             Input.held.Clear(); Input.EndFrame(); Input.axes.Clear();
             GUI.pressed.Clear();
