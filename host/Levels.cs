@@ -24,6 +24,11 @@ namespace GameHost
         public class MainMenuScene
         {
             public CreateDedicatedServer createServer;
+            public ServerBrowser browser;
+            public RefreshBrowser refresh;
+            public DirectConnect directConnect;
+            public QuickJoin quickJoin;
+            public ConnectingWindow connectingWindow;
         }
 
         static MainMenuScene BuildMainMenu(bool dedicated)
@@ -48,7 +53,56 @@ namespace GameHost
             server.resourcesLabel = Label(panel, "Input - Resources/Label", "15");
             server.gravWellsLabel = Label(panel, "Input - Gravity Wells/Label", "25");
             menu.createServer = server;
+            Join(menu, root, version);
             return menu;
+        }
+
+        // The server list, direct connect, quick join and the connecting window.
+        static void Join(MainMenuScene menu, Transform root, UILabel version)
+        {
+            Transform panel = Path(root, "Camera/Anchor/Panel - Browser");
+            Transform connecting = Path(root, "Camera/Anchor/Panel - Connecting");
+            ConnectingWindow window = Add<ConnectingWindow>("ConnectingWindow", root);
+            window.browserPanel = panel.gameObject;
+            window.connectingPanel = connecting.gameObject;
+            window.targetPanel = Path(root, "Camera/Anchor/Panel - Target").gameObject;
+            window.label = Label(connecting, "Label - Message");
+            GameObject cancel = Obj("Button - Cancel", connecting, typeof(BoxCollider));
+            window.buttonLabel = Label(cancel.transform, "Label", "Cancel");
+            cancel.AddComponent<ConnectingButton>().connectingWindow = window;
+            connecting.gameObject.SetActive(false);
+            menu.connectingWindow = window;
+
+            GameObject row = Prefab("Server Button", typeof(BoxCollider), typeof(UIButtonKeys));
+            ServerElement element = row.AddComponent<ServerElement>();
+            element.nameLabel = Label(row.transform, "Label");
+            element.playersLabel = Label(row.transform, "Label - Players");
+            element.addressLabel = Label(row.transform, "Label - Address");
+            element.modeLabel = Label(row.transform, "Label - Mode");
+            element.pingLabel = Label(row.transform, "Label - Ping");
+
+            ServerBrowser browser = Add<ServerBrowser>("ServerBrowser", panel);
+            browser.serverButtonPrefab = row;
+            browser.grid = Add<UIGrid>("Grid", panel);
+            browser.versionLabel = version;
+            browser.connectingWindow = window.gameObject;
+            browser.upButtonKeys = Obj("Button - Refresh", panel, typeof(BoxCollider)).AddComponent<UIButtonKeys>();
+            browser.downButtonKeys = Obj("Button - Back", panel, typeof(BoxCollider)).AddComponent<UIButtonKeys>();
+            menu.refresh = browser.upButtonKeys.gameObject.AddComponent<RefreshBrowser>();
+            menu.refresh.browser = browser;
+            menu.browser = browser;
+
+            GameObject direct = Obj("Button - Direct Connect", panel, typeof(BoxCollider));
+            menu.directConnect = direct.AddComponent<DirectConnect>();
+            menu.directConnect.input = Add<UIInput>("Input - Address", panel);
+            menu.directConnect.input.label = Label(menu.directConnect.input.transform, "Label");
+            menu.directConnect.ipCheck = Add<UICheckbox>("Checkbox - IP", panel);
+            menu.directConnect.ipCheck.isChecked = true;
+            menu.directConnect.cWindow = window;
+
+            // The game's own address for quick join is not this machine's: the inspector value points here.
+            menu.quickJoin = Obj("Button - Quick Join", panel, typeof(BoxCollider)).AddComponent<QuickJoin>();
+            menu.quickJoin.remoteIP = "127.0.0.1";
         }
     }
 }

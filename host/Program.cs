@@ -2,7 +2,9 @@
 // Data folder, registers the level builders, loads MainMenu and runs frames with a fixed step,
 // turning its arguments into what a player or a server operator would do.
 using System;
+using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Globalization;
+using System.Threading;
 using System.IO;
 using UnityEngine;
 
@@ -13,7 +15,8 @@ namespace GameHost
         public static int Main(string[] args)
         {
             float seconds = 60f;
-            bool dedicated = false;
+            bool dedicated = false, browse = false, fast = false;
+            string connect = null;
             string data = Path.Combine(AppContext.BaseDirectory, "Data");
             for (int i = 0; i < args.Length; i++)
             {
@@ -21,10 +24,13 @@ namespace GameHost
                 {
                     case "--dedicated": dedicated = true; break;
                     case "--seconds": seconds = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
+                    case "--connect": connect = args[++i]; break;
+                    case "--browse": browse = true; break;
+                    case "--fast": fast = true; break;
                     case "--data": data = Path.GetFullPath(args[++i]); break;
                     case "--seed": UnityEngine.Random.seed = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
                     default:
-                        Console.Error.WriteLine("usage: host [--dedicated] [--seconds N] [--seed N] [--data DIR]");
+                        Console.Error.WriteLine("usage: host [--dedicated | --connect 127.0.0.1[:port] | --browse] [--seconds N] [--fast] [--seed N] [--data DIR]");
                         return 2;
                 }
             }
@@ -32,9 +38,53 @@ namespace GameHost
             Host.PrefsFile = Path.Combine(Host.DataPath, "PlayerPrefs.txt");
             Levels.Register(dedicated);
             Host.LoadLevel("MainMenu");
-            Host.Run(seconds);
+            if (connect != null) Connect(connect);
+            if (browse) { Browse(); return 0; }
+            Run(seconds, fast);
             Debug.Log("Host: stopped after " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s");
             return 0;
+        }
+
+        // Frames of a fixed step; unless fast, paced to the clock so that other processes can play along.
+        static void Run(float seconds, bool fast)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (Time.time < seconds - 1e-4f && !Host.QuitRequested)
+            {
+                Host.Step(Time.fixedDeltaTime);
+                double ahead = Time.time - clock.Elapsed.TotalSeconds;
+                if (!fast && ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
+            }
+        }
+
+        // As a player joins: the address typed into direct connect and clicked, or, with a port of
+        // its own, quick join pointed there.
+        static void Connect(string address)
+        {
+            Host.Step();
+            string[] parts = address.Split(':');
+            if (parts.Length == 1)
+            {
+                Levels.Menu.directConnect.input.text = address;
+                Levels.Menu.directConnect.ipCheck.isChecked = true;
+                Levels.Menu.directConnect.SendMessage("OnClick");
+            }
+            else
+            {
+                Levels.Menu.quickJoin.remoteIP = parts[0];
+                Levels.Menu.quickJoin.remotePort = int.Parse(parts[1], CultureInfo.InvariantCulture);
+                Levels.Menu.quickJoin.SendMessage("OnClick");
+            }
+        }
+
+        // Opens the server list and prints its rows once the browser has refreshed.
+        static void Browse()
+        {
+            Run(2f, false);
+            ServerElement[] rows = Levels.Menu.browser.grid.GetComponentsInChildren<ServerElement>();
+            Debug.Log("Servers: " + rows.Length);
+            foreach (ServerElement row in rows)
+                Debug.Log(row.nameLabel.text + " | " + row.playersLabel.text + " | " + row.addressLabel.text + " | " + row.modeLabel.text + " | ping " + row.pingLabel.text);
         }
     }
 }

@@ -14,7 +14,11 @@ public class QuickJoin : MonoBehaviour
         remotePort = 25001;
     }
 
-    public virtual void OnClick() { }
+    public virtual void OnClick()
+    {
+        if (Network.Connect(remoteIP, remotePort) == NetworkConnectionError.NoError)
+            Application.LoadLevel("Assault");
+    }
 
     public virtual void Main() { }
 }

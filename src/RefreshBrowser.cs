@@ -14,9 +14,10 @@ public class RefreshBrowser : MonoBehaviour
     }
 
     /// <summary>
-    /// Asks the master server once on wake; the reply arrives asynchronously.
+    /// Asks the master server once on wake, under the key the browser lists; the reply arrives
+    /// asynchronously.
     /// </summary>
-    public virtual void Awake() { MasterServer.RequestHostList("BattleworldProject"); }
+    public virtual void Awake() { MasterServer.RequestHostList(browser.gameName + "-" + browser.versionLabel.text); }
 
     public virtual void OnClick()
     {
