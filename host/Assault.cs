@@ -45,7 +45,7 @@ namespace GameHost
 
         static void Managers(AssaultScene s)
         {
-            GameObject cam = Obj("MainCam", null, typeof(Camera), typeof(AudioListener));
+            GameObject cam = Obj("MainCam", null, typeof(Camera), typeof(AudioListener), typeof(SpectatorCamera));
             cam.tag = "MainCamera";
             s.mainCam = cam.GetComponent<Camera>();
             s.rules = Obj("GameRules", null, typeof(NetworkView)).AddComponent<GameRules>();
@@ -101,6 +101,7 @@ namespace GameHost
             s.music.victoryMusic = new[] { Clip("victory", 20f) };
             s.music.defeatMusic = new[] { Clip("defeat", 20f) };
 
+            cam.GetComponent<SpectatorCamera>().targetInfo = s.targetInfo;
             s.targetInfo.currentData = s.currentData;
             s.targetInfo.teamUI = t;
             s.targetInfo.pManager = p;
@@ -135,6 +136,7 @@ namespace GameHost
             sphere.isTrigger = true;
             SectorControl control = trigger.AddComponent<SectorControl>();
             control.capturable = capturable;
+            control.haloLight = Obj("Halo", trigger.transform, typeof(Light)).GetComponent<Light>();
             return control;
         }
 
@@ -202,7 +204,10 @@ namespace GameHost
             {
                 repair.info = info;
                 repair.effectOrigin = go.transform;
-                repair.effectPrefab = Prefab("Repair Beam", typeof(NetworkView), typeof(RepairEffect)).transform;
+                RepairEffect beam = Prefab<RepairEffect>("Repair Beam");
+                beam.gameObject.AddComponent<NetworkView>();
+                beam.bolt = beam.gameObject.AddComponent<LightningBolt>();
+                repair.effectPrefab = beam.transform;
                 SphereCollider zone = Obj("RepairZone", go.transform, typeof(SphereCollider)).GetComponent<SphereCollider>();
                 zone.isTrigger = true;
                 zone.radius = repair.triggerRadius;
@@ -230,15 +235,10 @@ namespace GameHost
         // the collector bay and the hyperspace points ships launch from.
         static Transform Base(GameRules r)
         {
-            GameObject go = Prefab("Base", typeof(NetworkView), typeof(Rigidbody), typeof(SphereCollider), typeof(ShipInfo), typeof(ShipQueue), typeof(CollectorGenerator));
-            go.tag = "Ship";
-            go.GetComponent<Rigidbody>().isKinematic = true;
-            go.GetComponent<SphereCollider>().radius = 400f;
-            ShipInfo info = go.GetComponent<ShipInfo>();
-            info.shipName = "Flagship";
-            info.maxHitpoints = 50000f;
-            info.shipType = ShipType.MOTHER;
-            info.shipClass = ShipClass.MOTHER;
+            GameObject go = Station("Base", 400f, 50000f, ShipType.MOTHER, ShipClass.MOTHER);
+            go.AddComponent<ShipQueue>();
+            go.AddComponent<CollectorGenerator>();
+            go.GetComponent<ShipInfo>().shipName = "Flagship";
             Transform t = go.transform;
 
             Transform structures = Obj("Structures", t).transform;

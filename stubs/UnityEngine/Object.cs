@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool destroyed;
         [NonSerialized] internal bool destroyQueued;
-        [NonSerialized] private string objectName;
+        [NonSerialized] private string objectName = "";
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
 
