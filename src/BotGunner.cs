@@ -326,7 +326,7 @@ public class BotGunner : MonoBehaviour {
 		else if(type == ShipType.FLAK_FRIG) ChooseFlakFrigWeapon(targetClass);
 		else if(type == ShipType.BEAM_FRIG) ChooseBeamFrigWeapon(targetClass);
 		else if(type == ShipType.DESTROYER) ChooseDestroyerWeapon(targetClass);
-		else if(type == ShipType.CARRIER) ChooseMissileFrigWeapon();
+		else if(type == ShipType.CARRIER) ChooseCarrierWeapon(targetClass);
 		else if(type == ShipType.CRUISER) ChooseCruiserWeapon(targetClass);
 	}
 	

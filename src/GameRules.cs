@@ -767,9 +767,8 @@ public class GameRules : MonoBehaviour {
 			winLabel.gameObject.SetActive(true);
 			loseLabel.gameObject.SetActive(false);
 			
-			// This checks the local player against team 1 regardless of which team won, so the
-			// sprites are set relative to team 1.
-			if(pManager.GetLocalTeam() == 1)
+			// The local player's team decides whether the banner shows a win or a loss.
+			if(pManager.GetLocalTeam() == winningTeam)
 			{
 				(winLabel.Find("Win Sprite")).gameObject.SetActive(true);
 				(winLabel.Find("Loss Sprite")).gameObject.SetActive(false);
@@ -803,13 +802,13 @@ public class GameRules : MonoBehaviour {
 		else if(winningTeam == 2)
 			pManager.team2Score += 1;
 		
-		// nextState is always GAME_ON here; StartWaiting only changes the current state before the
-		// delayed reset.
+		// With a team empty, the reset goes back to waiting for players.
 		GameState nextState = GameState.GAME_ON;
 		if(!pManager.DoBothTeamsHavePlayers())
 		{
 			networkView.RPC("StartWaiting", RPCMode.Others);
 			StartWaiting();
+			nextState = GameState.WAITING_FOR_PLAYERS;
 		}
 		
 		StartCoroutine(ResetRound(nextState, true));

@@ -67,7 +67,7 @@ public class MusicEngine : MonoBehaviour {
 	public void GameOver(int team) {
 		gameOver = true;
 		AudioClip musicClip;
-		if (team == (currentPilot.transform.GetComponent(typeof(ShipInfo)) as ShipInfo).team) musicClip = victoryMusic[Random.Range(0, victoryMusic.Length)];
+		if (team == (GameObject.Find("PlayerManager").GetComponent(typeof(PlayerManager)) as PlayerManager).GetLocalTeam()) musicClip = victoryMusic[Random.Range(0, victoryMusic.Length)];
 		else musicClip = defeatMusic[Random.Range(0, defeatMusic.Length)];
 		currentMusic.clip = musicClip;
 		currentMusic.volume = PlayerPrefs.GetFloat("Music") * PlayerPrefs.GetFloat("Sound");
