@@ -35,8 +35,8 @@ namespace GameHost
             Managers(s);
             RoundPrefabs(s.rules);
             Effects(s);
-            BuildAssaultUI(s);
             BuildShips(s);
+            BuildAssaultUI(s);
             return s;
         }
 
@@ -57,7 +57,7 @@ namespace GameHost
             s.currentData = Add<CurrentData>("CurrentData");
             s.particles = Obj("ParticleStore", null, typeof(NetworkView)).AddComponent<ParticleStore>();
             s.audioStore = Obj("AudioStore", null, typeof(NetworkView)).AddComponent<AudioStore>();
-            s.targetInfo = Add<TargetInfo>("TargetInfo");
+            s.targetInfo = Obj("TargetInfo", null, typeof(NetworkView)).AddComponent<TargetInfo>();
             s.weapons = Add<WeaponSelector>("WeaponSelector");
             s.shipCache = Add<ShipCache>("ShipCache");
             s.textures = Add<TextureStore>("TextureStore");

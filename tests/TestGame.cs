@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameHost;
+using UnityEngine;
+
+// Starts the game as the host does, in a folder of its own: its data (serverProperties.txt),
+// PlayerPrefs and master-server registry.
+public static class TestGame
+{
+    static int nextPort = 26000 + Environment.ProcessId % 1000 * 10;
+
+    public static string Folder { get; private set; }
+    public static int Port { get; private set; }
+
+    public static string Properties(int port, int bots = 8, int sectors = 5, int maxPlayers = 16) =>
+        $"servername=Test server\nmaxPlayers={maxPlayers}\nsectorGenerator={sectors}\nasteroidGenerator=25\n" +
+        $"cloudGenerator=25\nignored=25\nstartingResources=15\nport={port}\ndefaultBots={bots}\n";
+
+    // A fresh engine with the MainMenu loaded; with serverProperties given, as a dedicated server.
+    public static void MainMenu(bool dedicated, Func<int, string> serverProperties = null)
+    {
+        Host.Reset();
+        Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Folder);
+        Port = nextPort++;
+        if (serverProperties != null) File.WriteAllText(Path.Combine(Folder, "serverProperties.txt"), serverProperties(Port));
+        Environment.SetEnvironmentVariable("MASTER_SERVER_REGISTRY", Path.Combine(Folder, "registry.txt"));
+        Host.DataPath = Folder;
+        Host.PrefsFile = Path.Combine(Folder, "PlayerPrefs.txt");
+        UnityEngine.Random.seed = 12345;
+        Levels.Menu = null;
+        Levels.Assault = null;
+        Levels.Register(dedicated);
+        Host.LoadLevel("MainMenu");
+    }
+
+    // Runs frames until the condition holds, at most for the given simulated seconds.
+    public static bool RunUntil(Func<bool> condition, float seconds)
+    {
+        float end = Time.time + seconds;
+        while (!condition() && Time.time < end) Host.Step();
+        return condition();
+    }
+
+    public static T[] All<T>() where T : Component => UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+}
