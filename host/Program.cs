@@ -6,6 +6,7 @@ using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Globalization;
 using System.Threading;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace GameHost
@@ -49,12 +50,31 @@ namespace GameHost
         static void Run(float seconds, bool fast)
         {
             Stopwatch clock = Stopwatch.StartNew();
+            float nextStatus = 10f;
             while (Time.time < seconds - 1e-4f && !Host.QuitRequested)
             {
                 Host.Step(Time.fixedDeltaTime);
+                if (Time.time >= nextStatus) { Status(); nextStatus += 10f; }
                 double ahead = Time.time - clock.Elapsed.TotalSeconds;
                 if (!fast && ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
             }
+        }
+
+        // Every ten seconds of a round: the ships in flight, who owns the sectors, scores, resources, kills.
+        static void Status()
+        {
+            AssaultScene level = Levels.Assault;
+            if (level == null || level.pManager == null) return;
+            ShipInfo[] ships = UnityEngine.Object.FindObjectsOfType(typeof(ShipInfo)).Cast<ShipInfo>()
+                .Where(s => s.shipClass != ShipClass.MOTHER && s.shipType != ShipType.TURRET && s.shipType != ShipType.MOTHER).ToArray();
+            string owners = string.Join(" ", GameObject.FindGameObjectsWithTag("Sector").Select(g => g.GetComponent<SectorControl>())
+                .Where(c => c.capturable).Select(c => c.sectorName + ":" + c.GetOwner()));
+            PlayerManager p = level.pManager;
+            int Res(int team) => (team == 1 ? p.teamOnePlayerInfo : p.teamTwoPlayerInfo).Sum(d => d.res);
+            int Score(int team) => (team == 1 ? p.teamOnePlayerInfo : p.teamTwoPlayerInfo).Sum(d => d.score);
+            Debug.Log("Status " + Time.time.ToString("0", CultureInfo.InvariantCulture) + "s: ships " + ships.Count(s => s.team == 1) + "/" + ships.Count(s => s.team == 2)
+                + ", sectors " + owners + ", scores " + Score(1) + "/" + Score(2) + ", resources " + Res(1) + "/" + Res(2)
+                + ", kills " + p.kills.Count + ", rounds won " + p.team1Score + "/" + p.team2Score);
         }
 
         // As a player joins: the address typed into direct connect and clicked, or, with a port of
