@@ -106,15 +106,18 @@ namespace GameHost
 
             // ---- flight values per class ----
             // Turn rates are torque / mass in the stand-in, about a ship's every axis alike. Bots
-            // yaw, pitch and roll at once (roll against yaw); a roll as strong as the turn would
-            // swing the nose round a cone and never onto the target, so roll is a quarter of yaw.
+            // yaw, pitch and roll at full input at once (roll against yaw); a roll as strong as the
+            // turn would swing the nose round a cone and never onto the target, so roll is weak.
+            // PilotControls multiplies pitch by up to 3 near cruising speed, so pitch is set at
+            // two fifths of yaw. Fighters and corvettes double their input: a fighter turns at up
+            // to 8 rad/s/s and about 2.7 rad/s, a frigate at 1.5 and 0.5, a capital at 1 and 0.33.
 
-            static readonly Flight FighterFlight = new Flight { mass = 50, drag = 0.5f, angularDrag = 2f, thrust = 9000, yaw = 150, pitch = 150, roll = 40, ascend = 0, maxSpeed = 110 };
-            static readonly Flight BomberFlight = new Flight { mass = 80, drag = 0.5f, angularDrag = 2f, thrust = 12000, yaw = 200, pitch = 200, roll = 50, ascend = 0, maxSpeed = 90 };
-            static readonly Flight CorvetteFlight = new Flight { mass = 200, drag = 0.5f, angularDrag = 2f, thrust = 30000, yaw = 300, pitch = 300, roll = 75, ascend = 8000, maxSpeed = 70 };
-            static readonly Flight HeavyCorvetteFlight = new Flight { mass = 300, drag = 0.5f, angularDrag = 2f, thrust = 36000, yaw = 400, pitch = 400, roll = 100, ascend = 10000, maxSpeed = 60 };
-            static readonly Flight FrigateFlight = new Flight { mass = 8000, drag = 0.5f, angularDrag = 2f, thrust = 240000, yaw = 8000, pitch = 8000, roll = 2000, ascend = 50000, maxSpeed = 45 };
-            static readonly Flight CapitalFlight = new Flight { mass = 10000, drag = 0.8f, angularDrag = 2f, thrust = 250000, yaw = 6000, pitch = 6000, roll = 1500, ascend = 60000, maxSpeed = 35 };
+            static readonly Flight FighterFlight = new Flight { mass = 50, drag = 0.5f, angularDrag = 3f, thrust = 9000, yaw = 200, pitch = 80, roll = 25, ascend = 0, maxSpeed = 110 };
+            static readonly Flight BomberFlight = new Flight { mass = 80, drag = 0.5f, angularDrag = 3f, thrust = 12000, yaw = 280, pitch = 110, roll = 35, ascend = 0, maxSpeed = 90 };
+            static readonly Flight CorvetteFlight = new Flight { mass = 200, drag = 0.5f, angularDrag = 3f, thrust = 30000, yaw = 500, pitch = 200, roll = 60, ascend = 8000, maxSpeed = 70 };
+            static readonly Flight HeavyCorvetteFlight = new Flight { mass = 300, drag = 0.5f, angularDrag = 3f, thrust = 36000, yaw = 700, pitch = 280, roll = 90, ascend = 10000, maxSpeed = 60 };
+            static readonly Flight FrigateFlight = new Flight { mass = 8000, drag = 0.5f, angularDrag = 3f, thrust = 240000, yaw = 12000, pitch = 5000, roll = 1500, ascend = 50000, maxSpeed = 45 };
+            static readonly Flight CapitalFlight = new Flight { mass = 10000, drag = 0.8f, angularDrag = 3f, thrust = 250000, yaw = 10000, pitch = 4000, roll = 1200, ascend = 60000, maxSpeed = 35 };
 
             // ---- the ships ----
 
@@ -125,7 +128,7 @@ namespace GameHost
                 GameObject guns = Mount(s, "Weapon 1");
                 ProjectileLauncher gun = Launcher(guns, s, ProjectileType.LIGHT_BULLET, "Kinetic Guns", new Vector3(-3f, 0f, 6f), new Vector3(3f, 0f, 6f));
                 GameObject rack = Mount(s, "Weapon 2");
-                GuidedMissiles missiles = Missiles(rack, s, a.fighterMissile, 2, 800, new Vector3(0f, -2f, 5f));
+                GuidedMissiles missiles = Missiles(rack, s, a.fighterMissile, 2, 1000);
                 Arm(s, gun, missiles);
                 Trails(s);
                 return s.t;
@@ -148,7 +151,7 @@ namespace GameHost
                     "Pilot: medium guns, guided missiles", "Dorsal gunner: light and heavy guns", "Ventral gunner: light and heavy guns");
                 // The bot pilot arms these on the ship's root itself.
                 ProjectileLauncher gun = Launcher(s.go, s, ProjectileType.MEDIUM_BULLET, "Medium Guns", new Vector3(-6f, 0f, 18f), new Vector3(6f, 0f, 18f));
-                GuidedMissiles missiles = Missiles(s.go, s, a.fighterMissile, 4, 900, new Vector3(0f, -6f, 16f));
+                GuidedMissiles missiles = Missiles(s.go, s, a.fighterMissile, 4, 1000);
                 Arm(s, gun, missiles);
                 for (int i = 1; i <= 2; i++)
                 {
@@ -193,7 +196,7 @@ namespace GameHost
                 {
                     Station seat = Gunner(s, i);
                     ProjectileLauncher gun = Launcher(seat.go, seat, ProjectileType.MEDIUM_BULLET, "Medium Turret", new Vector3(-1.5f, 0f, 4f), new Vector3(1.5f, 0f, 4f));
-                    TVMissile tv = TVLauncher(seat, a, new Vector3(0f, 1f, 4f));
+                    TVMissile tv = TVLauncher(seat, a);
                     Arm(seat, gun, tv);
                 }
                 WeakPoints(s, 2);
@@ -211,7 +214,7 @@ namespace GameHost
                 {
                     Station seat = Gunner(s, i);
                     ProjectileLauncher battery = Launcher(seat.go, seat, ProjectileType.LIGHTER_ROCKET, "Rocket Battery", new Vector3(-3f, 0f, 8f), new Vector3(3f, 0f, 8f));
-                    TVMissile tv = i == 3 ? TVLauncher(seat, a, new Vector3(0f, 2f, 8f)) : null;
+                    TVMissile tv = i == 3 ? TVLauncher(seat, a) : null;
                     Arm(seat, battery, tv);
                 }
                 Shield(s, 800);
@@ -229,7 +232,7 @@ namespace GameHost
                 {
                     Station seat = Gunner(s, i);
                     ProjectileLauncher flak = Launcher(seat.go, seat, ProjectileType.MEDIUM_BULLET, "Flak Cannon", new Vector3(-2f, 0f, 8f), new Vector3(2f, 0f, 8f));
-                    GuidedMissiles missiles = Missiles(seat.go, seat, a.fighterMissile, 4, 1000, new Vector3(0f, 2f, 8f));
+                    GuidedMissiles missiles = Missiles(seat.go, seat, a.fighterMissile, 4, 1000);
                     Arm(seat, flak, missiles);
                 }
                 Shield(s, 1000);
@@ -247,7 +250,8 @@ namespace GameHost
                 {
                     Station seat = Gunner(s, i);
                     BeamCannon turretBeam = Beam(seat.go, seat, ProjectileType.BEAM, 800, new Vector3(0f, 0f, 8f));
-                    ProjectileLauncher gun = Launcher(Mount(seat, "Weapon 2"), seat, ProjectileType.HEAVY_BULLET, "Heavy Turret", new Vector3(0f, 1f, 8f));
+                    // BotGunner.ChooseBeamFrigWeapon finds both on the seat itself.
+                    ProjectileLauncher gun = Launcher(seat.go, seat, ProjectileType.HEAVY_BULLET, "Heavy Turret", new Vector3(0f, 1f, 8f));
                     Arm(seat, turretBeam, gun);
                 }
                 Shield(s, 800);
@@ -263,15 +267,15 @@ namespace GameHost
                 ProjectileLauncher cannon = Launcher(Mount(s, "Weapon 1"), s, ProjectileType.SUPER_BULLET, "Super Cannon", new Vector3(0f, 0f, 100f));
                 Arm(s, cannon, null);
                 Station s1 = Gunner(s, 1);
-                Arm(s1, TVLauncher(s1, a, new Vector3(0f, 2f, 10f)), Kinetic(s1, a));
+                Arm(s1, TVLauncher(s1, a), Kinetic(s1, a));
                 Station s2 = Gunner(s, 2);
                 Arm(s2, Pulse(s2, a), Kinetic(s2, a));
                 Station s3 = Gunner(s, 3);
-                Arm(s3, Missiles(s3.go, s3, a.heavyMissile, 4, 1500, new Vector3(0f, 2f, 10f), true), Pulse(s3, a));
+                Arm(s3, Missiles(s3.go, s3, a.heavyMissile, 4, 1500, true), Pulse(s3, a));
                 Station s4 = Gunner(s, 4);
-                Arm(s4, Missiles(s4.go, s4, a.heavyMissile, 4, 1500, new Vector3(0f, 2f, 10f), true), Kinetic(s4, a));
+                Arm(s4, Missiles(s4.go, s4, a.heavyMissile, 4, 1500, true), Kinetic(s4, a));
                 Station s5 = Gunner(s, 5);
-                Arm(s5, Missiles(s5.go, s5, a.heavyMissile, 4, 1500, new Vector3(0f, 2f, 10f), true), TVLauncher(s5, a, new Vector3(0f, -2f, 10f)));
+                Arm(s5, Missiles(s5.go, s5, a.heavyMissile, 4, 1500, true), TVLauncher(s5, a));
                 Shield(s, 2500);
                 WeakPoints(s, 3);
                 return s.t;
@@ -295,7 +299,7 @@ namespace GameHost
                 for (int i = 4; i <= 5; i++)
                 {
                     Station seat = Gunner(s, i);
-                    Arm(seat, Missiles(seat.go, seat, a.heavyMissile, 4, 1500, new Vector3(0f, 2f, 10f), true), Pulse(seat, a));
+                    Arm(seat, Missiles(seat.go, seat, a.heavyMissile, 4, 1500, true), Pulse(seat, a));
                 }
                 Shield(s, 3000);
                 WeakPoints(s, 3);
@@ -314,12 +318,12 @@ namespace GameHost
                 {
                     Station seat = Gunner(s, i);
                     ProjectileLauncher flak = Launcher(seat.go, seat, ProjectileType.MEDIUM_BULLET, "Flak Cannon", new Vector3(-2f, 0f, 10f), new Vector3(2f, 0f, 10f));
-                    Arm(seat, flak, Missiles(seat.go, seat, a.fighterMissile, 4, 1000, new Vector3(0f, 2f, 10f)));
+                    Arm(seat, flak, Missiles(seat.go, seat, a.fighterMissile, 4, 1000));
                 }
                 foreach (int i in new[] { 3, 5 })
                 {
                     Station seat = Gunner(s, i);
-                    Arm(seat, Pulse(seat, a), TVLauncher(seat, a, new Vector3(0f, 2f, 10f)));
+                    Arm(seat, Pulse(seat, a), TVLauncher(seat, a));
                 }
                 Station s4 = Gunner(s, 4);
                 // Weapon one on the seat itself, so a lookup of the seat's launcher finds it too.
@@ -599,11 +603,23 @@ namespace GameHost
                 return pl;
             }
 
-            static GuidedMissiles Missiles(GameObject host, Station st, Transform missile, int count, int range, Vector3 muzzle, bool bigTargets = false)
+            // Missiles and TV missiles collide with whatever they start in (their launchers ignore no
+            // colliders), so they leave from outside the hull and the shield, on the seat's side.
+            static Transform OuterMuzzle(Station st, string name, float across)
+            {
+                Ship s = st.ship;
+                float reach = (s.info.shipClass >= ShipClass.FRIGATE ? 1.25f : 1f) * s.radius + 8f;
+                Transform m = Obj(name + (st == s ? "" : " " + st.t.name), s.t).transform;
+                m.localRotation = st == s ? Quaternion.identity : st.t.localRotation;
+                m.localPosition = (st == s ? Vector3.forward : st.t.localPosition.normalized) * reach + m.localRotation * Vector3.right * across;
+                return m;
+            }
+
+            static GuidedMissiles Missiles(GameObject host, Station st, Transform missile, int count, int range, bool bigTargets = false)
             {
                 GuidedMissiles gm = host.AddComponent<GuidedMissiles>();
                 gm.missile = missile;
-                gm.muzzles = new[] { Muzzle(host.transform, "Missile Muzzle", muzzle) };
+                gm.muzzles = new[] { OuterMuzzle(st, "Missile Muzzle", -4f) };
                 gm.shipCam = st.cam;
                 gm.controls = st.controls;
                 gm.playerController = st.controller;
@@ -648,11 +664,11 @@ namespace GameHost
                 return beam;
             }
 
-            static TVMissile TVLauncher(Station seat, Armory a, Vector3 muzzle)
+            static TVMissile TVLauncher(Station seat, Armory a)
             {
                 TVMissile tv = seat.go.AddComponent<TVMissile>();
                 tv.missilePrefab = a.tvMissile;
-                tv.muzzle = Muzzle(seat.t, "TV Muzzle", muzzle);
+                tv.muzzle = OuterMuzzle(seat, "TV Muzzle", 4f);
                 tv.controls = seat.controls;
                 tv.controller = seat.controller;
                 tv.myCam = seat.cam;

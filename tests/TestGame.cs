@@ -45,3 +45,28 @@ public static class TestGame
 
     public static T[] All<T>() where T : Component => UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
 }
+
+public static class TestServer
+{
+    // A player hosting a game from the menu, as CreateDedicatedServer.OnClick does: Assault loaded
+    // on a running server.
+    public static GameHost.AssaultScene Host()
+    {
+        TestGame.MainMenu(false);
+        CreateDedicatedServer create = GameHost.Levels.Menu.createServer;
+        TestGame.RunUntil(() => create.collider.enabled, 10f);
+        create.SendMessage("OnClick");
+        TestGame.RunUntil(() => GameHost.Levels.Assault != null, 1f);
+        UnityEngine.Host.Run(0.5f);
+        return GameHost.Levels.Assault;
+    }
+
+    // A ship of a team, as the server creates one (its launch is not part of it).
+    public static ShipInfo Ship(UnityEngine.Transform prefab, int team, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation)
+    {
+        UnityEngine.Transform ship = (UnityEngine.Transform)UnityEngine.Network.Instantiate(prefab, position, rotation, 0);
+        ShipInfo info = ship.GetComponent<ShipInfo>();
+        info.networkView.RPC("SetShipTeam", UnityEngine.RPCMode.AllBuffered, team);
+        return info;
+    }
+}

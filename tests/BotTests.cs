@@ -1,0 +1,33 @@
+using System.Linq;
+using GameHost;
+using UnityEngine;
+using Xunit;
+
+public class BotTests
+{
+    static bool Clear(Vector3 from, Vector3 to, Transform ignoreA, Transform ignoreB)
+    {
+        return Physics.RaycastAll(from, to - from, (to - from).magnitude, ~(1 << 8))
+            .All(h => h.transform.root == ignoreA || h.transform.root == ignoreB);
+    }
+
+    [Fact]
+    public void AWaypointLeadsAroundAnObstacleAndNoneIsGivenWhenTheWayIsClear()
+    {
+        AssaultScene level = TestServer.Host();
+        Vector3 far = new Vector3(60000f, 5000f, 0f);
+        ShipInfo self = TestServer.Ship(level.teamUI.interceptor, 1, far, Quaternion.identity);
+        ShipInfo target = TestServer.Ship(level.teamUI.interceptor, 2, far + new Vector3(0f, 0f, 3000f), Quaternion.identity);
+        Host.Step();
+        int mask = ~(1 << 8);
+        Assert.Null(DataUtils.SetWaypoint(null, self.transform, target.transform, 300f, mask, 20));
+
+        Transform rock = (Transform)Network.Instantiate(level.rules.asteroidPrefabs[2], far + new Vector3(40f, 0f, 1500f), Quaternion.identity, 0);
+        Host.Step();
+        Waypoint way = DataUtils.SetWaypoint(null, self.transform, target.transform, 300f, mask, 20);
+        Assert.NotNull(way);
+        Assert.True(Clear(self.transform.position, way.location, self.transform, null), "the first leg is clear");
+        Assert.True(Clear(way.location, target.transform.position, target.transform, null), "the second leg is clear");
+        Assert.Same(way, DataUtils.SetWaypoint(way, self.transform, target.transform, 300f, mask, 20));
+    }
+}
