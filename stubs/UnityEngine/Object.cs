@@ -68,7 +68,7 @@ namespace UnityEngine
 
         public Transform transform { get { return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
-        public string tag { get { return objectTag; } set { objectTag = value ?? "Untagged"; } }
+        public string tag { get { return objectTag; } set { Runtime.Retag(this, objectTag, value ?? "Untagged"); objectTag = value ?? "Untagged"; } }
         public bool CompareTag(string t) { return objectTag == t; }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
@@ -88,7 +88,11 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(string className) { return AddComponent(Runtime.FindType(className)); }
 
-        public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+            return null;
+        }
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
         public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
         public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
@@ -110,7 +114,7 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
-            return Runtime.SceneObjects().Where(g => g.objectTag == tag && g.activeInHierarchy).ToArray();
+            return Runtime.Tagged(tag).Where(g => g.activeInHierarchy).ToArray();
         }
     }
 

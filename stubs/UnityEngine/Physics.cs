@@ -168,7 +168,7 @@ namespace UnityEngine
 
             Dictionary<(int, int), Pair> nowTriggers = new Dictionary<(int, int), Pair>();
             Dictionary<(int, int), List<Pair>> contacts = new Dictionary<(int, int), List<Pair>>();
-            foreach ((Entry a, Entry b) in Candidates(Gather(scene, ~0, true)))
+            foreach ((Entry a, Entry b) in Candidates(Gather(~0, true)))
             {
                 if (ReferenceEquals(a.body, b.body) || Ignores(a.collider, b.collider)) continue;
                 if (a.collider.isTrigger || b.collider.isTrigger)
@@ -223,15 +223,15 @@ namespace UnityEngine
         }
 
         // The enabled colliders on active objects in the mask's layers.
-        static List<Entry> Gather(List<GameObject> scene, int layerMask, bool bodies)
+        static List<Entry> Gather(int layerMask, bool bodies)
         {
             List<Entry> list = new List<Entry>();
-            foreach (GameObject go in scene)
+            foreach (Collider col in Runtime.colliders)
             {
-                if (((layerMask >> (go.layer & 31)) & 1) == 0 || !go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                    if (c is Collider col && col.enabled && !col.destroyed && col.GetShape(out Shape shape))
-                        list.Add(new Entry { collider = col, shape = shape, body = bodies ? col.attachedRigidbody : null });
+                GameObject go = col.gameObject;
+                if (((layerMask >> (go.layer & 31)) & 1) == 0 || !col.enabled || col.destroyed || !go.activeInHierarchy || Runtime.IsAsset(go)) continue;
+                if (col.GetShape(out Shape shape))
+                    list.Add(new Entry { collider = col, shape = shape, body = bodies ? col.attachedRigidbody : null });
             }
             return list;
         }
@@ -324,7 +324,7 @@ namespace UnityEngine
             float length = direction.magnitude;
             if (length < 1e-6f) return hits.ToArray();
             Vector3 unit = direction / length;
-            foreach (Entry e in Gather(Runtime.SceneObjects(), layermask, false))
+            foreach (Entry e in Gather(layermask, false))
                 if (e.shape.Ray(origin, unit, distance, out float t, out Vector3 normal))
                     hits.Add(new RaycastHit { point = origin + unit * t, normal = normal, distance = t, collider = e.collider });
             hits.Sort((p, q) => p.distance.CompareTo(q.distance));
