@@ -168,10 +168,12 @@ namespace GameHost
             static Transform HeavyCorvette(Armory a)
             {
                 Ship s = Hull(a, "Heavy Corvette", ShipType.HEAVY_CORV, ShipClass.CORVETTE, 28f, HeavyCorvetteFlight, 2200, 12, 2, 300,
-                    "Pilot: heavy guns, heavy rockets", "Dorsal gunner: light and medium guns", "Ventral gunner: light and medium guns", "Port gunner: light and medium guns");
-                ProjectileLauncher gun = Launcher(Mount(s, "Weapon 1"), s, ProjectileType.HEAVY_BULLET, "Heavy Guns", new Vector3(-7f, 0f, 20f), new Vector3(7f, 0f, 20f));
-                ProjectileLauncher rockets = Launcher(Mount(s, "Weapon 2"), s, ProjectileType.ROCKET, "Heavy Rockets", new Vector3(-9f, -4f, 18f), new Vector3(9f, -4f, 18f));
-                Arm(s, gun, rockets);
+                    "Pilot: heavy guns, guided missiles", "Dorsal gunner: light and medium guns", "Ventral gunner: light and medium guns", "Port gunner: light and medium guns");
+                // On the root, as the light corvette's: no bot pilot flies this ship yet, and that
+                // one's would find them there.
+                ProjectileLauncher gun = Launcher(s.go, s, ProjectileType.HEAVY_BULLET, "Heavy Guns", new Vector3(-7f, 0f, 20f), new Vector3(7f, 0f, 20f));
+                GuidedMissiles missiles = Missiles(s.go, s, a.fighterMissile, 4, 1000);
+                Arm(s, gun, missiles);
                 for (int i = 1; i <= 3; i++)
                 {
                     Station seat = Gunner(s, i);

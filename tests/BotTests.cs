@@ -31,3 +31,30 @@ public class BotTests
         Assert.Same(way, DataUtils.SetWaypoint(way, self.transform, target.transform, 300f, mask, 20));
     }
 }
+
+public class BotLaunchTests
+{
+    static System.Type PilotFor(ShipInfo ship) => ship.shipType switch
+    {
+        ShipType.INTERCEPTOR => typeof(BotInterceptorPilot),
+        ShipType.BOMBER => typeof(BotBomberPilot),
+        ShipType.LIGHT_CORV => typeof(BotLightCorvPilot),
+        ShipType.MINE_CORV => typeof(BotMinelayerPilot),
+        _ => typeof(BotFrigatePilot),
+    };
+
+    [Fact]
+    public void ABotBuysAShipThatLaunchesFromItsBasesHyperspacePointWithThePilotForItsType()
+    {
+        AssaultScene level = TestRound.Dedicated(bots: 2);
+        ShipInfo ship = null;
+        Assert.True(TestGame.RunUntil(() => (ship = TestRound.BotShips().FirstOrDefault()) != null, 30f));
+
+        HyperSpawn[] spawns = TestRound.Base(ship.team).GetComponentsInChildren<HyperSpawn>();
+        Assert.Contains(spawns, s => Vector3.Distance(s.transform.position, ship.transform.position) < 20f);
+        Assert.NotNull(ship.GetSeatObject(0).GetComponent(PilotFor(ship)));
+        PlayerData bot = level.pManager.LookupPlayerWithoutTeam(ship.GetPlayers()[0]);
+        Assert.True(bot.bot);
+        Assert.Equal(ship.team, bot.team);
+    }
+}

@@ -1,3 +1,4 @@
+using System.Linq;
 using GameHost;
 using UnityEngine;
 using Xunit;
@@ -21,5 +22,27 @@ public class DamageTests
         guns.controls.fire1 = false;
         Host.Run(3f);
         Assert.Empty(GameObject.FindGameObjectsWithTag("Bullet"));
+    }
+}
+
+public class DeathTests
+{
+    [Fact]
+    public void ADestroyedShipScoresAKillForItsAttackerAndItsBotFliesAgain()
+    {
+        AssaultScene level = TestRound.Dedicated(bots: 2);
+        ShipInfo ship = null;
+        Assert.True(TestGame.RunUntil(() => (ship = TestRound.BotShips().FirstOrDefault()) != null, 30f));
+        int botId = ship.GetPlayers()[0];
+        PlayerData victim = level.pManager.LookupPlayerWithoutTeam(botId);
+        PlayerData attacker = level.pManager.GetAllPlayers().First(p => p.team != ship.team);
+
+        ship.ApplyDamage(Mathf.CeilToInt(ship.hitPoints), attacker.playerId, "test", ship.transform.position, Vector3.up, false, false, false, attacker.playerId);
+        Assert.True(TestGame.RunUntil(() => ship == null, 15f), "the ship exploded");
+        Assert.Equal(1, attacker.kills);
+        Assert.Equal(1, victim.deaths);
+        Assert.True(attacker.score > 0);
+        Assert.Contains(level.pManager.kills, k => k.killedTeam == victim.team);
+        Assert.True(TestGame.RunUntil(() => TestRound.BotShips().Any(s => s.GetPlayers().ContainsValue(botId)), 60f), "the bot flies again");
     }
 }

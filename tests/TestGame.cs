@@ -70,3 +70,25 @@ public static class TestServer
         return info;
     }
 }
+
+public static class TestRound
+{
+    // A dedicated server from serverProperties.txt with this many bots, its round generated.
+    public static GameHost.AssaultScene Dedicated(int bots, int sectors = 3)
+    {
+        TestGame.MainMenu(true, port => TestGame.Properties(port, bots: bots, sectors: sectors));
+        TestGame.RunUntil(() => GameHost.Levels.Assault != null, 10f);
+        return GameHost.Levels.Assault;
+    }
+
+    public static ShipInfo Base(int team) =>
+        TestGame.All<ShipInfo>().FirstOrDefault(s => s.shipClass == ShipClass.MOTHER && s.team == team);
+
+    // Ships that bots fly: not bases, structures, turrets or collectors.
+    public static ShipInfo[] BotShips() =>
+        TestGame.All<ShipInfo>().Where(s => s.seats > 0 && s.shipType != ShipType.COLLECTOR && s.GetPlayers().Count > 0 && s.hitPoints > 0).ToArray();
+
+    // The battle is on once the warm-up's reset has generated the round again.
+    public static bool GameOn(GameHost.AssaultScene level) =>
+        !level.rules.warmUpLabel.gameObject.activeSelf && !level.rules.waitingLabel.gameObject.activeSelf;
+}
