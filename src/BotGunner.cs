@@ -39,9 +39,6 @@ public class BotGunner : MonoBehaviour {
 			//set initial lastcontrol
 			lastControl = Time.time;
 			
-			//Choose weapon...
-			ChooseWeapon( (transform.root.GetComponent(typeof(ShipInfo)) as ShipInfo).shipClass );
-			
 			//Get the GunnerControls
 			gControls = transform.GetComponent(typeof(GunnerControls)) as GunnerControls;
 			
@@ -53,6 +50,9 @@ public class BotGunner : MonoBehaviour {
 			
 			//Find my cam
 			myCam = transform.Find("SeatCam");
+			
+			//Choose weapon...
+			ChooseWeapon( (transform.root.GetComponent(typeof(ShipInfo)) as ShipInfo).shipClass );
 		}
 		
 		//Get layer mask don't worry about shooting your own...
