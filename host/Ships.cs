@@ -28,6 +28,7 @@ namespace GameHost
         static class ShipYard
         {
             const int RayPassLayer = 8;
+            const int IgnoreRaycastLayer = 2;
             const int BulletLayer = 11;
 
             // The shared pieces the ships' weapons fire or leave behind.
@@ -951,9 +952,10 @@ namespace GameHost
                 mine.shipType = "Minelayer Corvette";
                 mine.explosion = tracking ? ExplosionType.MINE_TRACK : ExplosionType.MINE_PROXY;
                 go.GetComponent<TimeToLive>().lifeTime = 180f;
-                // The reach within which it closes on or goes off at an enemy; rays pass it.
+                // The reach within which it closes on or goes off at an enemy; no ray stops at it
+                // (ShipInfo.PreExplode looks for its own hull with the default layers).
                 GameObject reach = Obj("Reach", go.transform, typeof(SphereCollider));
-                reach.layer = RayPassLayer;
+                reach.layer = IgnoreRaycastLayer;
                 reach.GetComponent<SphereCollider>().radius = 150f;
                 reach.GetComponent<SphereCollider>().isTrigger = true;
                 Add<ParticleSystem>("Glow", go.transform);
