@@ -45,6 +45,7 @@ public class JoinTests
         File.WriteAllText(Path.Combine(TestGame.Folder, "serverProperties.txt"), TestGame.Properties(TestGame.Port, bots: 2, sectors: 3));
         StringWriter serverLog = new StringWriter();
         using Process server = StartServer(serverLog);
+        TextWriter console = System.Console.Out;
         try
         {
             Levels.MainMenuScene menu = Levels.Menu;
@@ -56,13 +57,15 @@ public class JoinTests
             ServerElement row = menu.browser.grid.GetComponentsInChildren<ServerElement>().Single();
             Assert.Equal("Test server", row.nameLabel.text);
 
+            StringWriter clientLog = new StringWriter();
+            System.Console.SetOut(clientLog);
             menu.directConnect.ipCheck.isChecked = false;
             menu.directConnect.input.text = row.connectionData.guid;
             menu.directConnect.SendMessage("OnClick");
             Assert.True(RunUntil(() => Levels.Assault != null && Levels.Assault.pManager.GetLocalId() > 0, 30f), "the server initialized this player");
 
             AssaultScene level = Levels.Assault;
-            Assert.True(RunUntil(() => level.rules.warmUpLabel.gameObject.activeSelf || TestGame.All<ShipInfo>().Length > 2, 30f), "the game state arrived");
+            Assert.True(RunUntil(() => clientLog.ToString().Contains("StartWarmUp") || clientLog.ToString().Contains("StartGameOn"), 30f), "the game state arrived");
             // Buffered before this client joined: the bases' teams and the sectors they captured.
             ShipInfo[] bases = TestGame.All<ShipInfo>().Where(s => s.shipClass == ShipClass.MOTHER).ToArray();
             Assert.Equal(new[] { 1, 2 }, bases.Select(b => b.team).OrderBy(t => t));
@@ -71,6 +74,7 @@ public class JoinTests
         }
         finally
         {
+            System.Console.SetOut(console);
             server.Kill();
             server.WaitForExit();
         }
