@@ -36,7 +36,7 @@ namespace GameHost
             RoundPrefabs(s.rules);
             Effects(s);
             BuildShips(s);
-            BuildAssaultUI(s);
+            BuildAssaultUI(s); // after the ships: the shop lists TeamUI's abilities
             return s;
         }
 

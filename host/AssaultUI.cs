@@ -25,13 +25,8 @@ namespace GameHost
             const int UILayer = 5;
             static readonly Vector3 RootPosition = new Vector3(0f, -100000f, 0f);
 
-            // The abilities a ship can be bought with, in TeamUI.abilities order: the ships'
-            // builder's list when it is set before this builder runs, else this copy of it.
+            // What each ability that TeamUI.abilities names does (the ships' builder fills that list).
             // BotMaster gives small ships 0, 1, 2, 5, 6, 7 and the others 2 to 7.
-            public static readonly string[] AbilityScripts =
-                { "Cloaking", "Flares", "Repairbots", "HyperInhibitor", "SensorJammer", "HyperCapacitor", "HyperDisruptor", "WeaponReloader", "OverchargeSensors" };
-            public static readonly string[] AbilityNames =
-                { "Cloaking", "Flares", "Repairbots", "Hyperspace Inhibitor", "Sensor Jammer", "Hyperspace Capacitor", "Hyperspace Disruptor", "Weapon Reloader", "Overcharge Sensors" };
             static readonly Dictionary<string, string> AbilityDescriptions = new Dictionary<string, string>
             {
                 { "Cloaking", "Turns the ship invisible to enemy sensors until it fires." },
@@ -609,8 +604,8 @@ namespace GameHost
                 backObj.GetComponent<ChangePanel>().myPanel = shop.gameObject;
 
                 // The abilities, each available once a ship that can carry it is chosen.
-                string[] scripts = s.teamUI.abilities != null && s.teamUI.abilities.Length > 0 ? s.teamUI.abilities : AbilityScripts;
-                string[] names = s.teamUI.abilitynames != null && s.teamUI.abilitynames.Length == scripts.Length ? s.teamUI.abilitynames : AbilityNames;
+                string[] scripts = s.teamUI.abilities;
+                string[] names = s.teamUI.abilitynames;
                 Transform abilityGrid = Path(shop, "Grid - Abilities");
                 abilityGrid.gameObject.AddComponent<UIGrid>().maxPerLine = 3;
                 UIButton[] abilityButtons = new UIButton[scripts.Length];
