@@ -35,6 +35,7 @@ namespace GameHost
         {
             MainMenuScene menu = new MainMenuScene();
             Transform root = Obj("UI Root (2D)").transform;
+            Obj("SetupKeys", null, typeof(SetupKeys));
             Transform panel = Path(root, "Camera/Anchor/Panel - Create");
             UILabel version = Label(root, "Camera/Anchor/Label - Version", Version);
 

@@ -17,7 +17,7 @@ namespace GameHost
         {
             float seconds = 60f;
             bool dedicated = false, browse = false, fast = false;
-            string connect = null;
+            string connect = null, level = "MainMenu";
             string data = Path.Combine(AppContext.BaseDirectory, "Data");
             for (int i = 0; i < args.Length; i++)
             {
@@ -30,15 +30,16 @@ namespace GameHost
                     case "--fast": fast = true; break;
                     case "--data": data = Path.GetFullPath(args[++i]); break;
                     case "--seed": UnityEngine.Random.seed = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
+                    case "--level": level = args[++i]; break;
                     default:
-                        Console.Error.WriteLine("usage: host [--dedicated | --connect 127.0.0.1[:port] | --browse] [--seconds N] [--fast] [--seed N] [--data DIR]");
+                        Console.Error.WriteLine("usage: host [--dedicated | --connect 127.0.0.1[:port] | --browse] [--level NAME] [--seconds N] [--fast] [--seed N] [--data DIR]");
                         return 2;
                 }
             }
             Host.DataPath = data;
             Host.PrefsFile = Path.Combine(Host.DataPath, "PlayerPrefs.txt");
             Levels.Register(dedicated);
-            Host.LoadLevel("MainMenu");
+            Host.LoadLevel(level);
             if (connect != null) Connect(connect);
             if (browse) { Browse(); return 0; }
             Run(seconds, fast);
