@@ -112,6 +112,7 @@ namespace GameHost
                 p.connectingWindow = connecting;
                 p.shipLister = lister;
                 p.hitMarkerTexture = new Texture { name = "hit marker", width = 60, height = 60 };
+                p.uSpeakSenderPrefab = VoicePrefab();
 
                 TeamUI t = s.teamUI;
                 t.shipsPanel = shipsPanel;
@@ -845,6 +846,15 @@ namespace GameHost
                 }
                 SetLayer(row.transform);
                 return row.transform;
+            }
+
+            // A player's voice, which each peer instantiates over the network for its own player.
+            static Transform VoicePrefab()
+            {
+                GameObject go = Prefab("uSpeakSender", typeof(NetworkView), typeof(USpeaker), typeof(BOTCNetworkUSpeakSender), typeof(SetVOIPNetwork));
+                go.tag = "uSpeakSender";
+                go.GetComponent<SetVOIPNetwork>().sender = go.GetComponent<BOTCNetworkUSpeakSender>();
+                return go.transform;
             }
 
             // A locked or revealed ship's marker: name, distance, crew, shields and hull. Markers

@@ -55,6 +55,10 @@ namespace GameHost
             server.gravWellsLabel = Label(panel, "Input - Gravity Wells/Label", "25");
             menu.createServer = server;
             Join(menu, root, version);
+            // The menu's music, one track after another.
+            AmbientMusic music = Obj("AmbientMusic", null, typeof(AudioSource), typeof(Music)).AddComponent<AmbientMusic>();
+            music.currentMusic = music.GetComponent<AudioSource>();
+            music.ambientMusic = new[] { Clip("ambient 1", 180f), Clip("ambient 2", 150f) };
             return menu;
         }
 

@@ -465,6 +465,7 @@ namespace GameHost
                 pilot.jumpEffect = jump.GetComponent<ParticleSystem>();
                 pilot.jumpEffect.playOnAwake = false;
                 pilot.hyperSoundEffect = jump.GetComponent<AudioSource>();
+                jump.AddComponent<SetVolumeAtStart>().sound = pilot.hyperSoundEffect;
 
                 go.GetComponent<ShipCollision>().info = info;
                 go.GetComponent<Repairbots>().myEffect = Add<ParticleSystem>("RepairEffect", t);

@@ -23,4 +23,15 @@ public class BOTCNetworkUSpeakSender : MonoBehaviour {
 	public virtual void SetPlayerId(int id) {
 		playerId = id;
 	}
+	
+	// The USpeaker's recorded audio goes to this object's copies on the team's players.
+	public virtual void USpeakOnSerializeAudio(byte[] data) {
+		foreach(NetworkPlayer p in teamPlayers)
+			networkView.RPC("ReceiveAudio", p, data);
+	}
+	
+	[RPC]
+	public virtual void ReceiveAudio(byte[] data) {
+		GetComponent<USpeaker>().ReceiveAudio(data);
+	}
 }

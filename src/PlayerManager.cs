@@ -78,6 +78,7 @@ public class PlayerManager : MonoBehaviour{
 	public ShipLister shipLister;
 	
 	public BOTCNetworkUSpeakSender myUSpeakSender;
+	public Transform uSpeakSenderPrefab;
 	
 	public void Start(){
 		myName = PlayerPrefs.GetString("PlayerName","New Player");
@@ -469,6 +470,8 @@ public class PlayerManager : MonoBehaviour{
 		Debug.Log("Received player init " + player + ". ViewIDs ");
 		localPlayer = player;
 		localId = id;
+		//our voice, now that it can tell whose it is
+		Network.Instantiate(uSpeakSenderPrefab, Vector3.zero, Quaternion.identity, 0);
 		
 		if(Network.isServer){
 			UpdatePart(localId, myName, localTeam, false);

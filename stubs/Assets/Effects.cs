@@ -1,14 +1,8 @@
-// Stand-ins for small third-party assets: USpeaker (a voice chat speaker: talking and muted),
-// LightningBolt (a bolt effect aimed at a target), SU_SpaceSceneCamera (the space backdrop camera
-// that turns with its parent camera) and ThirdPersonController (the sample character controller's
-// movement state, set by whoever moves the character).
+// Stand-ins for small third-party assets: LightningBolt (a bolt effect aimed at a target),
+// SU_SpaceSceneCamera (the space backdrop camera that turns with its parent camera) and
+// ThirdPersonController (the sample character controller's movement state, set by whoever moves
+// the character).
 using UnityEngine;
-
-public class USpeaker : MonoBehaviour
-{
-    public bool IsTalking { get; set; }
-    public bool Mute { get; set; }
-}
 
 public class LightningBolt : MonoBehaviour
 {
