@@ -466,6 +466,7 @@ public float maxSpeed = 80; //max speed
 		
 		if ( shipinfo && shipinfo.myShip ) {
 			UpdateFOV();
+			UpdatePilotData();
 			
 			if ( hypering == true ) shipinfo.shakeMagnitude = 40;
 			
