@@ -106,7 +106,8 @@ public class ChatPanel : MonoBehaviour {
 	public virtual void SendChat(string line, int playerId, int mType, bool isServer){
 		List<PlayerData> playerList = new List<PlayerData>();
 		if(mType == 2){
-			playerList = pManager.GetPlayersInCrew(playerId);
+			// null when the sender is not aboard a ship: nobody gets it
+			playerList = pManager.GetPlayersInCrew(playerId) ?? playerList;
 		}
 		else if(mType == 1){
 			PlayerData tempPlayer = pManager.LookupPlayerWithoutTeam(playerId);

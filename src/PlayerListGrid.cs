@@ -77,8 +77,9 @@ public class PlayerListGrid : MonoBehaviour {
 			}
 			prevScript = script;
 		}
-		// Selecting the last row's mute button scrolls the list to the bottom.
-		backButtonKeys.selectOnUp.GetComponent<PlayerActionButton>().setScrollToBottom = true;
+		// Selecting the last row's mute button scrolls the list to the bottom; no rows, no last row.
+		if(prevScript != null)
+			backButtonKeys.selectOnUp.GetComponent<PlayerActionButton>().setScrollToBottom = true;
 		transform.GetComponent<UIGrid>().Reposition();
 	}
 	
