@@ -1,6 +1,7 @@
 // The host: does the engine's part for the game's scripts. It points the engine stand-in at its
 // Data folder, registers the level builders, loads MainMenu and runs frames with a fixed step,
-// turning its arguments into what a player or a server operator would do.
+// turning its arguments and the lines typed on its standard input (Typed) into what a player or a
+// server operator would do.
 using System;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Globalization;
@@ -42,6 +43,7 @@ namespace GameHost
             Host.LoadLevel(level);
             if (connect != null) Connect(connect);
             if (browse) { Browse(); return 0; }
+            Typed.Start();
             Run(seconds, fast);
             Debug.Log("Host: stopped after " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s");
             return 0;
@@ -52,8 +54,9 @@ namespace GameHost
         {
             Stopwatch clock = Stopwatch.StartNew();
             float nextStatus = 10f;
-            while (Time.time < seconds - 1e-4f && !Host.QuitRequested)
+            while (Time.time < seconds - 1e-4f && !Host.QuitRequested && !Typed.Quit)
             {
+                Typed.Apply();
                 Host.Step(Time.fixedDeltaTime);
                 if (Time.time >= nextStatus) { Status(); nextStatus += 10f; }
                 double ahead = Time.time - clock.Elapsed.TotalSeconds;

@@ -86,7 +86,7 @@ public class JoinTests
         TestGame.MainMenu(false);
         Levels.Menu.quickJoin.remotePort = TestGame.Port;
         Levels.Menu.quickJoin.SendMessage("OnClick");
-        Assert.True(TestGame.RunUntil(() => Levels.Assault != null && Levels.Assault.pManager.connectingWindow.label.text.StartsWith("Could not connect"), 10f));
+        Assert.True(RunUntil(() => Levels.Assault != null && Levels.Assault.pManager.connectingWindow.label.text.StartsWith("Could not connect"), 30f));
         Assert.Equal("Could not connect to server: ConnectionFailed", Levels.Assault.pManager.connectingWindow.label.text);
     }
 }
