@@ -19,6 +19,7 @@ namespace GameHost
             float seconds = 60f;
             bool dedicated = false, browse = false, fast = false;
             string connect = null, level = "MainMenu";
+            int port = 0;
             string data = Path.Combine(AppContext.BaseDirectory, "Data");
             for (int i = 0; i < args.Length; i++)
             {
@@ -32,8 +33,9 @@ namespace GameHost
                     case "--data": data = Path.GetFullPath(args[++i]); break;
                     case "--seed": UnityEngine.Random.seed = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
                     case "--level": level = args[++i]; break;
+                    case "--port": port = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
                     default:
-                        Console.Error.WriteLine("usage: host [--dedicated | --connect 127.0.0.1[:port] | --browse] [--level NAME] [--seconds N] [--fast] [--seed N] [--data DIR]");
+                        Console.Error.WriteLine("usage: host [--dedicated | --connect 127.0.0.1[:port] | --browse] [--level NAME] [--port N] [--seconds N] [--fast] [--seed N] [--data DIR]");
                         return 2;
                 }
             }
@@ -41,6 +43,8 @@ namespace GameHost
             Host.PrefsFile = Path.Combine(Host.DataPath, "PlayerPrefs.txt");
             Levels.Register(dedicated);
             Host.LoadLevel(level);
+            // The port that hosting from the menu listens on (the menu's own is 25001).
+            if (port > 0) Levels.Menu.createServer.serverPort = port;
             if (connect != null) Connect(connect);
             if (browse) { Browse(); return 0; }
             Typed.Start();

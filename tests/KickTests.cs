@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using GameHost;
 using UnityEngine;
 using Xunit;
@@ -24,5 +25,18 @@ public class KickTests
         Assert.True(GameObject.Find("Panel - Players").activeInHierarchy);
         Assert.DoesNotContain("Exception", log.ToString());
         System.IO.File.WriteAllText("/tmp/wt14kick.log", log.ToString());
+    }
+
+    [Fact]
+    public void AKickedPlayerIsTakenBackToTheMainMenu()
+    {
+        using Joiner other = new Joiner(out AssaultScene level);
+        Joiner.Press("Menu");
+        GameObject.Find("Button - Players").SendMessage("OnClick");
+        Host.Step();
+        TestGame.All<PlayerListPlayer>().Single(r => r.playerId == other.player.playerId).kickButton.SendMessage("OnClick");
+        Assert.True(Joiner.RunUntil(() => level.pManager.chatPanel.chatDisplay.myLabel.text.Contains(other.player.name + " has disconnected"), 20f));
+        other.Type(Enumerable.Repeat("wait 1\nshow Panel - Create", 20).ToArray());
+        Assert.True(Joiner.RunUntil(() => other.Log.Contains("Panel - Create/Button - Create/Label: Create"), 30f), "the main menu");
     }
 }

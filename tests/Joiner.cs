@@ -1,0 +1,72 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using GameHost;
+using UnityEngine;
+
+// Two players: this process hosts from the menu; the second joins it by quick join in a host process
+// of its own, driven by the lines typed on its standard input, its log read from its output.
+public sealed class Joiner : IDisposable
+{
+    readonly Process process;
+    readonly StringWriter log = new StringWriter();
+    public PlayerData player;
+
+    public Joiner(out AssaultScene level)
+    {
+        TestGame.MainMenu(false);
+        CreateDedicatedServer create = Levels.Menu.createServer;
+        create.serverPort = TestGame.Port;
+        TestGame.RunUntil(() => create.collider.enabled, 10f);
+        create.SendMessage("OnClick");
+        TestGame.RunUntil(() => Levels.Assault != null, 1f);
+        level = Levels.Assault;
+        PlayerManager p = level.pManager;
+
+        ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+        string data = Directory.CreateDirectory(Path.Combine(TestGame.Folder, "joiner")).FullName;
+        foreach (string arg in new[] { typeof(Program).Assembly.Location, "--connect", "127.0.0.1:" + TestGame.Port, "--seconds", "120", "--data", data })
+            start.ArgumentList.Add(arg);
+        start.Environment["MASTER_SERVER_REGISTRY"] = Path.Combine(TestGame.Folder, "registry.txt");
+        process = Process.Start(start);
+        process.OutputDataReceived += (_, e) => { lock (log) log.WriteLine(e.Data); };
+        process.BeginOutputReadLine();
+        if (!RunUntil(() => (player = p.specPlayerInfo.Find(d => d.playerId != p.GetLocalId() && d.name != "Unknown Player")) != null, 60f))
+            throw new TimeoutException("the second player did not join");
+    }
+
+    public void Type(params string[] lines)
+    {
+        foreach (string line in lines) process.StandardInput.WriteLine(line);
+        process.StandardInput.Flush();
+    }
+
+    public string Log { get { lock (log) return log.ToString(); } }
+
+    // Frames paced to the clock, as the other process runs in real time.
+    public static bool RunUntil(Func<bool> condition, float seconds)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition() && clock.Elapsed.TotalSeconds < seconds)
+        {
+            Host.Step();
+            System.Threading.Thread.Sleep(5);
+        }
+        return condition();
+    }
+
+    public static void Press(string action)
+    {
+        string key = cInput.GetText(action, 1);
+        Host.PressKey(key);
+        Host.Step();
+        Host.ReleaseKey(key);
+        Host.Step();
+    }
+
+    public void Dispose()
+    {
+        process.Kill();
+        process.WaitForExit();
+    }
+}
