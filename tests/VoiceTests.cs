@@ -1,0 +1,25 @@
+using GameHost;
+using UnityEngine;
+using Xunit;
+
+public class VoiceTests
+{
+    [Fact]
+    public void ATalkingPlayersNameShowsForATeamMateAndNotForAnEnemy()
+    {
+        using Joiner other = new Joiner(out AssaultScene level);
+        SpeakingPlayers speaking = TestGame.All<SpeakingPlayers>()[0];
+        string talk = "key " + USpeaker.TalkKey + " 1";
+        other.Type(talk);
+        Assert.True(Joiner.RunUntil(() => speaking.speakersObject.activeSelf && speaking.speakingLabel.text.Contains(other.player.name), 20f), "a team-mate hears");
+        Assert.True(Joiner.RunUntil(() => !speaking.speakersObject.activeSelf, 5f), "and no more once the talking stops");
+
+        GameObject.Find("Button - Team 1").SendMessage("OnClick");
+        Assert.True(Joiner.RunUntil(() => other.Log.Contains("MovePlayer from 0 to 1"), 20f));
+        other.Type(talk, "wait 0.5", "show Panel - uSpeak");
+        bool heard = false;
+        Assert.True(Joiner.RunUntil(() => { heard |= speaking.speakersObject.activeSelf; return other.Log.Contains("Speakers/Label: ["); }, 20f), "the talker hears itself");
+        Joiner.RunUntil(() => heard |= speaking.speakersObject.activeSelf, 1f);
+        Assert.False(heard, "an enemy does not");
+    }
+}
