@@ -47,10 +47,11 @@ public sealed class Joiner : IDisposable
     public static bool RunUntil(Func<bool> condition, float seconds)
     {
         Stopwatch clock = Stopwatch.StartNew();
+        float start = Time.time;
         while (!condition() && clock.Elapsed.TotalSeconds < seconds)
         {
-            Host.Step();
-            System.Threading.Thread.Sleep(5);
+            if (Time.time - start < clock.Elapsed.TotalSeconds) Host.Step();
+            else System.Threading.Thread.Sleep(5);
         }
         return condition();
     }

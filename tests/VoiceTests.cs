@@ -16,7 +16,7 @@ public class VoiceTests
 
         GameObject.Find("Button - Team 1").SendMessage("OnClick");
         Assert.True(Joiner.RunUntil(() => other.Log.Contains("MovePlayer from 0 to 1"), 20f));
-        other.Type(talk, "wait 0.5", "show Panel - uSpeak");
+        other.Type(talk, "wait 0.3", "show Panel - uSpeak", "wait 0.3", "show Panel - uSpeak");
         bool heard = false;
         Assert.True(Joiner.RunUntil(() => { heard |= speaking.speakersObject.activeSelf; return other.Log.Contains("Speakers/Label: ["); }, 20f), "the talker hears itself");
         Joiner.RunUntil(() => heard |= speaking.speakersObject.activeSelf, 1f);
