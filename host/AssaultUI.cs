@@ -481,8 +481,9 @@ namespace GameHost
                 board.serverLabel = Label(t, "Label - Server");
                 board.team1Grid = ScoreGrid(t, "Grid - Team 1", s.pManager.localPlayerBox.normal.textColor);
                 board.team2Grid = ScoreGrid(t, "Grid - Team 2", s.pManager.enemyBox.normal.textColor);
-                // Left on so that its Start runs (the server's description is set there);
-                // PlayerManager hides it in its first OnGUI unless the Scoreboard key is held.
+                // Shown while the Scoreboard key is held; its Start, which asks for the server's
+                // description, runs the first time, once a joining player is connected.
+                board.gameObject.SetActive(false);
                 return board;
             }
 

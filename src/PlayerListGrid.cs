@@ -29,7 +29,7 @@ public class PlayerListGrid : MonoBehaviour {
 		foreach (PlayerData p in players) {
 			Transform go = (Transform)Instantiate(playerPrefab, transform.position, transform.rotation);
 			// The index prefix keeps rows in list order if the grid sorts children by name.
-			go.name = playerCount+go.name;
+			go.name = (playerCount++)+go.name;
 			PlayerListPlayer script = go.GetComponent<PlayerListPlayer>();
 			script.playerName.text = p.name;
 			script.playerName.color = GetColor(p.team);
