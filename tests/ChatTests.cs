@@ -9,17 +9,15 @@ public class ChatTests
     public void ACrewMessageFromAPlayerWhoIsNotAboardLeavesTheChatInputUsable()
     {
         AssaultScene level = TestServer.Host();
-        ChatInput chat = level.pManager.chatPanel.chatInput;
-        string crew = cInput.GetText("TextChatCrew", 1), all = cInput.GetText("TextChatAll", 1);
-        Host.PressKey(crew); Host.Step(); Host.ReleaseKey(crew); Host.Step();
-        chat.myInput.text = "anyone aboard?";
-        chat.myInput.Submit();
-        Host.Step();
-        Assert.Equal("", chat.myInput.text);
-        Host.PressKey(all); Host.Step(); Host.ReleaseKey(all); Host.Step();
-        chat.myInput.text = "hello";
-        chat.myInput.Submit();
-        Assert.True(TestGame.RunUntil(() => level.pManager.chatPanel.chatDisplay.myLabel.text.EndsWith("(All) hello[-]"), 1f));
+        UIInput input = level.pManager.chatPanel.chatInput.myInput;
+        Joiner.Press("TextChatCrew");
+        input.text = "anyone aboard?";
+        input.Submit();
+        Assert.Equal("", input.text);
+        Joiner.Press("TextChatAll");
+        input.text = "hello";
+        input.Submit();
+        Assert.EndsWith("(All) hello[-]", level.pManager.chatPanel.chatDisplay.myLabel.text);
     }
 
     [Fact]

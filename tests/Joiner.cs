@@ -23,10 +23,9 @@ public sealed class Joiner : IDisposable
         level = Levels.Assault;
         PlayerManager p = level.pManager;
 
-        ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
         string data = Directory.CreateDirectory(Path.Combine(TestGame.Folder, "joiner")).FullName;
-        foreach (string arg in new[] { typeof(Program).Assembly.Location, "--connect", "127.0.0.1:" + TestGame.Port, "--seconds", "120", "--data", data })
-            start.ArgumentList.Add(arg);
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", new[] { typeof(Program).Assembly.Location, "--connect", "127.0.0.1:" + TestGame.Port, "--seconds", "120", "--data", data })
+            { RedirectStandardInput = true, RedirectStandardOutput = true };
         start.Environment["MASTER_SERVER_REGISTRY"] = Path.Combine(TestGame.Folder, "registry.txt");
         process = Process.Start(start);
         process.OutputDataReceived += (_, e) => { lock (log) log.WriteLine(e.Data); };

@@ -17,14 +17,12 @@ public class KickTests
         TextWriter console = Console.Out;
         StringWriter log = new StringWriter();
         Console.SetOut(log);
-        Host.PressKey(cInput.GetText("Menu", 1));
-        Host.Step();
+        Joiner.Press("Menu");
         GameObject.Find("Button - Players").SendMessage("OnClick");
         Host.Step();
         Console.SetOut(console);
         Assert.True(GameObject.Find("Panel - Players").activeInHierarchy);
         Assert.DoesNotContain("Exception", log.ToString());
-        System.IO.File.WriteAllText("/tmp/wt14kick.log", log.ToString());
     }
 
     [Fact]
