@@ -15,9 +15,9 @@ public class LaunchButton : MonoBehaviour
         	int shipClass = (int)pendingShip.shipPrefab.GetComponent<ShipInfo>().shipClass;
             // The server queues directly; clients send the same arguments by RPC.
             if(Network.isServer)
-                teamUI.QueueShip(pendingShip.id, teamUI.GetLocalTeam(), DataUtils.GetIntArrayFromDictionary(pendingShip.players, pendingShip.players.Count), shipClass);
+                teamUI.QueueShip(pendingShip.id, teamUI.GetLocalTeam(), DataUtils.GetIntArrayFromDictionary(pendingShip.players, pendingShip.shipPrefab.GetComponent<ShipInfo>().seats), shipClass);
             else
-                teamUI.networkView.RPC("QueueShip", RPCMode.Server, pendingShip.id, teamUI.GetLocalTeam(), DataUtils.GetIntArrayFromDictionary(pendingShip.players, pendingShip.players.Count), shipClass);
+                teamUI.networkView.RPC("QueueShip", RPCMode.Server, pendingShip.id, teamUI.GetLocalTeam(), DataUtils.GetIntArrayFromDictionary(pendingShip.players, pendingShip.shipPrefab.GetComponent<ShipInfo>().seats), shipClass);
         }
     }
 }

@@ -17,8 +17,8 @@ public class SelectTeam : MonoBehaviour {
 			} else if (pManager.teamTwoPlayerInfo.Count > pManager.teamOnePlayerInfo.Count) {
 				pManager.JoinTeam (1);
 			} else {
-				// Range with int bounds excludes the max, so this yields 0, 1 or 2.
-				int randTeam = Random.Range (0, 3);
+				// Range with int bounds excludes the max, so this yields 1 or 2.
+				int randTeam = Random.Range (1, 3);
 				pManager.JoinTeam (randTeam);
 			}
 		} else {

@@ -272,6 +272,8 @@ public class ShipLister : MonoBehaviour
 			{
 				ibs = lShip.seatGrid.seats[seat];
 				UnityRuntimeServices.Update(enumerator, lShip);
+				if (seat == 0 && ibs.playerId == pManager.GetLocalId())
+					SetClickable(false, launchButton);
 				// -1 marks an empty seat; RemovePlayerActive matches seats by playerId.
 				ibs.playerId = -1;
 				ClearListedSeat(ibs.seatButton, ibs.cost, ibs.description);

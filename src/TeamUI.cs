@@ -33,9 +33,6 @@ public class TeamUI : MonoBehaviour {
 	
 	public int myPendingShipId; 
 	
-	private Queue<int> team1Queue = new Queue<int>();
-	private Queue<int> team2Queue = new Queue<int>();
-	
 	private float spawnDelay = 1;
 	private float lastTeam1Spawn;
 	private float lastTeam2Spawn;
@@ -251,13 +248,12 @@ public class TeamUI : MonoBehaviour {
 	}
 	
 	public virtual  bool IsShipQueued(int shipId){
-		bool queued = team1Queue.Contains(shipId);
-		
-		if(!queued){
-			queued = team2Queue.Contains(shipId);
+		foreach(PendingTeamShip ship in pendingShips){
+			Transform baseObject = (Transform)rules.GetBase(ship.team);
+			if(ship.id == shipId && baseObject != null)
+				return ((ShipQueue)baseObject.GetComponent(typeof(ShipQueue))).IsShipQueued(shipId, (int)((ShipInfo)ship.shipPrefab.GetComponent(typeof(ShipInfo))).shipClass);
 		}
-		
-		return queued;
+		return false;
 	}
 	
 	[RPC]
@@ -675,7 +671,7 @@ public class TeamUI : MonoBehaviour {
 						PlayerData oldPlayer = pManager.LookupPlayerWithoutTeam(ship.players[seat]);
 					
 						if(oldPlayer.bot){
-							ship.players.Remove(oldPlayer.playerId);
+							networkView.RPC("KickPlayerFromSeat", RPCMode.AllBuffered, shipId, seat, oldPlayer.playerId);
 							pManager.networkView.RPC("SetPlayerRes", RPCMode.All, oldPlayer.playerId,  oldPlayer.res + ((ShipInfo)ship.shipPrefab.GetComponent(typeof(ShipInfo))).gunnerCost);
 							pManager.botMaster.WaitAndSpawnBot(oldPlayer.playerId, oldPlayer.team);
 						}
@@ -684,9 +680,10 @@ public class TeamUI : MonoBehaviour {
 				
 				if(!ship.players.ContainsKey(seat)){
 					if(player == ship.owner || requPlayer.res >= ((ShipInfo)ship.shipPrefab.GetComponent(typeof(ShipInfo))).gunnerCost){
+						bool charge = player != ship.owner && !IsPlayerInASeat(player);
 						networkView.RPC("TakePendingSeat", RPCMode.AllBuffered, shipId, seat, player);
 						failed = false;
-						if(player != ship.owner && !IsPlayerInASeat(player)){
+						if(charge){
 					
 						
 							pManager.networkView.RPC("SetPlayerRes", RPCMode.All, requPlayer.playerId, requPlayer.res - ((ShipInfo)ship.shipPrefab.GetComponent(typeof(ShipInfo))).gunnerCost);
@@ -749,9 +746,14 @@ public class TeamUI : MonoBehaviour {
 		foreach(PendingTeamShip ship in pendingShips){	
 			Debug.Log("ship.id: " + ship.id);
 			if(ship.id == shipId){
-				Debug.Log("ship - ship.players.ContainsKey(seat): " + ship.players.ContainsKey(seat) + " ship.owner: " + ship.owner + " ship.players[seat]: " + ship.players[seat]);
 				if(ship.players.ContainsKey(seat)){			
+					Debug.Log("ship - ship.owner: " + ship.owner + " ship.players[seat]: " + ship.players[seat]);
 					if(player == ship.owner || player == ship.players[seat]){	
+						PlayerData kicked = pManager.LookupPlayerWithoutTeam(ship.players[seat]);
+						if(kicked.bot){
+							pManager.networkView.RPC("SetPlayerRes", RPCMode.All, kicked.playerId, kicked.res + ((ShipInfo)ship.shipPrefab.GetComponent(typeof(ShipInfo))).gunnerCost);
+							pManager.botMaster.WaitAndSpawnBot(kicked.playerId, kicked.team);
+						}
 						networkView.RPC("KickPlayerFromSeat", RPCMode.AllBuffered, shipId, seat, ship.players[seat]);
 						failed = false;
 						break;
