@@ -22,6 +22,10 @@ namespace GameHost
         static partial void BuildShips(AssaultScene s)
         {
             ShipYard.Build(s);
+            // The space backdrop's cameras: MateCam hands the inset camera to the tagged one's sibling.
+            GameObject space = Obj("SpaceScene");
+            Obj("SpaceCamera", space.transform, typeof(Camera), typeof(SU_SpaceSceneCamera)).tag = "SpaceScene_Camera";
+            Obj("SpaceCamera2", space.transform, typeof(Camera), typeof(SU_SpaceSceneCamera));
         }
 
         // The builders of the ships and their parts, apart from the other levels' helpers.
@@ -475,6 +479,9 @@ namespace GameHost
                 s.cam = Cam("PilotCam", t, new Vector3(0f, radius * 0.3f, radius * 0.5f));
                 Cam("ThirdCam", t, new Vector3(0f, radius * 1.5f, -radius * 5f));
                 Cam("RearCam", t, new Vector3(0f, radius * 0.5f, -radius * 0.8f)).transform.localRotation = Quaternion.LookRotation(Vector3.back);
+                info.mateCam = go.AddComponent<MateCam>();
+                info.mateCam.info = info;
+                info.mateCam.enabled = false;   // InitSeat turns it on for the local player's ship
                 return s;
             }
 
@@ -482,6 +489,7 @@ namespace GameHost
             static Camera Cam(string name, Transform parent, Vector3 position)
             {
                 GameObject go = Obj(name, parent, typeof(Camera), typeof(AudioListener), typeof(GameCamera));
+                if (name == "ThirdCam") go.AddComponent<FreeCam>();
                 go.transform.localPosition = position;
                 go.GetComponent<Camera>().enabled = false;
                 go.GetComponent<AudioListener>().enabled = false;

@@ -1,0 +1,51 @@
+using System.Linq;
+using GameHost;
+using UnityEngine;
+using Xunit;
+
+public class FlightKeysTests
+{
+	// A player hosting on team 2 in a ship of that type just launched from the base.
+	public static ShipInfo Launched(out AssaultScene level, int type)
+	{
+		level = TestServer.Host();
+		GameObject.Find("Button - Team 2").SendMessage("OnClick");
+		level.teamUI.RequestPendingTeamShip(type, level.pManager.GetLocalId(), 2, true, 0, "");
+		TestGame.RunUntil(() => TestGame.All<ShipInfo>().Any(s => s.myShip), 5f);
+		Host.Run(0.5f);
+		return TestGame.All<ShipInfo>().First(s => s.myShip);
+	}
+
+	public static void Hold(string action, float seconds)
+	{
+		Host.PressKey(cInput.GetText(action, 1));
+		Host.Run(seconds);
+		Host.ReleaseKey(cInput.GetText(action, 1));
+	}
+
+	[Fact]
+	public void HeldKeysMoveALaunchedShipAndTheHyperKeyJumps()
+	{
+		ShipInfo ship = Launched(out AssaultScene level, 2);
+		Rigidbody body = ship.rigidbody;
+		foreach (string action in new[] { "ThrustForward", "StrafeLeft", "AscendUp", "YawLeft", "PitchUp", "RollLeft" })
+		{
+			body.angularVelocity = Vector3.zero;
+			Vector3 velocity = body.velocity;
+			Quaternion rotation = ship.transform.rotation;
+			Hold(action, 0.5f);
+			Assert.True((body.velocity - velocity).magnitude > 1f || Quaternion.Angle(rotation, ship.transform.rotation) > 1f, action);
+		}
+
+		PilotControls pilot = ship.GetComponent<PilotControls>();
+		SectorControl to = TestGame.All<SectorControl>().Where(s => s != pilot.currentSector)
+			.OrderBy(s => Vector3.Distance(s.transform.position, ship.transform.position)).First();
+		ship.transform.rotation = Quaternion.LookRotation(to.transform.position - ship.transform.position);
+		body.angularVelocity = Vector3.zero;
+		Host.PressKey(cInput.GetText("Hyper", 1));
+		Assert.True(TestGame.RunUntil(() => pilot.hypering, 40f));
+		Host.ReleaseKey(cInput.GetText("Hyper", 1));
+		Assert.True(TestGame.RunUntil(() => level.targetInfo.mySector == to, 60f));
+		Assert.Same(to, pilot.currentSector);
+	}
+}
