@@ -721,7 +721,7 @@ public class TeamUI : MonoBehaviour {
 					PlayerData data = pManager.LookupPlayerWithoutTeam(player);
 					if(!data.bot && Network.player != data.player){
 						networkView.RPC("SetInQueue", data.player, true);
-					}else if(Network.player == data.player){
+					}else if(!data.bot){
 						SetInQueue(true);
 					}
 				}				
