@@ -5,16 +5,19 @@ using Xunit;
 
 public class FlightKeysTests
 {
-	// A player hosting on team 2 in a ship of that type just launched from the base.
-	public static ShipInfo Launched(out AssaultScene level, int type)
+	// A player hosting on team 2 in a ship of that type just launched from the base, in the given
+	// seat of a bot's ship or piloting their own with a bot gunner.
+	public static ShipInfo Launched(out AssaultScene level, int type, bool crew = false, int seat = 0)
 	{
-		level = TestServer.Host();
-		GameObject.Find("Button - Team 2").SendMessage("OnClick");
-		level.teamUI.RequestPendingTeamShip(type, level.pManager.GetLocalId(), 2, true, 0, "");
+		PendingTeamShip ship = SeatTests.Setup(out level, out int bot, seat > 0, type);
+		if (crew || seat > 0) level.teamUI.RequestTakePendingSeat(ship.id, seat > 0 ? seat : 1, seat > 0 ? level.pManager.GetLocalId() : bot);
+		level.teamUI.QueueShip(ship.id, 2, new int[0], (int)((ShipInfo)ship.shipPrefab.GetComponent(typeof(ShipInfo))).shipClass);
 		TestGame.RunUntil(() => TestGame.All<ShipInfo>().Any(s => s.myShip), 5f);
 		Host.Run(0.5f);
 		return TestGame.All<ShipInfo>().First(s => s.myShip);
 	}
+
+	public static void Press(string action) => Hold(action, 0.02f);
 
 	public static void Hold(string action, float seconds)
 	{
@@ -27,6 +30,7 @@ public class FlightKeysTests
 	public void HeldKeysMoveALaunchedShipAndTheHyperKeyJumps()
 	{
 		ShipInfo ship = Launched(out AssaultScene level, 2);
+		Assert.Single(ship.GetPlayers());
 		Rigidbody body = ship.rigidbody;
 		foreach (string action in new[] { "ThrustForward", "StrafeLeft", "AscendUp", "YawLeft", "PitchUp", "RollLeft" })
 		{

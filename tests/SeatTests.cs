@@ -7,13 +7,13 @@ public class SeatTests
 {
 	// A player hosting on team 2, a bot of that team, and a light corvette (3 seats, gunner cost 2)
 	// waiting in the shipyard, the bot's or the player's.
-	static PendingTeamShip Setup(out AssaultScene level, out int bot, bool botsShip)
+	public static PendingTeamShip Setup(out AssaultScene level, out int bot, bool botsShip, int type = 2)
 	{
 		level = TestServer.Host();
 		GameObject.Find("Button - Team 2").SendMessage("OnClick");
 		bot = level.pManager.GetNewPlayerId();
 		level.pManager.networkView.RPC("AddPlayer", RPCMode.AllBuffered, new NetworkPlayer(), "Bot", 2, 0, 0, 0, bot, true, 15);
-		level.teamUI.RequestPendingTeamShip(2, botsShip ? bot : Me(level), 2, false, 0, "");
+		level.teamUI.RequestPendingTeamShip(type, botsShip ? bot : Me(level), 2, false, 0, "");
 		Host.Run(0.1f);
 		return level.teamUI.GetPendingShips().Last();
 	}
@@ -95,6 +95,9 @@ public class SeatTests
 		PendingTeamShip ship = Setup(out AssaultScene level, out int bot, true);
 		foreach (HyperSpawn spawn in level.rules.GetBase(2).GetComponentsInChildren<HyperSpawn>()) spawn.spawnDelay = 5f;
 		level.teamUI.QueueShip(ship.id, 2, new[] { bot }, (int)ShipClass.CORVETTE);
+		level.teamUI.TakePendingSeat(ship.id, 2, bot);
+		Host.Step();
+		Assert.False(level.teamUI.preparingLaunchScreen.activeSelf);
 		ClickSeat(level, ship, 1);
 		Host.Step();
 		Assert.True(level.teamUI.preparingLaunchScreen.activeSelf);

@@ -1,0 +1,40 @@
+using System.Linq;
+using GameHost;
+using UnityEngine;
+using Xunit;
+
+public class CameraTests
+{
+	[Fact]
+	public void AGunnersMateCamKeyShowsThePilotsCameraAndThirdCamOrbits()
+	{
+		ShipInfo ship = FlightKeysTests.Launched(out AssaultScene level, 2, seat: 1);
+		Assert.Equal(1, ship.GetMySeat());
+		FlightKeysTests.Press("MateCam1");
+		Camera pilotCam = ship.transform.Find("PilotCam").camera;
+		Assert.Same(pilotCam, ship.GetComponent<MateCam>().GetCurrentCam());
+		Assert.True(pilotCam.enabled);
+		Assert.Equal(0.75f, pilotCam.rect.x);
+
+		FlightKeysTests.Press("ThirdCam");
+		Camera third = ship.transform.Find("ThirdCam").camera;
+		Assert.Same(third, level.currentData.GetCurrentCam());
+		Vector3 from = third.GetComponent<GameCamera>().localCurrentPos;
+		FlightKeysTests.Hold("RollLeft", 0.2f);
+		Assert.NotEqual(from, third.GetComponent<GameCamera>().localCurrentPos);
+	}
+
+	[Fact]
+	public void TheSpectatorsKeysOrbitTheSectorsInTurn()
+	{
+		AssaultScene level = TestServer.Host();
+		GameObject.Find("Button - Spectate").SendMessage("OnClick");
+		FlightKeysTests.Press("Menu");
+		FlightKeysTests.Press("Menu");
+		FlightKeysTests.Press("ToggleSpecMode");
+		Transform sector = level.mainCam.transform.parent;
+		Assert.NotNull(sector);
+		FlightKeysTests.Press("CycleSectorsRight");
+		Assert.NotSame(sector, level.mainCam.transform.parent);
+	}
+}
