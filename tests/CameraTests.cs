@@ -8,12 +8,14 @@ public class CameraTests
 	[Fact]
 	public void AGunnersMateCamKeyShowsThePilotsCameraAndThirdCamOrbits()
 	{
-		ShipInfo ship = FlightKeysTests.Launched(out AssaultScene level, 2, seat: 1);
-		Assert.Equal(1, ship.GetMySeat());
+		ShipInfo ship = FlightKeysTests.Launched(out AssaultScene level, seat: 1);
+		MateCam mate = ship.GetComponent<MateCam>();
+		FlightKeysTests.Press("MateCam3");
+		Assert.Same(ship.GetSeatCam(2), mate.GetCurrentCam());
 		FlightKeysTests.Press("MateCam1");
 		Camera pilotCam = ship.transform.Find("PilotCam").camera;
-		Assert.Same(pilotCam, ship.GetComponent<MateCam>().GetCurrentCam());
-		Assert.True(pilotCam.enabled);
+		Assert.Same(pilotCam, mate.GetCurrentCam());
+		Assert.True(pilotCam.enabled && !ship.GetSeatCam(2).enabled);
 		Assert.Equal(0.75f, pilotCam.rect.x);
 
 		FlightKeysTests.Press("ThirdCam");

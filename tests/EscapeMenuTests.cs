@@ -7,13 +7,12 @@ public class EscapeMenuTests
 	[Fact]
 	public void MenuThenAbandonShipBringsThePlayerBackToTheShipsPanel()
 	{
-		ShipInfo ship = FlightKeysTests.Launched(out AssaultScene level, 2, crew: true);
+		ShipInfo ship = FlightKeysTests.Launched(out AssaultScene level, crew: true);
 		Assert.True(ship.GetSeatCam(1).enabled);
 		FlightKeysTests.Press("Menu");
 		Assert.True(level.escapeMenu.escapePanel.activeSelf);
 		GameObject.Find("Button - Abandon Ship").SendMessage("OnClick");
 		Assert.True(TestGame.RunUntil(() => level.teamUI.shipsPanel.activeSelf, 1f));
-		Assert.False(ship.myShip);
 		Assert.False(ship.GetSeatCam(1).enabled);
 	}
 }

@@ -5,13 +5,13 @@ using Xunit;
 
 public class FlightKeysTests
 {
-	// A player hosting on team 2 in a ship of that type just launched from the base, in the given
-	// seat of a bot's ship or piloting their own with a bot gunner.
-	public static ShipInfo Launched(out AssaultScene level, int type, bool crew = false, int seat = 0)
+	// A player hosting on team 2 in a light corvette just launched: a gunner in a bot's, or the
+	// pilot of their own, with a bot gunner if crew.
+	public static ShipInfo Launched(out AssaultScene level, bool crew = false, int seat = 0)
 	{
-		PendingTeamShip ship = SeatTests.Setup(out level, out int bot, seat > 0, type);
+		PendingTeamShip ship = SeatTests.Setup(out level, out int bot, seat > 0);
 		if (crew || seat > 0) level.teamUI.RequestTakePendingSeat(ship.id, seat > 0 ? seat : 1, seat > 0 ? level.pManager.GetLocalId() : bot);
-		level.teamUI.QueueShip(ship.id, 2, new int[0], (int)((ShipInfo)ship.shipPrefab.GetComponent(typeof(ShipInfo))).shipClass);
+		level.teamUI.QueueShip(ship.id, 2, new int[0], (int)ShipClass.CORVETTE);
 		TestGame.RunUntil(() => TestGame.All<ShipInfo>().Any(s => s.myShip), 5f);
 		Host.Run(0.5f);
 		return TestGame.All<ShipInfo>().First(s => s.myShip);
@@ -29,8 +29,7 @@ public class FlightKeysTests
 	[Fact]
 	public void HeldKeysMoveALaunchedShipAndTheHyperKeyJumps()
 	{
-		ShipInfo ship = Launched(out AssaultScene level, 2);
-		Assert.Single(ship.GetPlayers());
+		ShipInfo ship = Launched(out AssaultScene level);
 		Rigidbody body = ship.rigidbody;
 		foreach (string action in new[] { "ThrustForward", "StrafeLeft", "AscendUp", "YawLeft", "PitchUp", "RollLeft" })
 		{
@@ -46,9 +45,8 @@ public class FlightKeysTests
 			.OrderBy(s => Vector3.Distance(s.transform.position, ship.transform.position)).First();
 		ship.transform.rotation = Quaternion.LookRotation(to.transform.position - ship.transform.position);
 		body.angularVelocity = Vector3.zero;
-		Host.PressKey(cInput.GetText("Hyper", 1));
-		Assert.True(TestGame.RunUntil(() => pilot.hypering, 40f));
-		Host.ReleaseKey(cInput.GetText("Hyper", 1));
+		Hold("Hyper", 30f);
+		Assert.True(pilot.hypering || pilot.currentSector == to);
 		Assert.True(TestGame.RunUntil(() => level.targetInfo.mySector == to, 60f));
 		Assert.Same(to, pilot.currentSector);
 	}

@@ -6,14 +6,14 @@ using Xunit;
 public class SeatTests
 {
 	// A player hosting on team 2, a bot of that team, and a light corvette (3 seats, gunner cost 2)
-	// waiting in the shipyard, the bot's or the player's.
-	public static PendingTeamShip Setup(out AssaultScene level, out int bot, bool botsShip, int type = 2)
+	// in the shipyard, the bot's or the player's.
+	public static PendingTeamShip Setup(out AssaultScene level, out int bot, bool botsShip)
 	{
 		level = TestServer.Host();
 		GameObject.Find("Button - Team 2").SendMessage("OnClick");
 		bot = level.pManager.GetNewPlayerId();
 		level.pManager.networkView.RPC("AddPlayer", RPCMode.AllBuffered, new NetworkPlayer(), "Bot", 2, 0, 0, 0, bot, true, 15);
-		level.teamUI.RequestPendingTeamShip(type, botsShip ? bot : Me(level), 2, false, 0, "");
+		level.teamUI.RequestPendingTeamShip(2, botsShip ? bot : Me(level), 2, false, 0, "");
 		Host.Run(0.1f);
 		return level.teamUI.GetPendingShips().Last();
 	}
