@@ -19,6 +19,7 @@ namespace GameHost
         {
             Host.RegisterLevel("MainMenu", () => Menu = BuildMainMenu(dedicated));
             Host.RegisterLevel("Assault", () => Assault = BuildAssault());
+            RegisterSamples();
         }
 
         public class MainMenuScene

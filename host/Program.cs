@@ -79,9 +79,10 @@ namespace GameHost
         }
 
         // As a player joins: the address typed into direct connect and clicked, or, with a port of
-        // its own, quick join pointed there.
+        // its own, quick join pointed there. In a networked sample's level, its companion joins.
         static void Connect(string address)
         {
+            if (Levels.Sample != null) { Levels.Sample.connectTo = address; return; }
             Host.Step();
             string[] parts = address.Split(':');
             if (parts.Length == 1)

@@ -1,5 +1,5 @@
 // Stand-in for the engine's colliders: Collider, SphereCollider and BoxCollider as spheres and
-// oriented boxes in world space, with the overlap and ray tests that the physics step
+// oriented boxes in world space, their Bounds, with the overlap and ray tests that the physics step
 // (Physics.cs) uses.
 using System;
 using System.Collections.Generic;
@@ -30,6 +30,21 @@ namespace UnityEngine
 
         // The collider's shape in world space now; a bare Collider has none and touches nothing.
         internal virtual bool GetShape(out Shape shape) { shape = default(Shape); return false; }
+
+        // The world-axis box around the shape.
+        public Bounds bounds
+        {
+            get
+            {
+                if (!GetShape(out Shape s)) return new Bounds { center = transform.position };
+                return new Bounds { center = s.c, extents = new Vector3(s.Extent(Vector3.right), s.Extent(Vector3.up), s.Extent(Vector3.forward)) };
+            }
+        }
+    }
+
+    public struct Bounds
+    {
+        public Vector3 center, extents;
     }
 
     public class SphereCollider : Collider
@@ -83,7 +98,7 @@ namespace UnityEngine
         Vector3 ToLocal(Vector3 v) { return new Vector3(Vector3.Dot(v, x), Vector3.Dot(v, y), Vector3.Dot(v, z)); }
         Vector3 ToWorld(Vector3 l) { return c + x * l.x + y * l.y + z * l.z; }
         // Half the shape's length along a unit axis.
-        float Extent(Vector3 axis)
+        internal float Extent(Vector3 axis)
         {
             if (!box) return r;
             return h.x * Mathf.Abs(Vector3.Dot(x, axis)) + h.y * Mathf.Abs(Vector3.Dot(y, axis)) + h.z * Mathf.Abs(Vector3.Dot(z, axis));

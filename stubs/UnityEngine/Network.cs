@@ -325,11 +325,12 @@ namespace UnityEngine
             server.Send(PingFrame());
             Runtime.SendToAll("OnConnectedToServer");
         }
-        // Server: the client's level has loaded; the buffered calls go first, then what waited for it.
+        // Server: the client's level has loaded; the calls buffered before it joined go first, then
+        // what was sent to it since, in the order sent.
         static void Ready(Connection c)
         {
             c.ready = true;
-            foreach (Buffered b in buffer) if (b.sender != c.index) c.Send(b.frame);
+            foreach (Buffered b in buffer) if (b.sender != c.index && !c.held.Contains(b.frame)) c.Send(b.frame);
             foreach (byte[] frame in c.held) c.Send(frame);
             c.held.Clear();
         }
@@ -463,14 +464,14 @@ namespace UnityEngine
             bool everyone = call.mode >= 0 && call.mode != (int)RPCMode.Server;
             if (from != null && (call.mode >= 0 || call.target == 0)) Run(call);
             foreach (Connection c in Joined().ToList())
-                if (c.index != call.sender && (everyone || (call.mode < 0 && call.target == c.index))) Forward(c, frame, call.buffered);
+                if (c.index != call.sender && (everyone || (call.mode < 0 && call.target == c.index))) Forward(c, frame);
             if (call.buffered) buffer.Add(new Buffered { frame = frame, sender = call.sender, group = call.group, views = new[] { call.view } });
         }
-        // A buffered call reaches a client that is still loading through the buffer; other calls wait for it.
-        static void Forward(Connection c, byte[] frame, bool buffered)
+        // A call to a client that is still loading waits for it.
+        static void Forward(Connection c, byte[] frame)
         {
             if (c.ready) c.Send(frame);
-            else if (!buffered) c.held.Add(frame);
+            else c.held.Add(frame);
         }
         static void Run(RpcCall call)
         {
@@ -610,7 +611,7 @@ namespace UnityEngine
         {
             if (from != null) Create(spawn);
             byte[] frame = spawn.Frame();
-            foreach (Connection c in Joined().ToList()) if (c.index != spawn.sender) Forward(c, frame, true);
+            foreach (Connection c in Joined().ToList()) if (c.index != spawn.sender) Forward(c, frame);
             buffer.Add(new Buffered { frame = frame, sender = spawn.sender, group = spawn.group, views = spawn.ids });
         }
 
@@ -639,7 +640,7 @@ namespace UnityEngine
             if (v != null) foreach (NetworkView x in v.gameObject.GetComponentsInChildren<NetworkView>(true)) ids.Add(x.viewID);
             foreach (Buffered b in buffer.Where(b => b.views.Contains(id)).ToList()) ids.UnionWith(b.views);
             buffer.RemoveAll(b => b.views.Any(ids.Contains));
-            foreach (Connection c in Joined().ToList()) if (c != from) Forward(c, frame, false);
+            foreach (Connection c in Joined().ToList()) if (c != from) Forward(c, frame);
         }
         public static void DestroyPlayerObjects(NetworkPlayer playerID)
         {
@@ -656,7 +657,7 @@ namespace UnityEngine
         {
             buffer.RemoveAll(b => b.views.Any(id => OwnedBy(id, owner)));
             byte[] frame = Wire.Frame(Msg.DestroyPlayer, w => w.Write(owner));
-            foreach (Connection c in Joined().ToList()) if (c != from) Forward(c, frame, false);
+            foreach (Connection c in Joined().ToList()) if (c != from) Forward(c, frame);
         }
 
         // Buffered calls are kept on the server; a client's request goes there.
