@@ -61,8 +61,8 @@ namespace GameHost
             player.GetComponent<SphereCollider>().radius = 2;
             player.AddComponent<ShieldDecals>().decalsPrefab = decals;
 
-            GameObject bullet = Prefab("Bullet", typeof(SphereCollider), typeof(SampleShot));
-            bullet.GetComponent<SphereCollider>().isTrigger = true;
+            GameObject bullet = Prefab("Bullet", typeof(SphereCollider), typeof(Rigidbody), typeof(SampleShot));
+            bullet.GetComponent<SphereCollider>().isTrigger = bullet.rigidbody.isKinematic = true;
             GameObject boss = Obj("Boss", null, typeof(MeshRenderer));
             boss.transform.position = new Vector3(-10, 0, 30);
             boss.transform.rotation = Quaternion.Euler(0, 90, 0);
