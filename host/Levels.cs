@@ -46,16 +46,96 @@ namespace GameHost
             server.dedicated = dedicated;
             server.createButton = create.GetComponent<UIButton>();
             server.buttonlabel = Label(create.transform, "Label", "Create");
-            server.descLabel = Label(panel, "Input - Description/Label", "Local game");
-            server.playersLabel = Label(panel, "Input - Players/Label", "16");
-            server.sectorsLabel = Label(panel, "Input - Sectors/Label", "5");
-            server.asteroidsLabel = Label(panel, "Input - Asteroids/Label", "25");
-            server.cloudsLabel = Label(panel, "Input - Clouds/Label", "25");
-            server.resourcesLabel = Label(panel, "Input - Resources/Label", "15");
-            server.gravWellsLabel = Label(panel, "Input - Gravity Wells/Label", "25");
+            // Each field a UIInput showing its Label, filled by LoadServerPrefs; the arrows step it within min and max.
+            LoadServerPrefs prefs = panel.gameObject.AddComponent<LoadServerPrefs>();
+            UILabel Field(string name, int min, int max)
+            {
+                UIInput input = At<UIInput>(panel, "Input - " + name);
+                input.label = Label(input.transform, "Label");
+                if (max > 0) { InputModifier m = input.gameObject.AddComponent<InputModifier>(); m.min = min; m.max = max; }
+                return input.label;
+            }
+            server.descLabel = prefs.descLabel = Field("Description", 0, 0);
+            server.playersLabel = prefs.playersLabel = Field("Players", 2, 32);
+            server.sectorsLabel = prefs.sectorsLabel = Field("Sectors", 3, 9);
+            server.asteroidsLabel = prefs.asteroidsLabel = Field("Asteroids", 0, 100);
+            server.cloudsLabel = prefs.cloudsLabel = Field("Clouds", 0, 100);
+            server.resourcesLabel = prefs.resourcesLabel = Field("Resources", 0, 100);
+            server.gravWellsLabel = prefs.gravWellsLabel = Field("Gravity Wells", 0, 100);
             menu.createServer = server;
             Join(menu, root, version);
+            Options(root);
             return menu;
+        }
+
+        // The options screen, opened by "Button - Options": LoadPrefs fills it as it first opens, each
+        // control keeps its pref as it changes, "Button - Save" keeps them all; a row of two
+        // KeyBindingButtons (primary, secondary) for each action.
+        const string Actions = "ThrustForward ThrustBack YawLeft YawRight PitchUp PitchDown RollLeft RollRight StrafeLeft StrafeRight AscendUp AscendDown " +
+            "Fire SwitchWeapons SelectTarget Hyper Ability TurretYawLeft TurretYawRight TurretPitchUp TurretPitchDown Seat1 Seat2 Seat3 Seat4 Seat5 Seat6 CycleSeat " +
+            "MateCam1 MateCam2 MateCam3 MateCam4 MateCam5 MateCam6 CycleSeatCam ThirdCam Menu Scoreboard showfps TextChatAll TextChatTeam TextChatCrew ToggleChatMode " +
+            "ToggleSpecMode ToggleSpecInfo SpecZoomUp SpecZoomDown CycleShipsUp CycleShipsDown CycleSectorsLeft CycleSectorsRight";
+
+        static void Options(Transform root)
+        {
+            GameObject camera = Path(root, "Camera").gameObject;
+            camera.AddComponent<Camera>(); camera.AddComponent<UICamera>();
+            Transform panel = Path(root, "Camera/Anchor/Panel - Options");
+            Obj("Button - Options", panel.parent, typeof(BoxCollider)).AddComponent<EnableDisable>().toEnable = new[] { panel.gameObject };
+            Obj("Button - Back", panel, typeof(BoxCollider)).AddComponent<EnableDisable>().toDisable = new[] { panel.gameObject };
+            LoadPrefs load = panel.gameObject.AddComponent<LoadPrefs>();
+            SaveOptions save = Obj("Button - Save", panel, typeof(BoxCollider)).AddComponent<SaveOptions>();
+            T Control<T>(string name, Type option) where T : Component
+            {
+                T c = Add<T>(name, panel);
+                if (option != null) c.gameObject.AddComponent(option);
+                return c;
+            }
+            UIInput name = Control<UIInput>("Input - Name", typeof(OptionPlayerName));
+            name.GetComponent<OptionPlayerName>().input = name;
+            save.nameLabel = load.nameLabel = name.label = Label(name.transform, "Label");
+            save.soundSlider = load.soundSlider = Control<UISlider>("Slider - Sound", typeof(OptionMasterVolume));
+            save.soundSlider.GetComponent<OptionMasterVolume>().soundSlider = save.soundSlider;
+            save.musicSlider = load.musicSlider = Control<UISlider>("Slider - Music", typeof(OptionMusicVolume));
+            save.musicSlider.GetComponent<OptionMusicVolume>().musicSlider = save.musicSlider;
+            save.shakeCheck = load.shakeCheck = Control<UICheckbox>("Checkbox - Camera Shake", typeof(OptionCamShake));
+            save.shakeCheck.GetComponent<OptionCamShake>().shakeCheck = save.shakeCheck;
+            save.fullscreenCheck = load.fullscreenCheck = Control<UICheckbox>("Checkbox - Fullscreen", typeof(OptionFullscreen));
+            save.fullscreenCheck.GetComponent<OptionFullscreen>().fullscreenCheck = save.fullscreenCheck;
+            load.FOVSlider = Control<UISlider>("Slider - Field of View", typeof(FieldOfViewOption));
+            load.FOVOption = load.FOVSlider.GetComponent<FieldOfViewOption>();
+            load.FOVOption.fovSlider = load.FOVSlider;
+            // The label shows the slider's value at 0 until LoadPrefs moves it.
+            save.FOVValue = load.FOVOption.fovLabel = Label(load.FOVSlider.transform, "Label", load.FOVOption.minFOV.ToString());
+            save.qualList = Control<UIPopupList>("Popup - Quality", typeof(QualityList)).GetComponent<QualityList>();
+            save.qualList.pList = save.qualList.GetComponent<UIPopupList>();
+            save.resList = Control<UIPopupList>("Popup - Resolution", typeof(ResolutionList)).GetComponent<ResolutionList>();
+            save.resList.pList = save.resList.GetComponent<UIPopupList>();
+            SetCrosshairHex hex = Control<UIPopupList>("Popup - Crosshair", typeof(SetCrosshairHex)).GetComponent<SetCrosshairHex>();
+            hex.dropdown = save.crosshairList = hex.GetComponent<UIPopupList>();
+            hex.dropdown.items.AddRange(new[] { "White", "Red", "Blue", "Yellow", "Green", "Cyan", "Custom" });
+            hex.hexInput = save.crosshairColor = Control<UIInput>("Input - Crosshair", null);
+            hex.hexInput.label = Label(hex.hexInput.transform, "Label");
+            hex.hexInput.eventReceiver = hex.gameObject;
+            hex.testSprite = Add<UISprite>("Sprite - Crosshair", panel);
+            Obj("Button - Reset Keys", panel, typeof(BoxCollider), typeof(ResetDefaultBindings));
+
+            Transform keys = Path(panel, "Panel - Keys");
+            keys.gameObject.AddComponent<UIDraggablePanel>().verticalScrollBar = Add<UIScrollBar>("Scroll Bar", keys);
+            UIGrid grid = Add<UIGrid>("Grid", keys);
+            foreach (string action in Actions.Split(' '))
+            {
+                Transform row = Path(grid.transform, "Row - " + action);
+                Label(row, "Label", action);
+                foreach (bool primary in new[] { true, false })
+                {
+                    KeyBindingButton b = Obj(primary ? "Button - Primary" : "Button - Secondary", row, typeof(BoxCollider)).AddComponent<KeyBindingButton>();
+                    b.keyName = action;
+                    b.primary = primary;
+                    b.buttonLabel = Label(b.transform, "Label");
+                }
+            }
+            panel.gameObject.SetActive(false);
         }
 
         // The server list, direct connect, quick join and the connecting window.

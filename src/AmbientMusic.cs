@@ -6,7 +6,7 @@ public class AmbientMusic : MonoBehaviour {
 	public AudioSource currentMusic;
 
 	public void Start () {
-		currentMusic.volume = PlayerPrefs.GetFloat("Music") * PlayerPrefs.GetFloat("Sound");
+		currentMusic.volume = PlayerPrefs.GetFloat("Music", 1) * PlayerPrefs.GetFloat("Sound", 1);
 	}
 
 	public void Update () {

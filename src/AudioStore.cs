@@ -45,9 +45,8 @@ public class AudioStore : MonoBehaviour {
 			case(9): clipToPlay = mineProxy; range = 2000; break; // Proxy mine
 		}
 		source.maxDistance = range;
-		// The volume is the raw "Sound" preference. GetFloat returns 0 when the key is unset,
-		// which makes the effect silent.
-		source.volume = PlayerPrefs.GetFloat("Sound");
+		// The volume is the raw "Sound" preference, full when unset.
+		source.volume = PlayerPrefs.GetFloat("Sound", 1);
 		source.clip = clipToPlay;
 		source.Play();
 	}

@@ -113,7 +113,7 @@ public class CreateDedicatedServer : MonoBehaviour
         // sectorGenerator=int
         // asteroidGenerator=int
         // cloudGenerator=int
-        // (read and ignored)=int
+        // gravWellGenerator=int
         // startingResources=int
         // port=int
         // defaultBots=int
@@ -138,8 +138,8 @@ public class CreateDedicatedServer : MonoBehaviour
             int.TryParse(serverProperties.ReadLine().Split(EQUALS)[1], out serverAsteroidGen);
             int serverCloudGen;
             int.TryParse(serverProperties.ReadLine().Split(EQUALS)[1], out serverCloudGen);
-            int serverIgnoredValue;
-            int.TryParse(serverProperties.ReadLine().Split(EQUALS)[1], out serverIgnoredValue);
+            int serverGravWells;
+            int.TryParse(serverProperties.ReadLine().Split(EQUALS)[1], out serverGravWells);
             int serverStartingRes;
             int.TryParse(serverProperties.ReadLine().Split(EQUALS)[1], out serverStartingRes);
             // Overwrites serverPort; an unparsable value sets it to 0.
@@ -149,9 +149,11 @@ public class CreateDedicatedServer : MonoBehaviour
 
 
             // Stored under the same PlayerPrefs keys OnClick writes.
+            PlayerPrefs.SetString("ServerDesc", servername);
             PlayerPrefs.SetInt("ServerSectors", serverSectorGen);
             PlayerPrefs.SetInt("ServerAsteroids", serverAsteroidGen);
             PlayerPrefs.SetInt("ServerClouds", serverCloudGen);
+            PlayerPrefs.SetInt("ServerGravWells", serverGravWells);
             PlayerPrefs.SetInt("ServerStartingRes", serverStartingRes);
             PlayerPrefs.SetInt("DefaultBots", serverDefaultBots);
         }

@@ -41,7 +41,7 @@ public class MusicEngine : MonoBehaviour {
 						currentMusic.clip = musicClip;
 						// The volume fades up from its current level through SmoothDamp below
 						// rather than jumping, since Start set it to 0.
-						targetVolume = PlayerPrefs.GetFloat("Music") * PlayerPrefs.GetFloat("Sound");
+						targetVolume = PlayerPrefs.GetFloat("Music", 1) * PlayerPrefs.GetFloat("Sound", 1);
 						currentMusic.Play();
 					}
 				} else {
@@ -70,7 +70,7 @@ public class MusicEngine : MonoBehaviour {
 		if (team == (GameObject.Find("PlayerManager").GetComponent(typeof(PlayerManager)) as PlayerManager).GetLocalTeam()) musicClip = victoryMusic[Random.Range(0, victoryMusic.Length)];
 		else musicClip = defeatMusic[Random.Range(0, defeatMusic.Length)];
 		currentMusic.clip = musicClip;
-		currentMusic.volume = PlayerPrefs.GetFloat("Music") * PlayerPrefs.GetFloat("Sound");
+		currentMusic.volume = PlayerPrefs.GetFloat("Music", 1) * PlayerPrefs.GetFloat("Sound", 1);
 		targetVolume = currentMusic.volume;
 		currentMusic.Play();
 	}

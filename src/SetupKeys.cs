@@ -6,7 +6,7 @@ public class SetupKeys : MonoBehaviour
 	//sets up the default key bindings
 	public void Start () 
 	{
-		// Runs at start, so any earlier binding for these actions is overwritten.
+		// Runs at start; these are defaults, a binding the player has saved is kept.
 		cInput.SetKey("YawLeft","A");
 		cInput.SetKey("YawRight","D");
 		cInput.SetKey("ThrustForward","W");

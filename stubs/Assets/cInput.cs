@@ -1,7 +1,8 @@
 // Stand-in for the cInput asset: a key map from action descriptions to a primary and a secondary
 // key (KeyCode names, "None" when unbound), read through UnityEngine.Input. An axis "X" is made of
 // the actions "X" + Right/Left, Forward/Back or Up/Down (+1/-1), as SetupKeys binds YawLeft and
-// YawRight for the "Yaw" axis. ChangeKey waits for the next key pressed and binds it.
+// YawRight for the "Yaw" axis. ChangeKey waits for the next key pressed and binds it. The player's
+// bindings are kept in PlayerPrefs ("cInput." + action = "primary,secondary"), so they outlast a restart.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,6 +10,7 @@ using UnityEngine;
 public static class cInput
 {
     public const string Unbound = "None", Waiting = ". . .";
+    const string Pref = "cInput.";
     static readonly string[][] AxisSuffixes = { new[] { "Right", "Left" }, new[] { "Forward", "Back" }, new[] { "Up", "Down" } };
     static readonly Dictionary<string, string[]> keys = new Dictionary<string, string[]>();
     static readonly Dictionary<string, string[]> defaults = new Dictionary<string, string[]>();
@@ -18,13 +20,13 @@ public static class cInput
     // When false, a key bound by ChangeKey is taken off any other action that had it.
     public static bool allowDuplicates;
 
-    // Binds an action, replacing its current keys; the first keys set are its defaults.
+    // Sets an action's default keys; the action takes them unless the player's binding is saved.
     public static void SetKey(string description, string primary) { SetKey(description, primary, Unbound); }
     public static void SetKey(string description, string primary, string secondary)
     {
         string[] k = { string.IsNullOrEmpty(primary) ? Unbound : primary, string.IsNullOrEmpty(secondary) ? Unbound : secondary };
-        keys[description] = k;
-        if (!defaults.ContainsKey(description)) defaults[description] = (string[])k.Clone();
+        defaults[description] = k;
+        keys[description] = PlayerPrefs.HasKey(Pref + description) ? PlayerPrefs.GetString(Pref + description).Split(',') : (string[])k.Clone();
     }
 
     // Starts rebinding slot 'input' (1 primary, 2 secondary) of an action: the next key pressed on a
@@ -44,10 +46,11 @@ public static class cInput
         return input >= 1 && input <= 2 && keys.TryGetValue(description, out k) ? k[input - 1] : Unbound;
     }
 
-    // Every binding back to its defaults; actions without defaults lose their keys.
+    // Every binding back to its defaults, the saved ones forgotten; actions without defaults lose their keys.
     public static void ResetInputs()
     {
         waitingFor = null;
+        foreach (string description in keys.Keys) PlayerPrefs.DeleteKey(Pref + description);
         keys.Clear();
         foreach (KeyValuePair<string, string[]> d in defaults) keys[d.Key] = (string[])d.Value.Clone();
     }
@@ -89,10 +92,14 @@ public static class cInput
     {
         waitingFor = null;
         if (!allowDuplicates)
-            foreach (string[] k in keys.Values)
-                for (int i = 0; i < k.Length; i++) if (string.Equals(k[i], key, StringComparison.OrdinalIgnoreCase)) k[i] = Unbound;
+            foreach (KeyValuePair<string, string[]> a in keys)
+                for (int i = 0; i < a.Value.Length; i++)
+                    if (string.Equals(a.Value[i], key, StringComparison.OrdinalIgnoreCase)) { a.Value[i] = Unbound; Save(a.Key); }
         string[] b;
         if (!keys.TryGetValue(description, out b)) keys[description] = b = new[] { Unbound, Unbound };
         b[slot - 1] = key;
+        Save(description);
     }
+
+    static void Save(string description) { PlayerPrefs.SetString(Pref + description, string.Join(",", keys[description])); }
 }

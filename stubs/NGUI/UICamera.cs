@@ -1,5 +1,6 @@
 // Stand-in for NGUI's UICamera: the camera that the UI events come through and the selected
-// object. Selecting an object sends OnSelect(false) to the one left and OnSelect(true) to the new one.
+// object. Selecting an object sends OnSelect(false) to the one left and OnSelect(true) to the new one;
+// an arrow key pressed is sent to the selected object as OnKey.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -22,4 +23,11 @@ public class UICamera : MonoBehaviour
 
     // The first UI camera to wake becomes the current one.
     protected virtual void Awake() { if (currentCamera == null) currentCamera = GetComponent<Camera>(); }
+
+    protected virtual void Update()
+    {
+        if (mSelected != null)
+            foreach (KeyCode k in new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.LeftArrow })
+                if (Input.GetKeyDown(k)) UIEvents.Send(mSelected, "OnKey", k);
+    }
 }

@@ -49,10 +49,10 @@ public class UIInput : MonoBehaviour
     public GameObject eventReceiver;
     [SerializeField] string mText = "";
 
-    // The typed text; the label shows it.
+    // The typed text; the label shows it, and text put on the label is the input's text.
     public string text
     {
-        get { return mText; }
+        get { return label != null ? label.text : mText; }
         set { mText = value ?? ""; if (label != null) label.text = mText; }
     }
 
