@@ -49,9 +49,11 @@ namespace UnityEngine
         public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
         // The next GUI.Button or GUILayout.Button drawn with this label returns true.
         public static void PressButton(string label) { GUI.pressed.Add(label); }
-        // What a mouse click gives the object under the pointer: OnMouseDown, NGUI's OnPress and OnClick.
+        // What a mouse click gives the object under the pointer: OnMouseDown, NGUI's OnPress (which
+        // selects it) and OnClick.
         public static void Click(GameObject go)
         {
+            UICamera.selectedObject = go;
             Runtime.SendMessage(go, "OnMouseDown", null, false);
             Runtime.SendMessage(go, "OnPress", true, false);
             Runtime.SendMessage(go, "OnPress", false, false);
