@@ -33,6 +33,9 @@ public class TeamUI : MonoBehaviour {
 	
 	public int myPendingShipId; 
 	
+	private Queue<int> team1Queue = new Queue<int>();
+	private Queue<int> team2Queue = new Queue<int>();
+	
 	private float spawnDelay = 1;
 	private float lastTeam1Spawn;
 	private float lastTeam2Spawn;
