@@ -414,7 +414,9 @@ public float maxSpeed = 80; //max speed
 					// On discharge, an inhibitor in the ship's own team list slows the drain
 					// fourfold, and one in the other team's list speeds it up twofold. The charge
 					// branch below applies the same team lists the other way around.
-					if ( ( currentSector.inhibitTeam1.Count > 0 && shipinfo.team == 1 ) || ( currentSector.inhibitTeam2.Count > 0 && shipinfo.team == 2 ) )
+					// Outside every sector (before the first sector's trigger, or in hyperspace) no inhibitor acts.
+					if ( !currentSector ) {}
+					else if ( ( currentSector.inhibitTeam1.Count > 0 && shipinfo.team == 1 ) || ( currentSector.inhibitTeam2.Count > 0 && shipinfo.team == 2 ) )
 						modInhibit = hyperInhibitModEnemy;
 					else if ( ( currentSector.inhibitTeam1.Count > 0 && shipinfo.team == 2 ) || ( currentSector.inhibitTeam2.Count > 0 && shipinfo.team == 1 ) )
 						modInhibit = 1/hyperInhibitModFriendly;
@@ -445,7 +447,8 @@ public float maxSpeed = 80; //max speed
 					float modInhibit = 1;
 					// An inhibitor in the other team's list doubles the charge rate, and one in
 					// the ship's own team list cuts it to a quarter.
-					if ( ( currentSector.inhibitTeam1.Count > 0 && shipinfo.team == 2 ) || ( currentSector.inhibitTeam2.Count > 0 && shipinfo.team == 1 ) )
+					if ( !currentSector ) {}
+					else if ( ( currentSector.inhibitTeam1.Count > 0 && shipinfo.team == 2 ) || ( currentSector.inhibitTeam2.Count > 0 && shipinfo.team == 1 ) )
 						modInhibit = hyperInhibitModFriendly;
 					else if ( ( currentSector.inhibitTeam1.Count > 0 && shipinfo.team == 1 ) || ( currentSector.inhibitTeam2.Count > 0 && shipinfo.team == 2 ) )
 						modInhibit = 1/hyperInhibitModEnemy;
