@@ -5,7 +5,7 @@ using Xunit;
 public class HudTests
 {
     [Fact]
-    public void ALaunchedShipsHudShowsItsWeaponSpeedAndFpsAndAHitLowersItsHealth()
+    public void ALaunchedShipsHudShowsItsCrewWeaponSpeedAndFpsAndAHitLowersItsHealth()
     {
         AssaultScene level = TestServer.Host();
         GameObject.Find("Button - Team 1").SendMessage("OnClick");
@@ -19,6 +19,7 @@ public class HudTests
         Assert.True(hud.gameObject.activeInHierarchy);
         Assert.Equal(1f, hud.health.sliderValue);
         Assert.NotEqual("", level.teamUI.hudWeapon.weaponName.text);
+        Assert.StartsWith(level.pManager.LookupPlayerWithoutTeam(me).name, level.teamUI.hudCrew.crewLabels[0].text);
 
         ship.GetComponent<PlayerControls>().thrustInput = 1f;
         ship.ApplyDamage(Mathf.CeilToInt(ship.hitPoints / 2), 0, "Test Gun", ship.transform.position, Vector3.up, false, false, false, 0);
