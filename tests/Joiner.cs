@@ -30,8 +30,7 @@ public sealed class Joiner : IDisposable
         process = Process.Start(start);
         process.OutputDataReceived += (_, e) => { lock (log) log.WriteLine(e.Data); };
         process.BeginOutputReadLine();
-        if (!RunUntil(() => (player = p.specPlayerInfo.Find(d => d.playerId != p.GetLocalId() && d.name != "Unknown Player")) != null, 60f))
-            throw new TimeoutException("the second player did not join");
+        Xunit.Assert.True(RunUntil(() => (player = p.specPlayerInfo.Find(d => d.playerId != p.GetLocalId() && d.name != "Unknown Player")) != null, 60f), "joined");
     }
 
     public void Type(params string[] lines)
@@ -57,16 +56,11 @@ public sealed class Joiner : IDisposable
 
     public static void Press(string action)
     {
-        string key = cInput.GetText(action, 1);
-        Host.PressKey(key);
+        Host.PressKey(cInput.GetText(action, 1));
         Host.Step();
-        Host.ReleaseKey(key);
+        Host.ReleaseKey(cInput.GetText(action, 1));
         Host.Step();
     }
 
-    public void Dispose()
-    {
-        process.Kill();
-        process.WaitForExit();
-    }
+    public void Dispose() { process.Kill(); process.WaitForExit(); }
 }
