@@ -39,7 +39,7 @@ namespace GameHost
                         return 2;
                 }
             }
-            Host.DataPath = data;
+            Host.DataPath = Directory.CreateDirectory(data).FullName;
             Host.PrefsFile = Path.Combine(Host.DataPath, "PlayerPrefs.txt");
             Levels.Register(dedicated);
             Host.LoadLevel(level);
