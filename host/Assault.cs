@@ -190,6 +190,7 @@ namespace GameHost
             PilotControls pilot = go.GetComponent<PilotControls>();
             pilot.controls = go.GetComponent<PlayerControls>();
             pilot.hyperAudio = new[] { go.AddComponent<AudioSource>() };
+            go.AddComponent<ShipHull>().info = info;   // rounds hit it here: it has no ShipCollision
             return go;
         }
 
@@ -313,7 +314,8 @@ namespace GameHost
             p.superBulletHit = Boom("Super Bullet Hit");
             p.trackingMineHit = Boom("Tracking Mine Hit");
             p.proxyMineHit = Boom("Proxy Mine Hit");
-            p.flareEffect = Prefab("Flare Effect", typeof(NetworkView), typeof(ParticleSystem)).transform;
+            p.flareEffect = Prefab("Flare Effect", typeof(NetworkView), typeof(ParticleSystem), typeof(Rigidbody)).transform;
+            p.flareEffect.rigidbody.useGravity = false;
             p.hyperInhibitor = Particles("Hyper Inhibitor Effect");
             p.sensorJammer = Particles("Sensor Jammer Effect");
             p.sensorOvercharge = Particles("Sensor Overcharge Effect");

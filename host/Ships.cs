@@ -603,6 +603,7 @@ namespace GameHost
                         pl.audioEffect = AudioEffect.ROCKET_LIGHT; pl.trail = st.ship.armory.rocketTrail; pl.crosshairIndexes = new[] { 3 };
                         break;
                 }
+                if (pl.trail) Aimer(st, pl.muzzles, true);
                 return pl;
             }
 
@@ -646,7 +647,21 @@ namespace GameHost
                 gm.targetFrigates = bigTargets;
                 gm.targetCapitals = bigTargets;
                 gm.targetMothership = bigTargets;
+                Aimer(st, gm.muzzles, bigTargets);
                 return gm;
+            }
+
+            // The lock that turns a seat's rocket or missile muzzles toward the enemy ahead of its camera.
+            static void Aimer(Station st, Transform[] muzzles, bool bigTargets)
+            {
+                LockAimer aim = st.go.GetComponent<LockAimer>() ?? st.go.AddComponent<LockAimer>();
+                aim.muzzles = aim.muzzles == null ? muzzles : [.. aim.muzzles, .. muzzles];
+                aim.shipCam = st.cam;
+                aim.playerController = st.controller;
+                aim.shipinfo = st.ship.info;
+                aim.lockTexture = st.ship.armory.crosshair;
+                aim.targetFighters = aim.targetCorvettes = aim.targetMissiles = true;
+                aim.targetFrigates = aim.targetCapitals = aim.targetMothership = bigTargets;
             }
 
             static BeamCannon Beam(GameObject host, Station st, ProjectileType type, int range, Vector3 muzzle)
@@ -731,6 +746,7 @@ namespace GameHost
                 pulse.energy = seat.go.GetComponent<WeaponEnergy>() ?? seat.go.AddComponent<WeaponEnergy>();
                 pulse.pulseEnergyCost = 150;
                 pulse.crosshairTexture = a.crosshair;
+                pulse.crosshairIndexes = new[] { 0 };
                 return pulse;
             }
 
@@ -899,6 +915,10 @@ namespace GameHost
                 collision.missileDamage = damage;
                 collision.missileHealth = 30;
                 collision.missileExplosion = damage > 200 ? ExplosionType.H_MISSILE : ExplosionType.L_MISSILE;
+                LockSounds beeps = go.AddComponent<LockSounds>();
+                beeps.control = control;
+                beeps.lockAudio = go.AddComponent<AudioSource>();
+                beeps.lockAudio.clip = Clip("lock beep", 0.1f);
                 Obj("TrailLoc", go.transform).transform.localPosition = new Vector3(0f, 0f, -3f);
                 return go.transform;
             }

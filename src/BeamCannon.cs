@@ -342,19 +342,18 @@ public class BeamCannon : MonoBehaviour
                         if(((ShipInfo)((Transform)hit.transform).GetComponent(typeof(ShipInfo))).shipShield == null ||
                             !((ShipInfo)((Transform)hit.transform).GetComponent(typeof(ShipInfo))).shipShield.shieldCollider.enabled)
                         {
-                            float finalBeamDamage = beamDamage;
                             bool weakPoint = false;
                             bool explode = false;
                             
                             // Increment the currentDamage after the first collision (tick)
                             currentDamage += damageIncrease;
+                            float finalBeamDamage = currentDamage;
 
                             // Apply extra damage if we hit a weak point
                             if(hit.collider.tag == "WeakPoint" && damageMultiplier > 0)
                             {
-                                // At a weak point the base damage is multiplied by both
-                                // multipliers, but the amount passed to ApplyDamage is the ramped
-                                // currentDamage.
+                                // At a weak point the ramped damage is multiplied by both
+                                // multipliers.
                                 finalBeamDamage *= 
                                     ((WeakPoint)((Transform)hit.collider.transform).GetComponent(typeof(WeakPoint))).multiplier * damageMultiplier;
                                 weakPoint = true;
@@ -366,7 +365,7 @@ public class BeamCannon : MonoBehaviour
                                 seat = ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).GetPlayerInSeat(0);
                                 
                             // Apply damage to the ship we hit
-                            ((ShipInfo)((Transform)hit.transform).GetComponent(typeof(ShipInfo))).ApplyDamage( (int)currentDamage,
+                            ((ShipInfo)((Transform)hit.transform).GetComponent(typeof(ShipInfo))).ApplyDamage( (int)finalBeamDamage,
                                                                                                                controller.player, 
                                                                                                                ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).shipName,
                                                                                                                hit.point, hit.normal, false, weakPoint, explode, 

@@ -295,7 +295,7 @@ public class BotGunner : MonoBehaviour {
 			else if(targetClass == ShipClass.MOTHER) returnPriority = 3;
 			else if(targetClass == ShipClass.FIGHTER) returnPriority = 4;
 		}
-		if ((transform.root.GetComponent(typeof(ShipInfo)) as ShipInfo).shipType == ShipType.CARRIER){
+		if ((transform.root.GetComponent(typeof(ShipInfo)) as ShipInfo).shipType == ShipType.CARRIER || (transform.root.GetComponent(typeof(ShipInfo)) as ShipInfo).shipType == ShipType.DESTROYER || (transform.root.GetComponent(typeof(ShipInfo)) as ShipInfo).shipType == ShipType.CRUISER){
 			//1 - Frig/Cap, 2 - Mother, 3 - Corv, 4 - Fighters
 			if(targetClass == ShipClass.CAPITAL || targetClass == ShipClass.FRIGATE) returnPriority = 1;
 			else if(targetClass == ShipClass.MOTHER) returnPriority = 2;
@@ -370,8 +370,8 @@ public class BotGunner : MonoBehaviour {
 		}
 		else if(mySeat == 3) ChooseBeamFrigWeapon(targetClass);
 		else{
-			// Needs target to be set. Reaching this branch with a null target throws.
-			float dir = Vector3.Distance(transform.position, target.position);
+			// With no target yet (at Start) the missiles are armed.
+			float dir = target ? Vector3.Distance(transform.position, target.position) : 0;
 			// Guided missiles are armed only inside maxLockRange; past it the pulse cannon takes
 			// over with a fixed range of 1200.
 			if(dir > (transform.GetComponent(typeof(GuidedMissiles)) as GuidedMissiles).maxLockRange){
@@ -430,9 +430,9 @@ public class BotGunner : MonoBehaviour {
 			}
 		}
 		else{
-			// Needs target to be set, as above. Seats other than 3 and 5 change only the
+			// With no target yet, as above. Seats other than 3 and 5 change only the
 			// weaponRange of whichever seat matched.
-			float dir = Vector3.Distance(transform.position, target.position);
+			float dir = target ? Vector3.Distance(transform.position, target.position) : 0;
 			if(dir > (transform.GetComponent(typeof(GuidedMissiles)) as GuidedMissiles).maxLockRange){
 				if(mySeat == 3){
 					(transform.GetComponent(typeof(GuidedMissiles)) as GuidedMissiles).armed = false;

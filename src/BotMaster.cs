@@ -384,7 +384,7 @@ public class BotMaster : MonoBehaviour{
                     BotBomberPilot bbp = (BotBomberPilot)seatObject.GetComponent(typeof(BotBomberPilot));
                     bbp.targetControls = (PlayerControls)seatObject.GetComponent(typeof(PlayerControls));
                 }
-                else if(sInfo.shipType == ShipType.LIGHT_CORV && seat == 0)
+                else if((sInfo.shipType == ShipType.LIGHT_CORV || sInfo.shipType == ShipType.HEAVY_CORV) && seat == 0)
                 {
                     seatObject.gameObject.AddComponent(typeof(BotLightCorvPilot));
                     BotLightCorvPilot blcp = (BotLightCorvPilot)seatObject.GetComponent(typeof(BotLightCorvPilot));

@@ -53,6 +53,11 @@ public class Flares : MonoBehaviour
 		}
 	}
 	
+	[RPC] public virtual void PlayerEnable()
+	{
+		botControlled = false;
+	}
+
 	public virtual void FixedUpdate () 
 	{
 		if (Network.isServer && botControlled && Time.time - lastBotCheck > botPoll && Time.time - lastUsed > cooldown && !pilotControls.hypering) // server checks if a bot should be here and turn on

@@ -48,16 +48,28 @@ public class HyperInhibitor : MonoBehaviour {
 		botControlled = DataUtils.IsShipPilotABot( transform );
 	}
 		
+	[RPC]
+	public void  ActivateAbility (){
+		controls.ability = true;
+	}
+
+	[RPC]
+	public void  PlayerEnable (){
+		botControlled = false;
+	}
+
 	// Update is called once per frame
 	public void  FixedUpdate (){
 		// Server-only trigger: it needs the ability input, a spent cooldown and no jump in
 		// progress. The "<= ... == false" form means strictly more than the cooldown has passed.
+		// The input is used up either way, so a press during the cooldown is not kept.
 		if ( Network.isServer && controls.ability && (Time.time - lastUsed <= cooldown || pilotControls.hypering) == false ){
 			networkView.RPC( "SpawnInhibitorEffect", RPCMode.All );
 			Inhibit();
 			lastUsed = Time.time;
 			inhibiting = true;
 		}
+		controls.ability = false;
 		
 		if ( Network.isServer && inhibiting ){
 			// The inhibit ends when this ship starts its own jump or once more than inhibitTime

@@ -18,12 +18,15 @@ public class MissileCollision : UnityEngine.MonoBehaviour {
             // counts as a hit on that ship.
             if(ship && ((ShipInfo)ship.GetComponent(typeof(ShipInfo)))) {
                 var onlyHitHull = false;
-                // Fighters and corvettes take the hit on the hull only, passed as the onlyHitHull
-                // argument.
+                // Fighters and corvettes shake at the hit.
                 if(((ShipInfo)ship.GetComponent(typeof(ShipInfo))).shipClass == ShipClass.FIGHTER || ((ShipInfo)ship.GetComponent(typeof(ShipInfo))).shipClass == ShipClass.CORVETTE) {
                     onlyHitHull = true;
                 }
-                ((ShipInfo)ship.GetComponent(typeof(ShipInfo))).ApplyDamage(this.missileDamage, this.missileOwner, this.shipType, collision.contacts[0].point, collision.contacts[0].normal, false, false, onlyHitHull, this.pilotId);
+                // A hit on a collider tagged Shield damages only the shield, as in ShipCollision.
+                if(collision.collider.tag == "Shield")
+                    ((ShipInfo)ship.GetComponent(typeof(ShipInfo))).shipShield.ApplyShieldDamage(this.missileDamage);
+                else
+                    ((ShipInfo)ship.GetComponent(typeof(ShipInfo))).ApplyDamage(this.missileDamage, this.missileOwner, this.shipType, collision.contacts[0].point, collision.contacts[0].normal, false, false, onlyHitHull, this.pilotId);
                 this.Explode();
             }
             else if(ship && ((Projectile)ship.GetComponent(typeof(Projectile)))) {

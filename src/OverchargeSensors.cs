@@ -103,6 +103,6 @@ public class OverchargeSensors : MonoBehaviour  {
 		
 		// A bot uses the ability only when more than three enemy ships share its sector.
 		if ( count > 3 )
-			controls.ability = true;
+			ActivateAbility();
 	}
 }

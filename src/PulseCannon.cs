@@ -17,6 +17,8 @@ public class PulseCannon : MonoBehaviour {
 	private int pulseSpeed = 600;
 
 	public Texture crosshairTexture;
+	public int[] crosshairIndexes;
+	private CrosshairController crosshairControl;
 
 	private float lastReload;
 	private bool reloading = false;
@@ -26,10 +28,24 @@ public class PulseCannon : MonoBehaviour {
 
 	public virtual void ToggleArmed() {
 		armed = !armed;
+		if (!thirdCam.enabled) TurnOnCrosshair();
+	}
+
+	public virtual void IsArmed() {
+		controller.IsArmedReturn(armed);
+	}
+
+	public virtual void TurnOnCrosshair() {
+		if (controller.enabled && armed) crosshairControl.ActivateCrosshair(crosshairIndexes);
+	}
+
+	public virtual void TurnOffCrosshair() {
+		crosshairControl.ActivateCrosshair(new int[]{});
 	}
 
 	public virtual void Start() {
 		thirdCam = (Camera)transform.root.FindChild("ThirdCam").GetComponent(typeof(Camera));
+		crosshairControl = ((TeamUI)GameObject.Find("TeamUI").GetComponent(typeof(TeamUI))).crosshairController;
 	}
 
 	public virtual void OnGUI() {

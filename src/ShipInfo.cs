@@ -535,9 +535,9 @@ public class ShipInfo : MonoBehaviour {
 	public virtual IEnumerator PreExplode() {
 		int explosions = (int)shipClass + 1;
 		while(explosions > 0) {
-			float xRand = UnityEngine.Random.Range(-1,1);
-			float yRand = UnityEngine.Random.Range(-1,1);
-			float zRand = UnityEngine.Random.Range(-1,1);
+			float xRand = UnityEngine.Random.Range(-1f,1f);
+			float yRand = UnityEngine.Random.Range(-1f,1f);
+			float zRand = UnityEngine.Random.Range(-1f,1f);
 			Vector3 randomVec = new Vector3(xRand, yRand, zRand);
 			randomVec *= 100;
 			bool success = false;
@@ -556,6 +556,8 @@ public class ShipInfo : MonoBehaviour {
 				explosions--;
 				yield return new WaitForSeconds(1);
 			}
+			else // a blocked ray tries again next frame
+				yield return null;
 		}
 	}
 

@@ -333,7 +333,7 @@ public class TeamUI : MonoBehaviour {
 							seatObj.gameObject.AddComponent(typeof(BotBomberPilot));
 							BotBomberPilot bp = (BotBomberPilot)seatObj.GetComponent(typeof(BotBomberPilot));
 							bp.targetControls = (PlayerControls)seatObj.GetComponent(typeof(PlayerControls));
-						}else if(info.shipType == ShipType.LIGHT_CORV && seat == 0){
+						}else if((info.shipType == ShipType.LIGHT_CORV || info.shipType == ShipType.HEAVY_CORV) && seat == 0){
 							seatObj.gameObject.AddComponent(typeof(BotLightCorvPilot));
 							BotLightCorvPilot bp = (BotLightCorvPilot)seatObj.GetComponent(typeof(BotLightCorvPilot));
 							bp.targetControls = (PlayerControls)seatObj.GetComponent(typeof(PlayerControls));

@@ -1,0 +1,48 @@
+using System.Linq;
+using GameHost;
+using UnityEngine;
+using Xunit;
+
+public class GunneryTests
+{
+    public static readonly Vector3 Far = new Vector3(60000f, 0f, 0f);
+
+    // The hosting player of team 1 seated in a new ship, as TeamUI.LaunchShip seats a buyer.
+    public static ShipInfo Aboard(AssaultScene level, Transform prefab, int seat, int ability = -1)
+    {
+        level.pManager.JoinTeam(1);
+        Host.Step();
+        int me = level.pManager.GetLocalId();
+        ShipInfo ship = ((Transform)Network.Instantiate(prefab, Far, Quaternion.identity, 0)).GetComponent<ShipInfo>();
+        int[] players = Enumerable.Repeat(-1, ship.seats).ToArray();
+        players[seat] = me;
+        ship.networkView.RPC("InitShip", RPCMode.AllBuffered, 1, DataUtils.MakeStringFromIntArray(players), ability, 900);
+        ship.InitSeat(seat, 0, me);
+        Host.Step();
+        return ship;
+    }
+
+    public static void Press(string action, float seconds = 0.1f)
+    {
+        Host.PressKey(cInput.GetText(action, 1));
+        Host.Run(seconds);
+        Host.ReleaseKey(cInput.GetText(action, 1));
+        Host.Step();
+    }
+
+    [Fact]
+    public void AGunnersHeldFireDamagesAnEnemyAndSwitchWeaponsArmsTheOther()
+    {
+        AssaultScene level = TestServer.Host();
+        ShipInfo mine = Aboard(level, level.teamUI.heavyCorv, 1);
+        Transform seat = mine.GetSeatObject(1);
+        ShipInfo enemy = TestServer.Ship(level.teamUI.bomber, 2, seat.position + seat.forward * 300f, Quaternion.identity);
+        ProjectileLauncher light = seat.Find("Weapon 1").GetComponent<ProjectileLauncher>(), medium = seat.Find("Weapon 2").GetComponent<ProjectileLauncher>();
+        Assert.True(light.armed);
+
+        Press("Fire", 2f);
+        Assert.True(enemy.hitPoints < enemy.maxHitpoints, "the enemy was hit");
+        Press("SwitchWeapons");
+        Assert.True(medium.armed && !light.armed);
+    }
+}
