@@ -78,6 +78,7 @@ namespace GameHost
             p.currentData = s.currentData;
             p.botMaster = s.botMaster;
             p.weakpointHit = p.gameObject.AddComponent<AudioSource>();
+            p.weakpointHit.clip = Clip("weak point hit", 0.3f);
             p.localPlayerBox = Box(new Color(0.3f, 0.6f, 1f));
             p.crewMateBox = Box(new Color(0.4f, 1f, 0.4f));
             p.regBox = Box(Color.white);

@@ -750,7 +750,8 @@ namespace GameHost
                 return pulse;
             }
 
-            // Weak points: small colliders at the engines that take multiplied damage.
+            // Weak points: small colliders at the engines that take multiplied damage, standing out
+            // of the hull sphere so that rays and beams from behind reach them.
             static void WeakPoints(Ship s, int multiplier)
             {
                 float r = s.radius;
@@ -758,7 +759,7 @@ namespace GameHost
                 {
                     GameObject wp = Obj("WeakPoint " + (i + 1), s.t, typeof(SphereCollider), typeof(MeshRenderer), typeof(WeakPoint));
                     wp.tag = "WeakPoint";
-                    wp.transform.localPosition = new Vector3(i == 0 ? -r * 0.35f : r * 0.35f, 0f, -r * 0.65f);
+                    wp.transform.localPosition = new Vector3(i == 0 ? -r * 0.35f : r * 0.35f, 0f, -r * 0.9f);
                     wp.GetComponent<SphereCollider>().radius = r * 0.2f;
                     wp.GetComponent<WeakPoint>().multiplier = multiplier;
                     wp.GetComponent<MeshRenderer>().sharedMaterial = new Material { name = "WeakPoint_mat" };

@@ -46,3 +46,41 @@ public class DeathTests
         Assert.True(TestGame.RunUntil(() => TestRound.BotShips().Any(s => s.GetPlayers().ContainsValue(botId)), 60f), "the bot flies again");
     }
 }
+
+public class WeakPointAndShieldTests
+{
+    // Damage that a beam frigate's pilot deals in half a second of Fire on a light corvette
+    // straight ahead, its side this far off the beam; then the beam drains and recharges.
+    static float BeamDamage(AssaultScene level, float across)
+    {
+        ShipInfo target = TestServer.Ship(level.teamUI.lightCorv, 2, GunneryTests.Far + new Vector3(across, 0f, 400f), Quaternion.identity);
+        Host.Step();
+        GunneryTests.Press("Fire", 0.5f);
+        float damage = target.maxHitpoints - target.hitPoints;
+        Network.Destroy(target.gameObject);
+        Host.Run(12f);
+        return damage;
+    }
+
+    [Fact]
+    public void ABeamOnAWeakPointDoesMoreThanOnTheHull()
+    {
+        AssaultScene level = TestServer.Host();
+        GunneryTests.Aboard(level, level.teamUI.beamFrig, 0);
+        float hull = BeamDamage(level, 0f);
+        Assert.True(hull > 0);
+        Assert.True(BeamDamage(level, 25f * 0.35f) > 3 * hull);
+    }
+
+    [Fact]
+    public void AMissileIntoAShieldTakesDownTheShieldFirst()
+    {
+        AssaultScene level = TestServer.Host();
+        GunneryTests.Aboard(level, level.teamUI.destroyer, 3);
+        ShipInfo frigate = TestServer.Ship(level.teamUI.missileFrig, 2, GunneryTests.Far + new Vector3(-800f, 0f, 0f), Quaternion.identity);
+        Host.Step();
+        Host.PressKey(cInput.GetText("Fire", 1));
+        Assert.True(TestGame.RunUntil(() => frigate.GetShieldPercent() < 100, 10f), "the shield took the hit");
+        Assert.Equal(frigate.maxHitpoints, frigate.hitPoints);
+    }
+}

@@ -11,6 +11,7 @@ public class GunneryTests
     public static ShipInfo Aboard(AssaultScene level, Transform prefab, int seat, int ability = -1)
     {
         level.pManager.JoinTeam(1);
+        Network.Instantiate(level.rules.sectorPrefab, Far, Quaternion.identity, 0);
         Host.Step();
         int me = level.pManager.GetLocalId();
         ShipInfo ship = ((Transform)Network.Instantiate(prefab, Far, Quaternion.identity, 0)).GetComponent<ShipInfo>();
@@ -44,5 +45,27 @@ public class GunneryTests
         Assert.True(enemy.hitPoints < enemy.maxHitpoints, "the enemy was hit");
         Press("SwitchWeapons");
         Assert.True(medium.armed && !light.armed);
+    }
+}
+
+public class LockTests
+{
+    [Fact]
+    public void AGuidedMissileLockedOnTheSelectedTargetFollowsAndHitsIt()
+    {
+        AssaultScene level = TestServer.Host();
+        ShipInfo mine = GunneryTests.Aboard(level, level.teamUI.interceptor, 0);
+        ShipInfo enemy = TestServer.Ship(level.teamUI.interceptor, 2, GunneryTests.Far + new Vector3(0f, 0f, 400f), Quaternion.identity);
+        GunneryTests.Press("SwitchWeapons");
+        Assert.True(mine.transform.Find("Weapon 2").GetComponent<GuidedMissiles>().armed);
+        GunneryTests.Press("SelectTarget");
+        Assert.Same(enemy.transform, level.targetInfo.myData.target);
+
+        Host.PressKey(cInput.GetText("Fire", 1));
+        MissileControl missile = null;
+        Assert.True(TestGame.RunUntil(() => (missile = TestGame.All<MissileControl>().FirstOrDefault()) != null, 4f), "fired once locked");
+        Host.ReleaseKey(cInput.GetText("Fire", 1));
+        Assert.Same(enemy.transform, missile.missileTarget);
+        Assert.True(TestGame.RunUntil(() => enemy.hitPoints < enemy.maxHitpoints, 5f), "the missile hit");
     }
 }
