@@ -198,7 +198,7 @@ namespace GameHost
         // A structure beside a base, with its own function.
         static Transform Structure(string name, Type function)
         {
-            GameObject go = Station(name, 60f, 3000f, ShipType.MOTHER, ShipClass.CAPITAL);
+            GameObject go = Station(name, 60f, 3000f, ShipType.TURRET, ShipClass.CAPITAL);
             ShipInfo info = go.GetComponent<ShipInfo>();
             PilotControls pilot = go.GetComponent<PilotControls>();
             Component f = go.AddComponent(function);
@@ -240,6 +240,7 @@ namespace GameHost
             GameObject go = Station("Base", 400f, 50000f, ShipType.MOTHER, ShipClass.MOTHER);
             go.AddComponent<ShipQueue>();
             go.AddComponent<CollectorGenerator>();
+            go.AddComponent<Repairbots>();   // what its repair structure heals it through
             go.GetComponent<ShipInfo>().shipName = "Flagship";
             Transform t = go.transform;
 
