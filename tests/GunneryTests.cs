@@ -69,3 +69,20 @@ public class LockTests
         Assert.True(TestGame.RunUntil(() => enemy.hitPoints < enemy.maxHitpoints, 5f), "the missile hit");
     }
 }
+
+public class BotGunneryTests
+{
+    [Fact]
+    public void ABotGunnerOnADestroyerPicksTheEnemyInReach()
+    {
+        AssaultScene level = TestServer.Host();
+        Network.Instantiate(level.rules.sectorPrefab, GunneryTests.Far, Quaternion.identity, 0);
+        ShipInfo destroyer = TestServer.Ship(level.teamUI.destroyer, 1, GunneryTests.Far, Quaternion.identity);
+        ShipInfo enemy = TestServer.Ship(level.teamUI.bomber, 2, GunneryTests.Far + new Vector3(-600f, 0f, 0f), Quaternion.identity);
+        Transform seat = destroyer.GetSeatObject(3);
+        BotGunner gunner = seat.gameObject.AddComponent<BotGunner>();
+        gunner.targetControls = seat.GetComponent<PlayerControls>();
+        gunner.mySeat = 3;
+        Assert.True(TestGame.RunUntil(() => gunner.target == enemy.transform, 10f));
+    }
+}
