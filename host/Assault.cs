@@ -108,6 +108,8 @@ namespace GameHost
             s.targetInfo.pManager = p;
             s.targetInfo.targetAudio = s.targetInfo.gameObject.AddComponent<AudioSource>();
             s.targetInfo.targetFailAudio = s.targetInfo.gameObject.AddComponent<AudioSource>();
+            s.targetInfo.targetAudio.clip = Clip("target");
+            s.targetInfo.targetFailAudio.clip = Clip("target fail");
 
             s.textures.neutralMat = new Material { name = "neutral" };
             s.textures.team1Mat = new Material { name = "team1" };
