@@ -78,6 +78,7 @@ namespace GameHost
             p.currentData = s.currentData;
             p.botMaster = s.botMaster;
             p.weakpointHit = p.gameObject.AddComponent<AudioSource>();
+            p.weakpointHit.clip = Clip("weak point hit", 0.3f);
             p.localPlayerBox = Box(new Color(0.3f, 0.6f, 1f));
             p.crewMateBox = Box(new Color(0.4f, 1f, 0.4f));
             p.regBox = Box(Color.white);
@@ -107,6 +108,8 @@ namespace GameHost
             s.targetInfo.pManager = p;
             s.targetInfo.targetAudio = s.targetInfo.gameObject.AddComponent<AudioSource>();
             s.targetInfo.targetFailAudio = s.targetInfo.gameObject.AddComponent<AudioSource>();
+            s.targetInfo.targetAudio.clip = Clip("target");
+            s.targetInfo.targetFailAudio.clip = Clip("target fail");
 
             s.textures.neutralMat = new Material { name = "neutral" };
             s.textures.team1Mat = new Material { name = "team1" };
@@ -190,13 +193,14 @@ namespace GameHost
             PilotControls pilot = go.GetComponent<PilotControls>();
             pilot.controls = go.GetComponent<PlayerControls>();
             pilot.hyperAudio = new[] { go.AddComponent<AudioSource>() };
+            go.AddComponent<ShipHull>().info = info;   // rounds hit it here: it has no ShipCollision
             return go;
         }
 
         // A structure beside a base, with its own function.
         static Transform Structure(string name, Type function)
         {
-            GameObject go = Station(name, 60f, 3000f, ShipType.MOTHER, ShipClass.CAPITAL);
+            GameObject go = Station(name, 60f, 3000f, ShipType.TURRET, ShipClass.CAPITAL);
             ShipInfo info = go.GetComponent<ShipInfo>();
             PilotControls pilot = go.GetComponent<PilotControls>();
             Component f = go.AddComponent(function);
@@ -238,6 +242,7 @@ namespace GameHost
             GameObject go = Station("Base", 400f, 50000f, ShipType.MOTHER, ShipClass.MOTHER);
             go.AddComponent<ShipQueue>();
             go.AddComponent<CollectorGenerator>();
+            go.AddComponent<Repairbots>();   // what its repair structure heals it through
             go.GetComponent<ShipInfo>().shipName = "Flagship";
             Transform t = go.transform;
 
@@ -313,7 +318,8 @@ namespace GameHost
             p.superBulletHit = Boom("Super Bullet Hit");
             p.trackingMineHit = Boom("Tracking Mine Hit");
             p.proxyMineHit = Boom("Proxy Mine Hit");
-            p.flareEffect = Prefab("Flare Effect", typeof(NetworkView), typeof(ParticleSystem)).transform;
+            p.flareEffect = Prefab("Flare Effect", typeof(NetworkView), typeof(ParticleSystem), typeof(Rigidbody)).transform;
+            p.flareEffect.rigidbody.useGravity = false;
             p.hyperInhibitor = Particles("Hyper Inhibitor Effect");
             p.sensorJammer = Particles("Sensor Jammer Effect");
             p.sensorOvercharge = Particles("Sensor Overcharge Effect");

@@ -612,6 +612,7 @@ namespace GameHost
                         pl.audioEffect = AudioEffect.ROCKET_LIGHT; pl.trail = st.ship.armory.rocketTrail; pl.crosshairIndexes = new[] { 3 };
                         break;
                 }
+                if (pl.trail) Aimer(st, pl.muzzles, true);
                 return pl;
             }
 
@@ -655,7 +656,21 @@ namespace GameHost
                 gm.targetFrigates = bigTargets;
                 gm.targetCapitals = bigTargets;
                 gm.targetMothership = bigTargets;
+                Aimer(st, gm.muzzles, bigTargets);
                 return gm;
+            }
+
+            // The lock that turns a seat's rocket or missile muzzles toward the enemy ahead of its camera.
+            static void Aimer(Station st, Transform[] muzzles, bool bigTargets)
+            {
+                LockAimer aim = st.go.GetComponent<LockAimer>() ?? st.go.AddComponent<LockAimer>();
+                aim.muzzles = aim.muzzles == null ? muzzles : [.. aim.muzzles, .. muzzles];
+                aim.shipCam = st.cam;
+                aim.playerController = st.controller;
+                aim.shipinfo = st.ship.info;
+                aim.lockTexture = st.ship.armory.crosshair;
+                aim.targetFighters = aim.targetCorvettes = aim.targetMissiles = true;
+                aim.targetFrigates = aim.targetCapitals = aim.targetMothership = bigTargets;
             }
 
             static BeamCannon Beam(GameObject host, Station st, ProjectileType type, int range, Vector3 muzzle)
@@ -740,10 +755,12 @@ namespace GameHost
                 pulse.energy = seat.go.GetComponent<WeaponEnergy>() ?? seat.go.AddComponent<WeaponEnergy>();
                 pulse.pulseEnergyCost = 150;
                 pulse.crosshairTexture = a.crosshair;
+                pulse.crosshairIndexes = new[] { 0 };
                 return pulse;
             }
 
-            // Weak points: small colliders at the engines that take multiplied damage.
+            // Weak points: small colliders at the engines that take multiplied damage, standing out
+            // of the hull sphere so that rays and beams from behind reach them.
             static void WeakPoints(Ship s, int multiplier)
             {
                 float r = s.radius;
@@ -751,7 +768,7 @@ namespace GameHost
                 {
                     GameObject wp = Obj("WeakPoint " + (i + 1), s.t, typeof(SphereCollider), typeof(MeshRenderer), typeof(WeakPoint));
                     wp.tag = "WeakPoint";
-                    wp.transform.localPosition = new Vector3(i == 0 ? -r * 0.35f : r * 0.35f, 0f, -r * 0.65f);
+                    wp.transform.localPosition = new Vector3(i == 0 ? -r * 0.35f : r * 0.35f, 0f, -r * 0.9f);
                     wp.GetComponent<SphereCollider>().radius = r * 0.2f;
                     wp.GetComponent<WeakPoint>().multiplier = multiplier;
                     wp.GetComponent<MeshRenderer>().sharedMaterial = new Material { name = "WeakPoint_mat" };
@@ -908,6 +925,10 @@ namespace GameHost
                 collision.missileDamage = damage;
                 collision.missileHealth = 30;
                 collision.missileExplosion = damage > 200 ? ExplosionType.H_MISSILE : ExplosionType.L_MISSILE;
+                LockSounds beeps = go.AddComponent<LockSounds>();
+                beeps.control = control;
+                beeps.lockAudio = go.AddComponent<AudioSource>();
+                beeps.lockAudio.clip = Clip("lock beep", 0.1f);
                 Obj("TrailLoc", go.transform).transform.localPosition = new Vector3(0f, 0f, -3f);
                 return go.transform;
             }
