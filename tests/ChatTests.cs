@@ -26,11 +26,11 @@ public class ChatTests
         using Joiner other = new Joiner(out AssaultScene level);
         UILabel chat = level.pManager.chatPanel.chatDisplay.myLabel;
         other.Type("key U", "wait 0.1", "type Chat Input hi team");
-        Assert.True(Joiner.RunUntil(() => chat.text.Contains(other.player.name + "[-]: [FFFFFF](Team) hi team"), 20f), "both spectators: a team-mate's");
+        Assert.True(TestGame.RunPaced(() => chat.text.Contains(other.player.name + "[-]: [FFFFFF](Team) hi team"), 20f), "both spectators: a team-mate's");
         GameObject.Find("Button - Team 1").SendMessage("OnClick");
         Host.Step();
         other.Type("key U", "wait 0.1", "type Chat Input psst team", "key Y", "wait 0.1", "type Chat Input hi all");
-        Assert.True(Joiner.RunUntil(() => chat.text.Contains("(All) hi all"), 20f));
+        Assert.True(TestGame.RunPaced(() => chat.text.Contains("(All) hi all"), 20f));
         Assert.DoesNotContain("psst", chat.text);
 
         Joiner.Press("Menu");
@@ -38,7 +38,7 @@ public class ChatTests
         Host.Step();
         TestGame.All<PlayerListPlayer>().Single(r => r.playerId == other.player.playerId).muteButton.SendMessage("OnClick");
         other.Type("key Y", "wait 0.1", "type Chat Input muted words", "click Button - Team 2");
-        Assert.True(Joiner.RunUntil(() => other.player.team == 2, 20f));
+        Assert.True(TestGame.RunPaced(() => other.player.team == 2, 20f));
         Assert.DoesNotContain("muted", chat.text);
     }
 }

@@ -2,54 +2,24 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using GameHost;
 using UnityEngine;
 using Xunit;
 
 public class JoinTests
 {
-    // The dedicated server in a process of its own, as `host --dedicated` runs it.
-    static Process StartServer(StringWriter log)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardOutput = true,
-            UseShellExecute = false,
-        };
-        foreach (string arg in new[] { typeof(Program).Assembly.Location, "--dedicated", "--seconds", "120", "--data", TestGame.Folder })
-            start.ArgumentList.Add(arg);
-        start.Environment["MASTER_SERVER_REGISTRY"] = Path.Combine(TestGame.Folder, "registry.txt");
-        Process server = Process.Start(start);
-        server.OutputDataReceived += (_, e) => { lock (log) log.WriteLine(e.Data); };
-        server.BeginOutputReadLine();
-        return server;
-    }
-
-    // Frames paced to the clock, as the other process runs in real time.
-    static bool RunUntil(Func<bool> condition, float seconds)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!condition() && clock.Elapsed.TotalSeconds < seconds)
-        {
-            Host.Step();
-            Thread.Sleep(5);
-        }
-        return condition();
-    }
-
     [Fact]
     public void AClientFindsTheServerJoinsItAndReceivesTheGame()
     {
         TestGame.MainMenu(false);
         File.WriteAllText(Path.Combine(TestGame.Folder, "serverProperties.txt"), TestGame.Properties(TestGame.Port, bots: 2, sectors: 3));
         StringWriter serverLog = new StringWriter();
-        using Process server = StartServer(serverLog);
+        using Process server = TestGame.Peer(serverLog, "--dedicated", "--seconds", "120", "--data", TestGame.Folder);
         TextWriter console = System.Console.Out;
         try
         {
             Levels.MainMenuScene menu = Levels.Menu;
-            Assert.True(RunUntil(() =>
+            Assert.True(TestGame.RunPaced(() =>
             {
                 if (Time.time > 2f) { menu.browser.Refresh(); Host.Step(); }
                 return menu.browser.grid.GetComponentsInChildren<ServerElement>().Any();
@@ -62,15 +32,15 @@ public class JoinTests
             menu.directConnect.ipCheck.isChecked = false;
             menu.directConnect.input.text = row.connectionData.guid;
             menu.directConnect.SendMessage("OnClick");
-            Assert.True(RunUntil(() => Levels.Assault != null && Levels.Assault.pManager.GetLocalId() > 0, 30f), "the server initialized this player");
+            Assert.True(TestGame.RunPaced(() => Levels.Assault != null && Levels.Assault.pManager.GetLocalId() > 0, 30f), "the server initialized this player");
 
             AssaultScene level = Levels.Assault;
-            Assert.True(RunUntil(() => clientLog.ToString().Contains("StartWarmUp") || clientLog.ToString().Contains("StartGameOn"), 30f), "the game state arrived");
+            Assert.True(TestGame.RunPaced(() => clientLog.ToString().Contains("StartWarmUp") || clientLog.ToString().Contains("StartGameOn"), 30f), "the game state arrived");
             // Buffered before this client joined: the bases' teams and the sectors they captured.
             ShipInfo[] bases = TestGame.All<ShipInfo>().Where(s => s.shipClass == ShipClass.MOTHER).ToArray();
             Assert.Equal(new[] { 1, 2 }, bases.Select(b => b.team).OrderBy(t => t));
             Assert.Contains(level.pManager.specPlayerInfo, p => p.playerId == level.pManager.GetLocalId());
-            Assert.True(RunUntil(() => { lock (serverLog) return serverLog.ToString().Contains("ServerInitPlayer"); }, 10f));
+            Assert.True(TestGame.RunPaced(() => { lock (serverLog) return serverLog.ToString().Contains("ServerInitPlayer"); }, 10f));
         }
         finally
         {
@@ -86,7 +56,7 @@ public class JoinTests
         TestGame.MainMenu(false);
         Levels.Menu.quickJoin.remotePort = TestGame.Port;
         Levels.Menu.quickJoin.SendMessage("OnClick");
-        Assert.True(RunUntil(() => Levels.Assault != null && Levels.Assault.pManager.connectingWindow.label.text.StartsWith("Could not connect"), 30f));
+        Assert.True(TestGame.RunPaced(() => Levels.Assault != null && Levels.Assault.pManager.connectingWindow.label.text.StartsWith("Could not connect"), 30f));
         Assert.Equal("Could not connect to server: ConnectionFailed", Levels.Assault.pManager.connectingWindow.label.text);
     }
 }

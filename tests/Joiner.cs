@@ -24,13 +24,8 @@ public sealed class Joiner : IDisposable
         PlayerManager p = level.pManager;
 
         string data = Directory.CreateDirectory(Path.Combine(TestGame.Folder, "joiner")).FullName;
-        ProcessStartInfo start = new ProcessStartInfo("dotnet", new[] { typeof(Program).Assembly.Location, "--connect", "127.0.0.1:" + TestGame.Port, "--seconds", "120", "--data", data })
-            { RedirectStandardInput = true, RedirectStandardOutput = true };
-        start.Environment["MASTER_SERVER_REGISTRY"] = Path.Combine(TestGame.Folder, "registry.txt");
-        process = Process.Start(start);
-        process.OutputDataReceived += (_, e) => { lock (log) log.WriteLine(e.Data); };
-        process.BeginOutputReadLine();
-        Xunit.Assert.True(RunUntil(() => (player = p.specPlayerInfo.Find(d => d.playerId != p.GetLocalId() && d.name != "Unknown Player")) != null, 60f), "joined");
+        process = TestGame.Peer(log, "--connect", "127.0.0.1:" + TestGame.Port, "--seconds", "120", "--data", data);
+        Xunit.Assert.True(TestGame.RunPaced(() => (player = p.specPlayerInfo.Find(d => d.playerId != p.GetLocalId() && d.name != "Unknown Player")) != null, 60f), "joined");
     }
 
     public void Type(params string[] lines)
@@ -40,19 +35,6 @@ public sealed class Joiner : IDisposable
     }
 
     public string Log { get { lock (log) return log.ToString(); } }
-
-    // Frames paced to the clock, as the other process runs in real time.
-    public static bool RunUntil(Func<bool> condition, float seconds)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        float start = Time.time;
-        while (!condition() && clock.Elapsed.TotalSeconds < seconds)
-        {
-            if (Time.time - start < clock.Elapsed.TotalSeconds) Host.Step();
-            else System.Threading.Thread.Sleep(5);
-        }
-        return condition();
-    }
 
     public static void Press(string action)
     {

@@ -33,8 +33,8 @@ public class KickTests
         GameObject.Find("Button - Players").SendMessage("OnClick");
         Host.Step();
         TestGame.All<PlayerListPlayer>().Single(r => r.playerId == other.player.playerId).kickButton.SendMessage("OnClick");
-        Assert.True(Joiner.RunUntil(() => level.pManager.chatPanel.chatDisplay.myLabel.text.Contains(other.player.name + " has disconnected"), 20f));
+        Assert.True(TestGame.RunPaced(() => level.pManager.chatPanel.chatDisplay.myLabel.text.Contains(other.player.name + " has disconnected"), 20f));
         other.Type(Enumerable.Repeat("wait 1\nshow Panel - Create", 20).ToArray());
-        Assert.True(Joiner.RunUntil(() => other.Log.Contains("Panel - Create/Button - Create/Label: Create"), 30f), "the main menu");
+        Assert.True(TestGame.RunPaced(() => other.Log.Contains("Panel - Create/Button - Create/Label: Create"), 30f), "the main menu");
     }
 }

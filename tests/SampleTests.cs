@@ -17,44 +17,25 @@ public class SampleTests
         Host.LoadLevel(level);
     }
 
-    // The other peer: `host --level NAME` in a process of its own, its output kept in log.
-    static Process Peer(StringWriter log, params string[] args)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-        foreach (string arg in new[] { typeof(Program).Assembly.Location, "--seconds", "60", "--data", TestGame.Folder }.Concat(args))
-            start.ArgumentList.Add(arg);
-        Process peer = Process.Start(start);
-        peer.OutputDataReceived += (_, e) => { lock (log) log.WriteLine(e.Data); };
-        peer.BeginOutputReadLine();
-        return peer;
-    }
-
-    static bool RunUntil(Func<bool> condition, float seconds)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!condition() && clock.Elapsed.TotalSeconds < seconds) { Host.Step(); Thread.Sleep(5); }
-        return condition();
-    }
-
     // The host's colour reaches the client before the host's buffered castle does.
     [Fact]
     public void TwoCastlesPeersSeeBothCastlesInTheirPlayersColours()
     {
         Load("Castles");
         StringWriter serverLog = new StringWriter();
-        using Process server = Peer(serverLog, "--level", "Castles");
+        using Process server = TestGame.Peer(serverLog, "--seconds", "60", "--data", TestGame.Folder, "--level", "Castles");
         try
         {
             Thread.Sleep(2000);
             Levels.Sample.connectTo = "127.0.0.1";
             Func<CastleLogic[]> castles = () => TestGame.All<CastleLogic>().OrderBy(c => c.name).ToArray();
-            Assert.True(RunUntil(() => castles().Length == 2, 30f), "both castles spawned");
+            Assert.True(TestGame.RunPaced(() => castles().Length == 2, 30f), "both castles spawned");
             Assert.Equal(new[] { Color.green, Color.yellow }, castles().Select(c => c.renderer.material.color));
             Assert.Equal("Castle(Clone)Remote", castles()[1].name);
             Host.PressButton("Grow Castle");
             Host.Step();
             Assert.Equal(2f, castles()[0].transform.localScale.y);
-            Assert.True(RunUntil(() => { lock (serverLog) return serverLog.ToString().Contains("Castles: Castle(Clone) RGBA(1.000, 0.922, 0.016, 1.000) height 1, Castle(Clone)Remote RGBA(0.000, 1.000, 0.000, 1.000)"); }, 15f));
+            Assert.True(TestGame.RunPaced(() => { lock (serverLog) return serverLog.ToString().Contains("Castles: Castle(Clone) RGBA(1.000, 0.922, 0.016, 1.000) height 1, Castle(Clone)Remote RGBA(0.000, 1.000, 0.000, 1.000)"); }, 15f));
         }
         finally { server.Kill(); server.WaitForExit(); }
     }
@@ -64,14 +45,14 @@ public class SampleTests
     {
         Load("AuthServer");
         StringWriter clientLog = new StringWriter();
-        RunUntil(() => Network.isServer, 5f);
-        using Process client = Peer(clientLog, "--level", "AuthServer", "--connect", "127.0.0.1");
+        TestGame.RunPaced(() => Network.isServer, 5f);
+        using Process client = TestGame.Peer(clientLog, "--seconds", "60", "--data", TestGame.Folder, "--level", "AuthServer", "--connect", "127.0.0.1");
         try
         {
             Host.SetAxis("Vertical", 1f);
             GameObject person = GameObject.Find("Person");
-            Assert.True(RunUntil(() => person.animation.IsPlaying("run") && Network.connections.Length == 1, 20f));
-            Assert.True(RunUntil(() => { lock (clientLog) return clientLog.ToString().Contains("Person plays run"); }, 20f));
+            Assert.True(TestGame.RunPaced(() => person.animation.IsPlaying("run") && Network.connections.Length == 1, 20f));
+            Assert.True(TestGame.RunPaced(() => { lock (clientLog) return clientLog.ToString().Contains("Person plays run"); }, 20f));
         }
         finally { client.Kill(); client.WaitForExit(); }
     }

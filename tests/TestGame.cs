@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using GameHost;
@@ -41,6 +42,32 @@ public static class TestGame
         float end = Time.time + seconds;
         while (!condition() && Time.time < end) Host.Step();
         return condition();
+    }
+
+    // Frames paced to the clock, as another process runs in real time.
+    public static bool RunPaced(Func<bool> condition, float seconds)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        float start = Time.time;
+        while (!condition() && clock.Elapsed.TotalSeconds < seconds)
+        {
+            if (Time.time - start < clock.Elapsed.TotalSeconds) Host.Step();
+            else System.Threading.Thread.Sleep(5);
+        }
+        return condition();
+    }
+
+    // The host in a process of its own with these arguments and this test's registry, its output kept in log.
+    public static Process Peer(StringWriter log, params string[] args)
+    {
+        ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+        start.ArgumentList.Add(typeof(Program).Assembly.Location);
+        foreach (string arg in args) start.ArgumentList.Add(arg);
+        start.Environment["MASTER_SERVER_REGISTRY"] = Path.Combine(Folder, "registry.txt");
+        Process peer = Process.Start(start);
+        peer.OutputDataReceived += (_, e) => { lock (log) log.WriteLine(e.Data); };
+        peer.BeginOutputReadLine();
+        return peer;
     }
 
     public static T[] All<T>() where T : Component => UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();

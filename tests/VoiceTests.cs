@@ -11,15 +11,15 @@ public class VoiceTests
         SpeakingPlayers speaking = TestGame.All<SpeakingPlayers>()[0];
         string talk = "key " + USpeaker.TalkKey + " 1";
         other.Type(talk);
-        Assert.True(Joiner.RunUntil(() => speaking.speakersObject.activeSelf && speaking.speakingLabel.text.Contains(other.player.name), 20f), "a team-mate hears");
-        Assert.True(Joiner.RunUntil(() => !speaking.speakersObject.activeSelf, 5f), "and no more once the talking stops");
+        Assert.True(TestGame.RunPaced(() => speaking.speakersObject.activeSelf && speaking.speakingLabel.text.Contains(other.player.name), 20f), "a team-mate hears");
+        Assert.True(TestGame.RunPaced(() => !speaking.speakersObject.activeSelf, 5f), "and no more once the talking stops");
 
         GameObject.Find("Button - Team 1").SendMessage("OnClick");
-        Assert.True(Joiner.RunUntil(() => other.Log.Contains("MovePlayer from 0 to 1"), 20f));
+        Assert.True(TestGame.RunPaced(() => other.Log.Contains("MovePlayer from 0 to 1"), 20f));
         other.Type(talk, "wait 0.3", "show Panel - uSpeak", "wait 0.3", "show Panel - uSpeak");
         bool heard = false;
-        Assert.True(Joiner.RunUntil(() => { heard |= speaking.speakersObject.activeSelf; return other.Log.Contains("Speakers/Label: ["); }, 20f), "the talker hears itself");
-        Joiner.RunUntil(() => heard |= speaking.speakersObject.activeSelf, 1f);
+        Assert.True(TestGame.RunPaced(() => { heard |= speaking.speakersObject.activeSelf; return other.Log.Contains("Speakers/Label: ["); }, 20f), "the talker hears itself");
+        TestGame.RunPaced(() => heard |= speaking.speakersObject.activeSelf, 1f);
         Assert.False(heard, "an enemy does not");
     }
 }
