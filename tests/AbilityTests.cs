@@ -24,11 +24,11 @@ public class AbilityTests
         missile.missileTarget = ship.transform;
         ProjectileLauncher guns = ship.GetComponent<ProjectileLauncher>();
         ship.ApplyDamage(300, enemy.GetPlayerInSeat(0), "test", ship.transform.position, Vector3.up, false, false, false, -1);
-        GunneryTests.Press("Fire", 1f);
+        TestGame.Press("Fire", 1f);
         float hp = ship.hitPoints;
         int rounds = guns.GetProjectiles();
 
-        GunneryTests.Press("Ability");
+        TestGame.Press("Ability", 0.1f);
         Host.Run(2f);
         Assert.True(ability switch
         {

@@ -10,19 +10,19 @@ public class CameraTests
 	{
 		ShipInfo ship = FlightKeysTests.Launched(out AssaultScene level, seat: 1);
 		MateCam mate = ship.GetComponent<MateCam>();
-		FlightKeysTests.Press("MateCam3");
+		TestGame.Press("MateCam3");
 		Assert.Same(ship.GetSeatCam(2), mate.GetCurrentCam());
-		FlightKeysTests.Press("MateCam1");
+		TestGame.Press("MateCam1");
 		Camera pilotCam = ship.transform.Find("PilotCam").camera;
 		Assert.Same(pilotCam, mate.GetCurrentCam());
 		Assert.True(pilotCam.enabled && !ship.GetSeatCam(2).enabled);
 		Assert.Equal(0.75f, pilotCam.rect.x);
 
-		FlightKeysTests.Press("ThirdCam");
+		TestGame.Press("ThirdCam");
 		Camera third = ship.transform.Find("ThirdCam").camera;
 		Assert.Same(third, level.currentData.GetCurrentCam());
 		Vector3 from = third.GetComponent<GameCamera>().localCurrentPos;
-		FlightKeysTests.Hold("RollLeft", 0.2f);
+		TestGame.Press("RollLeft", 0.2f);
 		Assert.NotEqual(from, third.GetComponent<GameCamera>().localCurrentPos);
 	}
 
@@ -31,12 +31,12 @@ public class CameraTests
 	{
 		AssaultScene level = TestServer.Host();
 		GameObject.Find("Button - Spectate").SendMessage("OnClick");
-		FlightKeysTests.Press("Menu");
-		FlightKeysTests.Press("Menu");
-		FlightKeysTests.Press("ToggleSpecMode");
+		TestGame.Press("Menu");
+		TestGame.Press("Menu");
+		TestGame.Press("ToggleSpecMode");
 		Transform sector = level.mainCam.transform.parent;
 		Assert.NotNull(sector);
-		FlightKeysTests.Press("CycleSectorsRight");
+		TestGame.Press("CycleSectorsRight");
 		Assert.NotSame(sector, level.mainCam.transform.parent);
 	}
 }

@@ -10,11 +10,11 @@ public class ChatTests
     {
         AssaultScene level = TestServer.Host();
         UIInput input = level.pManager.chatPanel.chatInput.myInput;
-        Joiner.Press("TextChatCrew");
+        TestGame.Press("TextChatCrew");
         input.text = "anyone aboard?";
         input.Submit();
         Assert.Equal("", input.text);
-        Joiner.Press("TextChatAll");
+        TestGame.Press("TextChatAll");
         input.text = "hello";
         input.Submit();
         Assert.EndsWith("(All) hello[-]", level.pManager.chatPanel.chatDisplay.myLabel.text);
@@ -33,7 +33,7 @@ public class ChatTests
         Assert.True(TestGame.RunPaced(() => chat.text.Contains("(All) hi all"), 20f));
         Assert.DoesNotContain("psst", chat.text);
 
-        Joiner.Press("Menu");
+        TestGame.Press("Menu");
         GameObject.Find("Button - Players").SendMessage("OnClick");
         Host.Step();
         TestGame.All<PlayerListPlayer>().Single(r => r.playerId == other.player.playerId).muteButton.SendMessage("OnClick");

@@ -55,7 +55,7 @@ public class WeakPointAndShieldTests
     {
         ShipInfo target = TestServer.Ship(level.teamUI.lightCorv, 2, GunneryTests.Far + new Vector3(across, 0f, 400f), Quaternion.identity);
         Host.Step();
-        GunneryTests.Press("Fire", 0.5f);
+        TestGame.Press("Fire", 0.5f);
         float damage = target.maxHitpoints - target.hitPoints;
         Network.Destroy(target.gameObject);
         Host.Run(12f);

@@ -9,7 +9,7 @@ public class EscapeMenuTests
 	{
 		ShipInfo ship = FlightKeysTests.Launched(out AssaultScene level, crew: true);
 		Assert.True(ship.GetSeatCam(1).enabled);
-		FlightKeysTests.Press("Menu");
+		TestGame.Press("Menu");
 		Assert.True(level.escapeMenu.escapePanel.activeSelf);
 		GameObject.Find("Button - Abandon Ship").SendMessage("OnClick");
 		Assert.True(TestGame.RunUntil(() => level.teamUI.shipsPanel.activeSelf, 1f));

@@ -17,15 +17,6 @@ public class FlightKeysTests
 		return TestGame.All<ShipInfo>().First(s => s.myShip);
 	}
 
-	public static void Press(string action) => Hold(action, 0.02f);
-
-	public static void Hold(string action, float seconds)
-	{
-		Host.PressKey(cInput.GetText(action, 1));
-		Host.Run(seconds);
-		Host.ReleaseKey(cInput.GetText(action, 1));
-	}
-
 	[Fact]
 	public void HeldKeysMoveALaunchedShipAndTheHyperKeyJumps()
 	{
@@ -36,7 +27,7 @@ public class FlightKeysTests
 			body.angularVelocity = Vector3.zero;
 			Vector3 velocity = body.velocity;
 			Quaternion rotation = ship.transform.rotation;
-			Hold(action, 0.5f);
+			TestGame.Press(action, 0.5f);
 			Assert.True((body.velocity - velocity).magnitude > 1f || Quaternion.Angle(rotation, ship.transform.rotation) > 1f, action);
 		}
 
@@ -45,7 +36,7 @@ public class FlightKeysTests
 			.OrderBy(s => Vector3.Distance(s.transform.position, ship.transform.position)).First();
 		ship.transform.rotation = Quaternion.LookRotation(to.transform.position - ship.transform.position);
 		body.angularVelocity = Vector3.zero;
-		Hold("Hyper", 30f);
+		TestGame.Press("Hyper", 30f);
 		Assert.True(pilot.hypering || pilot.currentSector == to);
 		Assert.True(TestGame.RunUntil(() => level.targetInfo.mySector == to, 60f));
 		Assert.Same(to, pilot.currentSector);

@@ -23,14 +23,6 @@ public class GunneryTests
         return ship;
     }
 
-    public static void Press(string action, float seconds = 0.1f)
-    {
-        Host.PressKey(cInput.GetText(action, 1));
-        Host.Run(seconds);
-        Host.ReleaseKey(cInput.GetText(action, 1));
-        Host.Step();
-    }
-
     [Fact]
     public void AGunnersHeldFireDamagesAnEnemyAndSwitchWeaponsArmsTheOther()
     {
@@ -41,9 +33,9 @@ public class GunneryTests
         ProjectileLauncher light = seat.Find("Weapon 1").GetComponent<ProjectileLauncher>(), medium = seat.Find("Weapon 2").GetComponent<ProjectileLauncher>();
         Assert.True(light.armed);
 
-        Press("Fire", 2f);
+        TestGame.Press("Fire", 2f);
         Assert.True(enemy.hitPoints < enemy.maxHitpoints, "the enemy was hit");
-        Press("SwitchWeapons");
+        TestGame.Press("SwitchWeapons", 0.1f);
         Assert.True(medium.armed && !light.armed);
     }
 }
@@ -56,9 +48,9 @@ public class LockTests
         AssaultScene level = TestServer.Host();
         ShipInfo mine = GunneryTests.Aboard(level, level.teamUI.interceptor, 0);
         ShipInfo enemy = TestServer.Ship(level.teamUI.interceptor, 2, GunneryTests.Far + new Vector3(0f, 0f, 400f), Quaternion.identity);
-        GunneryTests.Press("SwitchWeapons");
+        TestGame.Press("SwitchWeapons", 0.1f);
         Assert.True(mine.transform.Find("Weapon 2").GetComponent<GuidedMissiles>().armed);
-        GunneryTests.Press("SelectTarget");
+        TestGame.Press("SelectTarget", 0.1f);
         Assert.Same(enemy.transform, level.targetInfo.myData.target);
 
         Host.PressKey(cInput.GetText("Fire", 1));

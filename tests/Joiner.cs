@@ -36,13 +36,5 @@ public sealed class Joiner : IDisposable
 
     public string Log { get { lock (log) return log.ToString(); } }
 
-    public static void Press(string action)
-    {
-        Host.PressKey(cInput.GetText(action, 1));
-        Host.Step();
-        Host.ReleaseKey(cInput.GetText(action, 1));
-        Host.Step();
-    }
-
     public void Dispose() { process.Kill(); process.WaitForExit(); }
 }

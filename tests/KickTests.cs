@@ -17,7 +17,7 @@ public class KickTests
         TextWriter console = Console.Out;
         StringWriter log = new StringWriter();
         Console.SetOut(log);
-        Joiner.Press("Menu");
+        TestGame.Press("Menu");
         GameObject.Find("Button - Players").SendMessage("OnClick");
         Host.Step();
         Console.SetOut(console);
@@ -29,7 +29,7 @@ public class KickTests
     public void AKickedPlayerIsTakenBackToTheMainMenu()
     {
         using Joiner other = new Joiner(out AssaultScene level);
-        Joiner.Press("Menu");
+        TestGame.Press("Menu");
         GameObject.Find("Button - Players").SendMessage("OnClick");
         Host.Step();
         TestGame.All<PlayerListPlayer>().Single(r => r.playerId == other.player.playerId).kickButton.SendMessage("OnClick");

@@ -44,6 +44,15 @@ public static class TestGame
         return condition();
     }
 
+    // A player's key for an action (its binding in cInput) held for a while, then released.
+    public static void Press(string action, float seconds = 0.02f)
+    {
+        Host.PressKey(cInput.GetText(action, 1));
+        Host.Run(seconds);
+        Host.ReleaseKey(cInput.GetText(action, 1));
+        Host.Step();
+    }
+
     // Frames paced to the clock, as another process runs in real time.
     public static bool RunPaced(Func<bool> condition, float seconds)
     {
