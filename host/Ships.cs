@@ -174,8 +174,7 @@ namespace GameHost
             {
                 Ship s = Hull(a, "Heavy Corvette", ShipType.HEAVY_CORV, ShipClass.CORVETTE, 28f, HeavyCorvetteFlight, 2200, 12, 2, 300,
                     "Pilot: heavy guns, guided missiles", "Dorsal gunner: light and medium guns", "Ventral gunner: light and medium guns", "Port gunner: light and medium guns");
-                // On the root, as the light corvette's: no bot pilot flies this ship yet, and that
-                // one's would find them there.
+                // On the root, as the light corvette's: its bot pilot (BotLightCorvPilot) finds them there.
                 ProjectileLauncher gun = Launcher(s.go, s, ProjectileType.HEAVY_BULLET, "Heavy Guns", new Vector3(-7f, 0f, 20f), new Vector3(7f, 0f, 20f));
                 GuidedMissiles missiles = Missiles(s.go, s, a.fighterMissile, 4, 1000);
                 Arm(s, gun, missiles);

@@ -24,10 +24,12 @@ public class UICamera : MonoBehaviour
     // The first UI camera to wake becomes the current one.
     protected virtual void Awake() { if (currentCamera == null) currentCamera = GetComponent<Camera>(); }
 
+    static readonly KeyCode[] arrows = { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.LeftArrow };
+
     protected virtual void Update()
     {
         if (mSelected != null)
-            foreach (KeyCode k in new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.LeftArrow })
+            foreach (KeyCode k in arrows)
                 if (Input.GetKeyDown(k)) UIEvents.Send(mSelected, "OnKey", k);
     }
 }
