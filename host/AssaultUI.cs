@@ -464,6 +464,8 @@ namespace GameHost
                 }
                 Links(Choice("Button - Team 1", "Blue Team", 1, false), Choice("Button - Team 2", "Red Team", 2, false),
                       Choice("Button - Random", "Random", 0, true), Choice("Button - Spectate", "Spectate", 0, false));
+                // A spectator's keys act while the cursor is locked.
+                panel.Find("Button - Spectate").gameObject.AddComponent<LockCursorOnClick>();
                 panel.gameObject.SetActive(false);
                 return panel.gameObject;
             }

@@ -94,6 +94,7 @@ namespace GameHost
             {
                 T c = Add<T>(name, panel);
                 if (option != null) c.gameObject.AddComponent(option);
+                if (c is UIPopupList list) list.textLabel = Label(c.transform, "Label");
                 return c;
             }
             UIInput name = Control<UIInput>("Input - Name", typeof(OptionPlayerName));

@@ -1,6 +1,7 @@
 // The player's input typed on standard input, one command a line, applied before the next frame:
 // what the screen, mouse and keyboard would give the game's scripts.
-//   click PATH | type PATH TEXT | key NAME [SECONDS] | axis NAME VALUE | gui LABEL | show [PATH] | wait SECONDS | quit
+//   click PATH | type PATH TEXT | key NAME [SECONDS] | axis NAME VALUE | slide PATH VALUE | pick PATH ITEM
+//   | mouse X Y | gui LABEL | show [PATH] | wait SECONDS | quit
 // PATH is an object's slash-separated path, or its end (down to a unique name).
 using System;
 using System.Collections.Concurrent;
@@ -50,18 +51,28 @@ namespace GameHost
                     else Host.Click(target);
                     break;
                 case "type":
-                    // The longest leading words that name an input; the rest is the text.
-                    for (int n = args.Length; n > 0; n--)
-                    {
-                        GameObject[] field = Find(string.Join(" ", args.Take(n))).Take(2).ToArray();
-                        UIInput input = field.Length == 1 ? field[0].GetComponentInChildren<UIInput>() : null;
-                        if (input == null) continue;
-                        input.selected = true;
-                        input.text = string.Join(" ", args.Skip(n));
-                        input.Submit();
-                        return;
-                    }
-                    Debug.Log("Host: no input at " + rest);
+                    UIInput input = Leading<UIInput>(args, out string text);
+                    if (input == null) { Debug.Log("Host: no input at " + rest); return; }
+                    input.selected = true;
+                    input.text = text;
+                    input.Submit();
+                    break;
+                case "slide":
+                    // As a drag would: the slider's value set, its OnSliderChange sent.
+                    UISlider slider = args.Length > 1 ? Leading<UISlider>(args.SkipLast(1).ToArray(), out _) : null;
+                    if (slider == null || !float.TryParse(args[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out float to)) { Debug.Log("Host: slide PATH VALUE"); return; }
+                    slider.sliderValue = to;
+                    break;
+                case "pick":
+                    // As a click on the list's item would: the selection made, its OnSelectionChange sent.
+                    UIPopupList list = Leading<UIPopupList>(args, out string item);
+                    if (list == null) Debug.Log("Host: no list at " + rest);
+                    else if (!list.items.Contains(item)) Debug.Log("Host: no item " + item + " in " + PathOf(list.transform));
+                    else list.selection = item;
+                    break;
+                case "mouse":
+                    if (args.Length != 2 || !float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) || !float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y)) { Debug.Log("Host: mouse X Y"); return; }
+                    Host.SetMousePosition(new Vector3(x, y, 0f));
                     break;
                 case "key":
                     if (args.Length == 0 || !Enum.TryParse(args[0], true, out KeyCode key) || (args.Length > 1 && !float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _))) { Debug.Log("Host: no key " + rest); return; }
@@ -76,8 +87,9 @@ namespace GameHost
                 case "show":
                     GameObject under = rest.Length == 0 ? null : Resolve(rest);
                     if (rest.Length > 0 && under == null) return;
-                    foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>())
-                        if (label.alpha > 0f && (under == null || label.transform.IsChildOf(under.transform))) Debug.Log("  " + PathOf(label.transform) + ": " + label.text);
+                    foreach (MonoBehaviour shown in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)).Where(c => c is UILabel l ? l.alpha > 0f : c is UISlider))
+                        if (under == null || shown.transform.IsChildOf(under.transform))
+                            Debug.Log("  " + PathOf(shown.transform) + ": " + (shown is UILabel l ? l.text : ((UISlider)shown).sliderValue.ToString("0.00", CultureInfo.InvariantCulture)));
                     break;
                 case "wait":
                     if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds)) { Debug.Log("Host: wait SECONDS"); return; }
@@ -95,6 +107,20 @@ namespace GameHost
         {
             return UnityEngine.Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>()
                 .Where(g => { string p = PathOf(g.transform); return p == path || p.EndsWith("/" + path, StringComparison.Ordinal); });
+        }
+
+        // The control of type T at the longest leading words that name one; the words after them are the rest.
+        static T Leading<T>(string[] args, out string after) where T : Component
+        {
+            for (int n = args.Length; n > 0; n--)
+            {
+                GameObject[] found = Find(string.Join(" ", args.Take(n))).Take(2).ToArray();
+                T control = found.Length == 1 ? found[0].GetComponentInChildren<T>() : null;
+                after = string.Join(" ", args.Skip(n));
+                if (control != null) return control;
+            }
+            after = "";
+            return null;
         }
 
         static GameObject Resolve(string path)

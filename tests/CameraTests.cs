@@ -31,8 +31,6 @@ public class CameraTests
 	{
 		AssaultScene level = TestServer.Host();
 		GameObject.Find("Button - Spectate").SendMessage("OnClick");
-		TestGame.Press("Menu");
-		TestGame.Press("Menu");
 		TestGame.Press("ToggleSpecMode");
 		Transform sector = level.mainCam.transform.parent;
 		Assert.NotNull(sector);

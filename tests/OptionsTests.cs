@@ -69,6 +69,7 @@ public class OptionsTests
         Get<UIInput>("Input - Name").text = "Ace";
         Get<UIPopupList>("Popup - Crosshair").selection = "Red";
         Get<UIPopupList>("Popup - Resolution").selection = "1920 x 1080";
+        Get<UIPopupList>("Popup - Quality").selection = "Fast";
         Click("Button - Save");
 
         Restart();
@@ -78,6 +79,7 @@ public class OptionsTests
         Assert.Equal("FF0000", Get<UIInput>("Input - Crosshair").text);
         Assert.Equal("Red", Get<UIPopupList>("Popup - Crosshair").selection);
         Assert.Equal("1920 x 1080", Get<UIPopupList>("Popup - Resolution").selection);
+        Assert.Equal("Fast", Get<UIPopupList>("Popup - Quality").selection);
     }
 
     [Fact]

@@ -79,6 +79,8 @@ public class UIPopupList : MonoBehaviour
 {
     public GameObject eventReceiver;
     public List<string> items = new List<string>();
+    // Shows the selection.
+    public UILabel textLabel;
     [SerializeField] string mSelection;
 
     public string selection
@@ -88,6 +90,7 @@ public class UIPopupList : MonoBehaviour
         {
             if (value == mSelection) return;
             mSelection = value;
+            if (textLabel != null) textLabel.text = value;
             UIEvents.Send(UIEvents.Receiver(eventReceiver, gameObject), "OnSelectionChange", value);
         }
     }

@@ -69,6 +69,7 @@ namespace UnityEngine
             Time.time = Time.fixedTime = Time.deltaTime = 0f;
             Input.held.Clear(); Input.EndFrame(); Input.axes.Clear();
             GUI.pressed.Clear();
+            Screen.lockCursor = false;
             Application.quitRequested = false;
             Application.loadedLevelName = "";
             Application.loadedLevel = -1;
