@@ -1008,6 +1008,9 @@ public class GameRules : MonoBehaviour {
 		
 		networkView.RPC("WipeClientObjects", RPCMode.All, "TempHUD");
 		
+		//the old sectors go at the end of this frame: spawn the new ones the next
+		yield return null;
+		
 		state = nextState;
 		
 		//reset UIs

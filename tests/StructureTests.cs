@@ -20,4 +20,22 @@ public class StructureTests
         Assert.True(TestGame.RunUntil(() => ship.hitPoints > hp, 10f), "the ship healed");
         Assert.True(TestGame.RunUntil(() => home.hitPoints > baseHp, 40f), "the base healed");
     }
+
+    // The host on the blue team with bots: the warm-up ends and the round resets; then the host boards a ship at the blue base.
+    [Fact]
+    public void AfterTheRoundsResetTheBlueSensorStructuresSweepMarksTheShipsAtTheNewBlueBase()
+    {
+        AssaultScene level = TestServer.Host();
+        UnityEngine.Random.seed = 1; // the new stations meet the old base sector's trigger after the new one's, when both are there
+        level.pManager.JoinTeam(1);
+        level.botMaster.SetBots(4);
+        Assert.True(TestGame.RunUntil(() => level.rules.warmUpLabel.gameObject.activeSelf, 5f));
+        Assert.True(TestGame.RunUntil(() => TestRound.GameOn(level) && level.rules.GetBase(1) != null, 30f));
+        SensorStructure sensor = TestGame.All<SensorStructure>().Single(s => s.info.team == 1);
+        Assert.Same(TestGame.All<SectorControl>().Single(c => c.sectorName == "B"), sensor.pilotControls.currentSector);
+
+        ShipInfo ship = GunneryTests.Aboard(level, level.teamUI.interceptor, 0);
+        ship.transform.position = sensor.transform.position + new Vector3(0f, 200f, 0f);
+        Assert.True(TestGame.RunUntil(() => level.targetInfo.otherTargets.Values.Any(d => d.target == sensor.transform), 12f), "the sweep marked the station");
+    }
 }
