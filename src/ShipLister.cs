@@ -116,7 +116,7 @@ public class ShipLister : MonoBehaviour
 	{
 		ListedShip upKeyGameObject = null;
 		ListedShip downKeyGameObject = null;
-		ListedShip[] allListedShips = GetComponentsInChildren<ListedShip>(true);
+		ListedShip[] allListedShips = System.Array.FindAll(GetComponentsInChildren<ListedShip>(true), listedShips.Contains);
 		foreach (ListedShip ibks in allListedShips)
 		{
 			// Up neighbour is the row with the largest shipId below this one, down neighbour the

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using GameHost;
 using UnityEngine;
@@ -101,5 +103,25 @@ public class SeatTests
 		ClickSeat(level, ship, 1);
 		Host.Step();
 		Assert.True(level.teamUI.preparingLaunchScreen.activeSelf);
+	}
+
+	// Two flying ships listed on joining their team, the list rebuilt (as on a team change), then one destroyed.
+	[Fact]
+	public void ADestroyedShipsRowGoesFromARebuiltList()
+	{
+		AssaultScene level = TestServer.Host();
+		ShipInfo[] ships = { TestServer.Ship(level.teamUI.interceptor, 2, GunneryTests.Far, Quaternion.identity), TestServer.Ship(level.teamUI.interceptor, 2, -GunneryTests.Far, Quaternion.identity) };
+		for (int i = 0; i < 2; i++) ships[i].networkView.RPC("InitShip", RPCMode.AllBuffered, 2, "-1", -1, 901 + i);
+		GameObject.Find("Button - Team 2").SendMessage("OnClick");
+		level.teamUI.RebuildShipList(2);
+		Host.Step();
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		Network.Destroy(ships[0].gameObject);
+		bool gone = TestGame.RunUntil(() => !level.teamUI.shipLister.GetComponentsInChildren<ListedShip>().Any(r => r.shipId == 901), 1f);
+		Console.SetOut(console);
+		Assert.True(gone, "its row went");
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 }
