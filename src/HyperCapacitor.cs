@@ -12,7 +12,7 @@ public class HyperCapacitor : MonoBehaviour
 	/// <summary>
 	/// The text is shown as is on the HUD label. The newline splits it across two lines.
 	/// </summary>
-	string hudText = "Hyperspace\nCapactitor";
+	string hudText = "Hyperspace\nCapacitor";
 
 	public bool botControlled;
 	float botPoll = 4;
