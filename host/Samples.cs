@@ -27,6 +27,7 @@ namespace GameHost
             GameObject cam = Obj("Main Camera", null, typeof(Camera), typeof(FollowTarget));
             cam.tag = "MainCamera";
             GameObject castle = Prefab("Castle", typeof(NetworkView), typeof(MeshRenderer), typeof(BoxCollider), typeof(CastleLogic));
+            castle.networkView.observed = castle.transform;
             CastlesNetworkInit init = Obj("Castles", null, typeof(NetworkView)).AddComponent<CastlesNetworkInit>();
             init.castlePrefab = castle.transform;
             init.playerPrefab = Prefab("Invisible Player").transform;
@@ -42,6 +43,7 @@ namespace GameHost
             Obj("Main Camera", null, typeof(Camera)).tag = "MainCamera";
             Sample = Obj("AuthServer", null, typeof(AuthServerNetworkLogic)).AddComponent<SampleNetwork>();
             GameObject person = Obj("Person", null, typeof(NetworkView), typeof(Animation), typeof(ThirdPersonController));
+            person.networkView.observed = person.transform;
             person.GetComponent<ThirdPersonController>().isControllable = true;
             person.AddComponent<AuthServerPersonAnimation>();
             person.AddComponent<NetworkSyncAnimation>();

@@ -17,7 +17,8 @@ public class SampleTests
         Host.LoadLevel(level);
     }
 
-    // The host's colour reaches the client before the host's buffered castle does.
+    // The host's colour reaches the client before the host's buffered castle does; each castle's
+    // network view observes its transform, so each peer sees the other's castle grow.
     [Fact]
     public void TwoCastlesPeersSeeBothCastlesInTheirPlayersColours()
     {
@@ -35,7 +36,11 @@ public class SampleTests
             Host.PressButton("Grow Castle");
             Host.Step();
             Assert.Equal(2f, castles()[0].transform.localScale.y);
-            Assert.True(TestGame.RunPaced(() => { lock (serverLog) return serverLog.ToString().Contains("Castles: Castle(Clone) RGBA(1.000, 0.922, 0.016, 1.000) height 1, Castle(Clone)Remote RGBA(0.000, 1.000, 0.000, 1.000)"); }, 15f));
+            server.StandardInput.WriteLine("gui Grow Castle\ngui Grow Castle");
+            server.StandardInput.Flush();
+            Assert.True(TestGame.RunPaced(() => castles()[1].transform.localScale.y == 3f, 15f), "the host's castle grown here");
+            Assert.Equal(3f * 0.66f, castles()[1].transform.position.y, 4);
+            Assert.True(TestGame.RunPaced(() => { lock (serverLog) return serverLog.ToString().Contains("Castles: Castle(Clone) RGBA(1.000, 0.922, 0.016, 1.000) height 3, Castle(Clone)Remote RGBA(0.000, 1.000, 0.000, 1.000) height 2"); }, 15f));
         }
         finally { server.Kill(); server.WaitForExit(); }
     }

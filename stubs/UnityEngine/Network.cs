@@ -2,7 +2,8 @@
 // NetworkMessageInfo and the connection test. A server listens on 127.0.0.1 and is player 0; each
 // client that connects gets the next number. RPCs travel by name with their arguments; the server
 // relays between clients and keeps buffered RPCs and Network.Instantiate calls, which reach a joining
-// client once its level has loaded. The transport and Ping are in NetworkTransport.cs, the master
+// client once its level has loaded. A view's observed transform goes from its owner to the others
+// whenever it changes. The transport and Ping are in NetworkTransport.cs, the master
 // server in MasterServer.cs.
 using System;
 using System.Collections;
@@ -127,6 +128,8 @@ namespace UnityEngine
         static readonly List<Held> held = new List<Held>();
         static readonly Dictionary<int, string> guids = new Dictionary<int, string>();
         static readonly Dictionary<NetworkViewID, NetworkView> views = new Dictionary<NetworkViewID, NetworkView>();
+        // The last state of each observed transform, sent by its owner or passed on by the server.
+        static readonly Dictionary<NetworkViewID, (NetworkView view, byte[] frame)> states = new Dictionary<NetworkViewID, (NetworkView, byte[])>();
         static readonly Dictionary<(Type, string, int), MethodInfo> rpcMethods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static double nextPing;
@@ -170,6 +173,14 @@ namespace UnityEngine
                 nextPing = clock.Elapsed.TotalSeconds + 1;
                 foreach (Connection c in Links()) c.Send(PingFrame());
             }
+        }
+        // The frame's end: the observed transforms that changed are sent, then what each link was sent
+        // this frame goes out as one message.
+        internal static void EndFrame()
+        {
+            SendStates();
+            foreach (Connection c in clients) c.EndFrame();
+            server?.EndFrame();
         }
         // A client's level is built: the server may now send it the buffered calls.
         internal static void LevelLoaded()
@@ -326,13 +337,16 @@ namespace UnityEngine
             Runtime.SendToAll("OnConnectedToServer");
         }
         // Server: the client's level has loaded; the calls buffered before it joined go first, then
-        // what was sent to it since, in the order sent.
+        // what was sent to it since, in the order sent, then the observed transforms' last states.
         static void Ready(Connection c)
         {
             c.ready = true;
             foreach (Buffered b in buffer) if (b.sender != c.index && !c.held.Contains(b.frame)) c.Send(b.frame);
             foreach (byte[] frame in c.held) c.Send(frame);
             c.held.Clear();
+            foreach (KeyValuePair<NetworkViewID, (NetworkView view, byte[] frame)> s in states.ToList())
+                if (s.Value.view != null && s.Value.view.viewID == s.Key) c.Send(s.Value.frame);
+                else states.Remove(s.Key);
         }
         static void Ended(Connection c, bool bye)
         {
@@ -365,7 +379,7 @@ namespace UnityEngine
             self = default(NetworkPlayer);
             nextPlayer = 1;
             readySent = false;
-            buffer.Clear(); held.Clear(); guids.Clear();
+            buffer.Clear(); held.Clear(); guids.Clear(); states.Clear();
             while (inbox.TryDequeue(out var e)) e.orphan?.Dispose();
             MasterServer.UnregisterHost();
         }
@@ -394,7 +408,7 @@ namespace UnityEngine
             if (c.closed) return;
             BinaryReader r = new BinaryReader(new MemoryStream(data));
             Msg kind = (Msg)r.ReadByte();
-            if (isServer && c.index < 0 && kind != Msg.Hello) return;
+            if (isServer && c.index < 0 && kind != Msg.Hello && kind != Msg.Batch) return;
             try
             {
                 switch (kind)
@@ -423,10 +437,16 @@ namespace UnityEngine
                         DestroyOwned(owner);
                         if (isServer) PlayerObjectsDestroyed(owner, c);
                         break;
+                    case Msg.State:
+                        State state = State.Read(r);
+                        OnView(state.view, v => Observe(v, state, c), null);
+                        break;
                     case Msg.RemoveRpcs: if (isServer) Unbuffer(r.ReadByte(), Wire.ReadID(r), r.ReadInt32(), r.ReadInt32()); break;
                     case Msg.Ping: long sent = r.ReadInt64(); c.Send(Wire.Frame(Msg.Pong, w => w.Write(sent))); break;
                     case Msg.Pong: c.lastPing = (int)Math.Round(TimeSpan.FromTicks(clock.Elapsed.Ticks - r.ReadInt64()).TotalMilliseconds); break;
                     case Msg.Bye: Ended(c, true); break;
+                    // One frame's messages, each whole with its length, applied in order.
+                    case Msg.Batch: while (r.BaseStream.Position < data.Length) Receive(c, r.ReadBytes(r.ReadInt32())); break;
                 }
             }
             catch (Exception e) when (e is EndOfStreamException || e is InvalidDataException || e is IOException)
@@ -451,21 +471,21 @@ namespace UnityEngine
                     catch (ArgumentException e) { Debug.LogError("RPC " + name + " was not sent: " + e.Message); return; }
                 }
             }
+            // Sent on before it runs here, so the RPCs that its run sends reach the others after it.
+            if (frame != null && isServer) Route(call, null, frame);
+            else if (frame != null) server.Send(frame);
             bool here = mode < 0 ? toSelf : mode == (int)RPCMode.All || mode == (int)RPCMode.AllBuffered || (mode == (int)RPCMode.Server && !isClient);
             if (here) Deliver(view, name, args, self);
-            if (frame == null) return;
-            if (isServer) Route(call, null, frame);
-            else server.Send(frame);
         }
-        // Server: runs a client's call here if it is addressed to the server, passes it on, keeps it if buffered.
+        // Server: passes a client's call on, keeps it if buffered, then runs it here if it is addressed to the server.
         static void Route(RpcCall call, Connection from, byte[] frame = null)
         {
             frame = frame ?? call.Frame();
             bool everyone = call.mode >= 0 && call.mode != (int)RPCMode.Server;
-            if (from != null && (call.mode >= 0 || call.target == 0)) Run(call);
             foreach (Connection c in Joined().ToList())
                 if (c.index != call.sender && (everyone || (call.mode < 0 && call.target == c.index))) Forward(c, frame);
             if (call.buffered) buffer.Add(new Buffered { frame = frame, sender = call.sender, group = call.group, views = new[] { call.view } });
+            if (from != null && (call.mode >= 0 || call.target == 0)) Run(call);
         }
         // A call to a client that is still loading waits for it.
         static void Forward(Connection c, byte[] frame)
@@ -534,11 +554,48 @@ namespace UnityEngine
             if (id == NetworkViewID.unassigned) return null;
             if (views.TryGetValue(id, out NetworkView v) && v != null && v.viewID == id) return v;
             if (!viewsChanged) return null;
+            Reindex();
+            return views.TryGetValue(id, out v) ? v : null;
+        }
+        static void Reindex()
+        {
             views.Clear();
             viewsChanged = false;
             foreach (NetworkView x in SceneViews())
                 if (x.viewID != NetworkViewID.unassigned) views.TryAdd(x.viewID, x);
-            return views.TryGetValue(id, out v) ? v : null;
+        }
+
+        // ---- observed transforms ----
+        // Each of this peer's views whose observed transform changed since it was last sent sends it on.
+        static void SendStates()
+        {
+            if (!isServer && !isClient) return;
+            if (viewsChanged) Reindex();
+            foreach (KeyValuePair<NetworkViewID, NetworkView> p in views)
+            {
+                NetworkView v = p.Value;
+                if (v == null || v.viewID != p.Key || !v.isMine || !(v.observed is Transform t) || !v.enabled || !v.gameObject.activeInHierarchy
+                    || v.stateSynchronization == NetworkStateSynchronization.Off) continue;
+                byte[] frame = new State { view = p.Key, position = t.localPosition, rotation = t.localRotation, scale = t.localScale }.Frame();
+                if (states.TryGetValue(p.Key, out var last) && last.view == v && last.frame.AsSpan().SequenceEqual(frame)) continue;
+                Pass(v, frame, null);
+            }
+        }
+        // A peer's state is set on the view's observed transform here; the server passes it on.
+        static void Observe(NetworkView v, State state, Connection from)
+        {
+            if (v.isMine || !(v.observed is Transform t)) return;
+            t.localPosition = state.position;
+            t.localRotation = state.rotation;
+            t.localScale = state.scale;
+            if (isServer) Pass(v, state.Frame(), from);
+        }
+        // Keeps the view's last state and sends it: a client's to the server, the server's to each loaded client but `from`.
+        static void Pass(NetworkView v, byte[] frame, Connection from)
+        {
+            states[v.viewID] = (v, frame);
+            if (isClient) server.Send(frame);
+            else foreach (Connection c in Joined()) if (c != from && c.ready) c.Send(frame);
         }
         // Runs `run` on the view now, or once it exists (keeping the order of messages for that view).
         static void OnView(NetworkViewID id, Action<NetworkView> run, string what)
