@@ -12,6 +12,8 @@ public class VoiceTests
         string talk = "key " + USpeaker.TalkKey + " 1";
         other.Type(talk);
         Assert.True(TestGame.RunPaced(() => speaking.speakersObject.activeSelf && speaking.speakingLabel.text.Contains(other.player.name), 20f), "a team-mate hears");
+        // Its voice comes at the pace it is recorded, so the panel may blink off between two pieces: the talking lasts 1 s.
+        TestGame.RunPaced(() => false, 1f);
         Assert.True(TestGame.RunPaced(() => !speaking.speakersObject.activeSelf, 5f), "and no more once the talking stops");
 
         GameObject.Find("Button - Team 1").SendMessage("OnClick");
