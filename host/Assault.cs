@@ -283,6 +283,8 @@ namespace GameHost
             return t;
         }
 
+        // Its gun, the BotGunner that fires it and the FlagshipTurret ranking its targets are put on
+        // with the ships' seats (Ships.cs, TurretGun).
         static Transform Turret()
         {
             return Station("Turret", 20f, 1500f, ShipType.TURRET, ShipClass.CORVETTE).transform;

@@ -1,8 +1,8 @@
 // The Assault level's ships and what goes with them, as blank placeholders carrying the game's
 // components: the eleven ships TeamUI.LookupShipPrefab hands out, with their seats, cameras, weapons,
-// shields, weak points and flight values; the collector CollectorGenerator launches; the projectiles
-// per team that WeaponSelector gives out; the missiles, mines, pulses and kinetic rounds the weapons
-// fire; the trails, the death camera and the abilities TeamUI names.
+// shields, weak points and flight values; the collector CollectorGenerator launches; the gun of the
+// bases' turrets; the projectiles per team that WeaponSelector gives out; the missiles, mines, pulses
+// and kinetic rounds the weapons fire; the trails, the death camera and the abilities TeamUI names.
 //
 // Layers, as the scripts' masks and GameRules' collision matrix use them: ships, hulls, shields and
 // mines on 0; missiles and the trigger volumes that rays should pass (shield and mine triggers, like
@@ -107,6 +107,7 @@ namespace GameHost
                 t.carrier = Carrier(a);
 
                 s.rules.basePrefab.GetComponent<CollectorGenerator>().collectorPrefab = Collector();
+                TurretGun(a, s.rules.basePrefab.Find("Turret Spawner 1").GetComponent<TurretSpawner>().turretPrefab);
             }
 
             // ---- flight values per class ----
@@ -406,6 +407,29 @@ namespace GameHost
                 controller.weaponOne = beam;
                 Cam("ThirdCam", t, new Vector3(0f, 20f, -60f));
                 return t;
+            }
+
+            // A base's turret (Assault.cs): one gun that its BotGunner turns and fires with nobody in
+            // it (seat -1), taking the targets its FlagshipTurret ranks first.
+            static void TurretGun(Armory a, Transform turret)
+            {
+                FlagshipTurret ranks = turret.gameObject.AddComponent<FlagshipTurret>();
+                ranks.fighterPriority = 1;
+                ranks.corvPriority = 2;
+                ranks.frigatePriority = 3;
+                ranks.capPriority = 4;
+                ranks.flagPriority = 5;
+                Ship s = new Ship { go = turret.gameObject, t = turret, info = turret.GetComponent<ShipInfo>(), radius = turret.GetComponent<SphereCollider>().radius, armory = a };
+                s.ship = s;
+                Station seat = Gunner(s, 1);
+                seat.gunner.leftLimit = seat.gunner.rightLimit = 180f;   // all round: its sector lies on every side
+                seat.gunner.upLimit = seat.gunner.downLimit = 80f;
+                ProjectileLauncher gun = Launcher(seat.go, seat, ProjectileType.MEDIUM_BULLET, "Medium Turret", new Vector3(-1.5f, 0f, 4f), new Vector3(1.5f, 0f, 4f));
+                gun.recoilMagnitude = 0f;   // a gun on a fixed mount does not kick off its aim
+                Arm(seat, gun, null);
+                BotGunner bot = seat.go.AddComponent<BotGunner>();
+                bot.targetControls = seat.controls;
+                bot.mySeat = -1;
             }
 
             // ---- the parts of a ship ----

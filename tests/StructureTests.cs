@@ -38,4 +38,21 @@ public class StructureTests
         ship.transform.position = sensor.transform.position + new Vector3(0f, 200f, 0f);
         Assert.True(TestGame.RunUntil(() => level.targetInfo.otherTargets.Values.Any(d => d.target == sensor.transform), 12f), "the sweep marked the station");
     }
+
+    // A red turret with a blue corvette and a blue fighter beside it, both off its rest line.
+    [Fact]
+    public void ABaseTurretTurnsToTheEnemyItRanksFirstAndHitsIt()
+    {
+        AssaultScene level = TestServer.Host();
+        Assert.True(TestGame.RunUntil(() => TestGame.All<FlagshipTurret>().Any(t => t.GetComponent<ShipInfo>().team == 2), 30f));
+        Transform turret = TestGame.All<FlagshipTurret>().First(t => t.GetComponent<ShipInfo>().team == 2).transform;
+        BotGunner gunner = turret.GetComponentInChildren<BotGunner>();
+        Vector3 outward = (turret.position - TestRound.Base(2).transform.position).normalized;
+        ShipInfo corvette = TestServer.Ship(level.teamUI.lightCorv, 1, turret.position + outward * 300f, Quaternion.identity);
+        ShipInfo fighter = TestServer.Ship(level.teamUI.interceptor, 1, turret.position + outward * 400f + turret.up * 100f, Quaternion.identity);
+        Assert.True(TestGame.RunUntil(() => gunner.target == fighter.transform, 10f), "it took the fighter");
+        Assert.True(TestGame.RunUntil(() => fighter.hitPoints < fighter.maxHitpoints, 10f), "the fighter was hit");
+        Assert.True(Vector3.Angle(gunner.transform.forward, fighter.transform.position - gunner.transform.position) < 10f, "it turned to it");
+        Assert.Equal(corvette.maxHitpoints, corvette.hitPoints);
+    }
 }
