@@ -214,6 +214,7 @@ namespace GameHost
                 repair.effectPrefab = beam.transform;
                 SphereCollider zone = Obj("RepairZone", go.transform, typeof(SphereCollider)).GetComponent<SphereCollider>();
                 zone.isTrigger = true;
+                zone.gameObject.layer = 8;
                 zone.radius = repair.triggerRadius;
             }
             else if (f is HyperStructure hyper)

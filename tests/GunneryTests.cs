@@ -48,6 +48,7 @@ public class LockTests
         AssaultScene level = TestServer.Host();
         ShipInfo mine = GunneryTests.Aboard(level, level.teamUI.interceptor, 0);
         ShipInfo enemy = TestServer.Ship(level.teamUI.interceptor, 2, GunneryTests.Far + new Vector3(0f, 0f, 400f), Quaternion.identity);
+        TestServer.Ship(level.rules.repairPrefab, 2, GunneryTests.Far + new Vector3(0f, 0f, 700f), Quaternion.identity);
         TestGame.Press("SwitchWeapons", 0.1f);
         Assert.True(mine.transform.Find("Weapon 2").GetComponent<GuidedMissiles>().armed);
         TestGame.Press("SelectTarget", 0.1f);
