@@ -67,7 +67,8 @@ public class Ast_moveThisAdvanced : MonoBehaviour
         translationSpeedZ += Time.deltaTime * forceZ;
         
         // dampening
-        dampeningTime += Time.deltaTime;
+        // each frame takes its share of the second towards the speed dampened for a whole second
+        dampeningTime = Time.deltaTime;
         dampeningTargetAtNextSecond = translationSpeedX * dampening;
         translationSpeedX = Mathf.Lerp(translationSpeedX, dampeningTargetAtNextSecond, dampeningTime);
         

@@ -125,7 +125,7 @@ public class CastlesNetworkInit : MonoBehaviour
 		
 		bool colorNotUsed = true;
 		
-		// A colour that is already taken is replaced by green.
+		// A colour that is already taken is replaced by the first free one of the colour choices.
 		foreach (CastlePlayer p in playerList) {
 			if (newPlayerColor == p.color)
 				colorNotUsed = false;
@@ -139,8 +139,18 @@ public class CastlesNetworkInit : MonoBehaviour
 		if (colorNotUsed)
 			newPlayer.color = newPlayerColor;
 		else {
-			Debug.Log ("Requested color already in use, giving player default color");
+			Debug.Log ("Requested color already in use, giving player a free color");
 			newPlayer.color = Color.green;
+			foreach (Color free in new Color[] {Color.green, Color.yellow, Color.black, Color.grey}) {
+				colorNotUsed = true;
+				foreach (CastlePlayer p in playerList)
+					if (free == p.color)
+						colorNotUsed = false;
+				if (colorNotUsed) {
+					newPlayer.color = free;
+					break;
+				}
+			}
 		}
 		newPlayer.name = name;
 		

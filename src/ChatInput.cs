@@ -18,7 +18,7 @@ public class ChatInput : MonoBehaviour {
 		if(message.Length > 0){
 			int messageTypeCast = (int)currentType;
 	        if (Network.isServer)
-	            chatPanel.SendChat(message, pManager.GetLocalId(), messageTypeCast, Network.isServer);
+	            chatPanel.SendChat(message, pManager.GetLocalId(), messageTypeCast, Network.isServer, new NetworkMessageInfo());
 	    	else
 	            chatPanel.networkView.RPC("SendChat", RPCMode.Server, message, pManager.GetLocalId(), messageTypeCast, Network.isServer);
 	        myInput.text = string.Empty;

@@ -103,7 +103,10 @@ public class ChatPanel : MonoBehaviour {
 	}
 	
 	[RPC]
-	public virtual void SendChat(string line, int playerId, int mType, bool isServer){
+	public virtual void SendChat(string line, int playerId, int mType, bool isServer, NetworkMessageInfo info){
+		// a sender speaks only as its own player, and only the server as the server
+		if(pManager.LookupPlayerWithoutTeam(playerId).player != info.sender || (isServer && info.sender != Network.player))
+			return;
 		List<PlayerData> playerList = new List<PlayerData>();
 		if(mType == 2){
 			// null when the sender is not aboard a ship: nobody gets it

@@ -125,7 +125,7 @@ public class CreateDedicatedServer : MonoBehaviour
         int serverMaxPlayer = 0;
         if (null == serverProperties)
             Debug.Log("serverProperties.txt not found or not readable");
-        else
+        else try
         {
             char EQUALS = '='; // splits key and value in serverProperties.txt
             // Value is the text between the first and second '='.
@@ -157,10 +157,11 @@ public class CreateDedicatedServer : MonoBehaviour
             PlayerPrefs.SetInt("ServerStartingRes", serverStartingRes);
             PlayerPrefs.SetInt("DefaultBots", serverDefaultBots);
         }
+        // A file that is short or lacks a separator throws above; it is closed all the same.
+        finally { serverProperties.Close(); }
         // Without the file no server is started.
         if (null == serverProperties)
             return;
-        serverProperties.Close();
 
         //fire up server
         string finalGameName = gameName + "-" + versionLabel.text;

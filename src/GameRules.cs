@@ -357,16 +357,14 @@ public class GameRules : MonoBehaviour {
 		
 		if(sectorType == SectorType.GRAV_WELL)
 		{
-			// Random.value is below 1 and the cast truncates, so with Length - 1 the last entry is
-			// never chosen; with 4 items the index is 0, 1 or 2. A single-item array always yields
-			// index 0.
-			itemIndex = (int)(Random.value * (gravResourceItems.Length - 1));
+			// Range with int bounds excludes the max, so every entry can be chosen.
+			itemIndex = Random.Range(0, gravResourceItems.Length);
 			item = gravResourceItems[itemIndex];
 		}
 		else
 		{
-			// Same range as the grav-well pick above: the last resource item is never selected.
-			itemIndex = (int)(Random.value * (resourceItems.Length - 1));
+			// Same range as the grav-well pick above.
+			itemIndex = Random.Range(0, resourceItems.Length);
 			item = resourceItems[itemIndex];
 		}
 		

@@ -3,9 +3,9 @@ using UnityEngine;
 public class LoadMainMenu : MonoBehaviour {
 
 	public virtual void OnClick () {
-		Network.Disconnect();
 		if(Network.isServer)
 			MasterServer.UnregisterHost();
+		Network.Disconnect();
 		Application.LoadLevel("MainMenu");
 	}
 }

@@ -82,7 +82,7 @@ public class PlayerController : MonoBehaviour {
 			if(thrustInput != lastThrustInput || yawInput != lastYawInput || rollInput != lastRollInput || pitchInput != lastPitchInput || fire1 != lastFire1 || ascend != lastAscend || strafeInput != lastStrafe || hyper != lastHyper) {
 				// Applying locally first and then sending to the server means the server itself
 				// applies input directly and never RPCs to itself.
-				if(!object.Equals(networkView, NetworkViewID.unassigned) && sendControls) {
+				if(networkView.viewID != NetworkViewID.unassigned && sendControls) {
 					SendUserInput(yawInput, thrustInput, rollInput, pitchInput, fire1, ascend, hyper, strafeInput);
 					if(!Network.isServer) {
 						networkView.RPC("SendUserInput", RPCMode.Server, yawInput, thrustInput, rollInput, pitchInput, fire1, ascend, hyper, strafeInput);

@@ -457,7 +457,7 @@ public class PlayerManager : MonoBehaviour{
 		PlayerData info = LookupPlayerWithoutTeam(localId);
 		if(newName != info.name){
 			if(Network.isServer){
-				UpdatePart(localId, newName, localTeam, true);
+				UpdatePart(localId, newName, localTeam, true, new NetworkMessageInfo());
 			}
 			else {
 				networkView.RPC("UpdatePart", RPCMode.Server, localId, newName, localTeam, true);
@@ -474,7 +474,7 @@ public class PlayerManager : MonoBehaviour{
 		Network.Instantiate(uSpeakSenderPrefab, Vector3.zero, Quaternion.identity, 0);
 		
 		if(Network.isServer){
-			UpdatePart(localId, myName, localTeam, false);
+			UpdatePart(localId, myName, localTeam, false, new NetworkMessageInfo());
 		}
 		else {
 			networkView.RPC("UpdatePart", RPCMode.Server, localId, myName, localTeam, false);
@@ -494,7 +494,9 @@ public class PlayerManager : MonoBehaviour{
 	}
 	
 	[RPC]
-	public void UpdatePart(int id, string myName, int teamNum, bool nameChange){
+	public void UpdatePart(int id, string myName, int teamNum, bool nameChange, NetworkMessageInfo senderInfo){
+		//only the player's own connection may change it
+		if(LookupPlayerWithoutTeam(id).player != senderInfo.sender) return;
 		myName = CheckName(myName, id);
 		List<PlayerData> teamPlayerInfo = null;
 		int kills = 0, score = 0, deaths = 0;
@@ -698,7 +700,7 @@ public class PlayerManager : MonoBehaviour{
 	public void JoinTeam(int team){
 		Debug.Log("JoinTeam " + team);
 		if(Network.isServer){
-			RequestTeamMove(localId, localTeam, team);
+			RequestTeamMove(localId, localTeam, team, new NetworkMessageInfo());
 		}
 		else{
 			networkView.RPC("RequestTeamMove", RPCMode.Server, localId, localTeam, team);
@@ -706,8 +708,9 @@ public class PlayerManager : MonoBehaviour{
 	}
 	
 	[RPC]
-	public void RequestTeamMove(int player, int fromTeam, int toTeam){
+	public void RequestTeamMove(int player, int fromTeam, int toTeam, NetworkMessageInfo info){
 		PlayerData requester=LookupPlayerWithoutTeam(player);
+		if(requester.player != info.sender) return;
 		bool move = false;
 		
 		if(toTeam==0){
@@ -737,7 +740,8 @@ public class PlayerManager : MonoBehaviour{
 		}
 		
 		if(move){
-			networkView.RPC("MovePlayer", RPCMode.AllBuffered, player, fromTeam, toTeam);
+			//the server's record of the team, as the requester's may not have had the last move yet
+			networkView.RPC("MovePlayer", RPCMode.AllBuffered, player, requester.team, toTeam);
 		}
 		else {
 			if(Network.player!=requester.player){
@@ -834,7 +838,7 @@ public class PlayerManager : MonoBehaviour{
 	
 	public void TryAbandonShip(){
 		if(Network.isServer){
-			RequestAbandonShip(this.localId, this.localTeam);
+			RequestAbandonShip(this.localId, this.localTeam, new NetworkMessageInfo());
 		}
 		else {
 			networkView.RPC("RequestAbandonShip", RPCMode.Server, this.localId, this.localTeam);
@@ -842,8 +846,10 @@ public class PlayerManager : MonoBehaviour{
 	}
 	
 	[RPC]
-	public void RequestAbandonShip(int player, int team){
-		networkView.RPC("AbandonShip", RPCMode.AllBuffered, player, team);
+	public void RequestAbandonShip(int player, int team, NetworkMessageInfo info){
+		PlayerData requester=LookupPlayerWithoutTeam(player);
+		if(requester.player != info.sender) return;
+		networkView.RPC("AbandonShip", RPCMode.AllBuffered, player, requester.team);
 	}
 	
 	[RPC]

@@ -34,12 +34,12 @@ public class ServerElement : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Does nothing until SetConnectionData has run. The comment field is used both as the mode
+	/// Does nothing until SetConnectionData has run, or for a full server. The comment field is used both as the mode
 	/// label and as the level to load.
 	/// </summary>
 	public virtual void OnClick()
 	{
-		if (connectionData != null)
+		if (connectionData != null && !full)
 		{
 			Debug.Log(RuntimeServices.op_Addition("Trying to connect to: ", connectionData.gameName));
 			Network.Connect(connectionData);

@@ -121,13 +121,13 @@ public class WaterSpume : MonoBehaviour
                 uvs[n * 4 + 1] = new Vector2(1, 0);
                 uvs[n * 4 + 2] = new Vector2(1, 1);
                 uvs[n * 4 + 3] = new Vector2(0, 1);
-                // Two triangles, 0-1-2 and 2-0-3, cover the quad.
+                // Two triangles, 0-1-2 and 2-3-0, wound the same way, cover the quad.
                 tris[n * 6 + 0] = n * 4 + 0;
                 tris[n * 6 + 1] = n * 4 + 1;
                 tris[n * 6 + 2] = n * 4 + 2;
                 tris[n * 6 + 3] = n * 4 + 2;
-                tris[n * 6 + 4] = n * 4 + 0;
-                tris[n * 6 + 5] = n * 4 + 3;
+                tris[n * 6 + 4] = n * 4 + 3;
+                tris[n * 6 + 5] = n * 4 + 0;
                 n += 1;
             }
     

@@ -40,4 +40,14 @@ public class RoundTests
         Assert.True(level.rules.waitingLabel.gameObject.activeSelf);
         Assert.Equal(1, level.pManager.team1Score + level.pManager.team2Score);
     }
+
+    [Fact]
+    public void EachResourceItemCanBeASectorsResource()
+    {
+        TestRound.Dedicated(bots: 0, sectors: 6);
+        Assert.True(TestGame.RunUntil(() => TestGame.All<SectorObjects>().Length == 6, 10f));
+        Host.Run(0.5f);
+        string[] resources = TestGame.All<SectorObjects>().Select(s => ((Transform)s.objects[0]).name).ToArray();
+        Assert.Contains(resources, r => r.StartsWith("Resource Ore") || r.StartsWith("Grav Resource Large"));
+    }
 }

@@ -45,6 +45,25 @@ public class SampleTests
         finally { server.Kill(); server.WaitForExit(); }
     }
 
+    // Two joiners both keep the colour choice's first entry, green: the second is given a free one.
+    [Fact]
+    public void AColourAlreadyTakenIsReplacedByAFreeOne()
+    {
+        Load("Castles");
+        CastlesNetworkInit init = GameObject.Find("Castles").GetComponent<CastlesNetworkInit>();
+        init.maxPlayers = 3;
+        TestGame.RunPaced(() => Network.isServer, 5f);
+        StringWriter log = new StringWriter();
+        using Process first = TestGame.Peer(log, "--seconds", "60", "--data", TestGame.Folder, "--level", "Castles", "--connect", "127.0.0.1");
+        using Process second = TestGame.Peer(log, "--seconds", "60", "--data", TestGame.Folder, "--level", "Castles", "--connect", "127.0.0.1");
+        try
+        {
+            Assert.True(TestGame.RunPaced(() => init.playerList.length == 3, 30f), "both joined");
+            Assert.Equal(new[] { Color.yellow, Color.green, Color.black }, init.playerList.Cast<CastlePlayer>().Select(p => p.color));
+        }
+        finally { first.Kill(); first.WaitForExit(); second.Kill(); second.WaitForExit(); }
+    }
+
     [Fact]
     public void TheOtherPeerPlaysThePersonsClip()
     {
@@ -78,5 +97,25 @@ public class SampleTests
         GameObject.Find("Restart").SendMessage("OnMouseDown");
         Host.Step();
         Assert.True(boss == null && GameObject.Find("Boss") != null && GameObject.Find("Asteroid 3") != null, "the level was loaded again");
+    }
+
+    // A dampening of a half per second slows an asteroid per second, not per frame once a second has
+    // gone; and each foam quad's two triangles face the same way.
+    [Fact]
+    public void AsteroidDampeningIsPerSecondAndFoamQuadsFaceOneWay()
+    {
+        Load("Main (JS)");
+        Ast_moveThisAdvanced asteroid = GameObject.Find("Asteroid 2").GetComponent<Ast_moveThisAdvanced>();
+        asteroid.dampening = 0.5f;
+        Host.Run(3f);
+        Assert.InRange(asteroid.translationSpeedY, 0.15f, 0.3f);
+        Mesh foam = GameObject.Find("Water").GetComponent<MeshFilter>().mesh;
+        Assert.NotEmpty(foam.triangles);
+        float[] facing = Enumerable.Range(0, foam.triangles.Length / 3).Select(t =>
+        {
+            Vector3 a = foam.vertices[foam.triangles[t * 3]], b = foam.vertices[foam.triangles[t * 3 + 1]], c = foam.vertices[foam.triangles[t * 3 + 2]];
+            return Mathf.Sign(Vector3.Cross(b - a, c - a).y);
+        }).ToArray();
+        Assert.All(facing, f => Assert.Equal(facing[0], f));
     }
 }

@@ -124,4 +124,31 @@ public class SeatTests
 		Assert.True(gone, "its row went");
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
+
+	// A joined player who picks the blue team and then spectating before the first move has come back.
+	[Fact]
+	public void ASecondTeamChoiceBeforeTheFirstMoveArrivesStillMovesThePlayer()
+	{
+		TestGame.MainMenu(false);
+		File.WriteAllText(Path.Combine(TestGame.Folder, "serverProperties.txt"), TestGame.Properties(TestGame.Port, bots: 2, sectors: 3));
+		using System.Diagnostics.Process server = TestGame.Peer(new StringWriter(), "--dedicated", "--seconds", "120", "--data", TestGame.Folder);
+		try
+		{
+			Assert.True(TestGame.RunPaced(() => { MasterServer.RequestHostList("BattleOfTauCeti-" + Levels.Version); return MasterServer.PollHostList().Length > 0; }, 60f), "the server is up");
+			Levels.Menu.quickJoin.remotePort = TestGame.Port;
+			Levels.Menu.quickJoin.SendMessage("OnClick");
+			Assert.True(TestGame.RunPaced(() => Levels.Assault != null && Levels.Assault.pManager.GetLocalId() > 0 && GameObject.Find("Button - Team 1") != null, 30f), "joined");
+			PlayerManager p = Levels.Assault.pManager;
+			Assert.True(TestGame.RunPaced(() => p.specPlayerInfo.Any(d => d.playerId == p.GetLocalId()), 10f), "listed");
+			GameObject blue = GameObject.Find("Button - Team 1"), spectate = GameObject.Find("Button - Spectate");
+			blue.SendMessage("OnClick");
+			blue.transform.parent.gameObject.SetActive(true);
+			spectate.SendMessage("OnClick");
+			TestGame.RunPaced(() => false, 3f);
+			Assert.Contains(p.specPlayerInfo, d => d != null && d.playerId == p.GetLocalId());
+			Assert.DoesNotContain(p.teamOnePlayerInfo, d => d.playerId == p.GetLocalId());
+			Assert.DoesNotContain(null, p.specPlayerInfo);
+		}
+		finally { server.Kill(); server.WaitForExit(); }
+	}
 }
