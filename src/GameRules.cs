@@ -572,13 +572,13 @@ public class GameRules : MonoBehaviour {
 		if(Mathf.RoundToInt(Random.value * 20) == 1)
 		{
 			int itemIndex =
-				(int)(Random.value * rareAsteroidPrefabs.Length);
+				Random.Range(0, rareAsteroidPrefabs.Length);
 			asteroidItem = rareAsteroidPrefabs[itemIndex];
 		}
 		else
 		{
 			int itemIndex =
-				(int)(Random.value * asteroidPrefabs.Length);
+				Random.Range(0, asteroidPrefabs.Length);
 			asteroidItem = asteroidPrefabs[itemIndex];
 		}
 		
@@ -719,7 +719,7 @@ public class GameRules : MonoBehaviour {
 		
 		// Picks a random unused name index; once every name has been used, "Broken" is returned,
 		// so the recursion ends while a free index remains.
-		int index = (int)(Random.value * sectorNames.Length);
+		int index = Random.Range(0, sectorNames.Length);
 		
 		//if we fail to find a name, it will clog forever
 		//be safe, and assume failure if trying to use a name more
