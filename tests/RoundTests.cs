@@ -50,4 +50,20 @@ public class RoundTests
         string[] resources = TestGame.All<SectorObjects>().Select(s => ((Transform)s.objects[0]).name).ToArray();
         Assert.Contains(resources, r => r.StartsWith("Resource Ore") || r.StartsWith("Grav Resource Large"));
     }
+
+    [Fact]
+    public void TheWinningTeamsPlayerSeesTheWinSprite()
+    {
+        AssaultScene level = TestServer.Host();
+        level.pManager.JoinTeam(2);
+        level.botMaster.SetBots(2);
+        Assert.True(TestGame.RunUntil(() => level.rules.warmUpLabel.gameObject.activeSelf, 10f), "warm-up");
+        Assert.True(TestGame.RunUntil(() => TestRound.GameOn(level), 30f), "game on");
+        Host.Run(2f);
+        ShipInfo flagship = TestRound.Base(1);
+        flagship.ApplyDamage((int)flagship.maxHitpoints * 2, level.pManager.GetLocalId(), "test", flagship.transform.position, Vector3.up, false, false, false, level.pManager.GetLocalId());
+        Assert.True(TestGame.RunUntil(() => level.rules.team2WinsUI.gameObject.activeSelf, 20f), "team 2 won");
+        Assert.True(level.rules.team2WinsUI.Find("Win Sprite").gameObject.activeSelf);
+        Assert.False(level.rules.team2WinsUI.Find("Loss Sprite").gameObject.activeSelf);
+    }
 }
