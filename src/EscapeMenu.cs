@@ -24,8 +24,8 @@ public class EscapeMenu : UnityEngine.MonoBehaviour
       {
         escapePanel.SetActive(false);
         UnityEngine.Screen.lockCursor = true;
-        // Control comes back whenever the menu closes, even if it was never turned off on opening.
-        if ((UnityEngine.Object) this.myController != (UnityEngine.Object) null)
+        // Control comes back on closing only for a living player, as only then did opening stop it.
+        if (teamUI.PlayerAlive() && (UnityEngine.Object) this.myController != (UnityEngine.Object) null)
         {
           (this.myController as UnityEngine.Behaviour).enabled = true;
         }

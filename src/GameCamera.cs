@@ -10,7 +10,7 @@ public class GameCamera : MonoBehaviour
 	
 	public virtual void Start()
 	{
-		// The local pose at startup is what Reset returns to.
+		// The local pose at startup is what ResetPose returns to.
 		localStartPos = transform.localPosition;
 		localStartRot = transform.localRotation;
 		localCurrentPos = localStartPos;
@@ -20,7 +20,7 @@ public class GameCamera : MonoBehaviour
 	/// <summary>
 	/// Snaps the camera back to its starting local pose and syncs the current fields with it.
 	/// </summary>
-	public virtual void Reset()
+	public virtual void ResetPose()
 	{
 		transform.localPosition = localStartPos;
 		transform.localRotation = localStartRot;

@@ -29,7 +29,8 @@ public class MusicEngine : MonoBehaviour {
 				// Battle music plays when both teams hold seats in the sector, or when the sector
 				// is not capturable and is owned by another team.
 				if ((congestionA > 0 && congestionB > 0) || (!currentPilot.currentSector.capturable && currentPilot.currentSector.owner != (currentPilot.transform.GetComponent(typeof(ShipInfo)) as ShipInfo).team)) {
-					if (!currentMusic.isPlaying) {
+					// A track faded out by StopMusic still plays, silently; a new one starts then too.
+					if (!currentMusic.isPlaying || targetVolume == 0) {
 						AudioClip musicClip;
 						// The first track after contact, or after the pilot is lost, comes from
 						// startingMusic. Later tracks come from battleMusic.

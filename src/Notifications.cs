@@ -41,9 +41,9 @@ public class Notifications : UnityEngine.MonoBehaviour
   {
     (notificationLabel as UnityEngine.Behaviour).enabled = true;
     notificationLabel.text = message;
-    // Alpha is sin(2π·t/messageTime), where t is the time shown so far. With 5 s, it peaks at 1
-    // when t = 1.25.
-    float sine = UnityEngine.Mathf.Sin((float) 6.28318548202515 * (1 - ((messageTime - (UnityEngine.Time.time - lastMessage)) / messageTime)));
+    // Alpha is sin(π·t/messageTime), where t is the time shown so far. With 5 s, it peaks at 1
+    // when t = 2.5.
+    float sine = UnityEngine.Mathf.Sin((float) 3.14159274101257 * (1 - ((messageTime - (UnityEngine.Time.time - lastMessage)) / messageTime)));
     UnityEngine.Color c = notificationLabel.color;
     c.a = sine;
     notificationLabel.color = c;

@@ -133,7 +133,7 @@ public class PlayerController : MonoBehaviour {
 						if(cam.name == "ThirdCam") {
 							cam.enabled = true;
 							cam.transform.Find("SpaceParticles").gameObject.SetActive(true);
-							((GameCamera)cam.GetComponent(typeof(GameCamera))).Reset();
+							((GameCamera)cam.GetComponent(typeof(GameCamera))).ResetPose();
 							((CurrentData)GameObject.Find("CurrentData").GetComponent(typeof(CurrentData))).SetCurrentCam(cam);
 						}
 					}

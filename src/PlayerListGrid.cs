@@ -19,7 +19,9 @@ public class PlayerListGrid : MonoBehaviour {
 	public void Populate() {
 		if(transform.childCount > 0) {
 			foreach(Transform child in transform) {
-				// Destroy only takes effect at the end of the frame.
+				// Destroy only takes effect at the end of the frame, so the row is switched off now
+				// for the grid to skip it.
+				child.gameObject.SetActive(false);
 				Destroy(child.gameObject);
 			}
 		}

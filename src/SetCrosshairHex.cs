@@ -18,8 +18,8 @@ public class SetCrosshairHex : MonoBehaviour {
 	
 	public void OnSubmit() {
 		string hexVal = hexInput.text;
-		SetHex(hexVal);
 		dropdown.selection = "Custom";
+		SetHex(hexVal);
 	}
 	
 	public void SetHex(string hex) {

@@ -118,8 +118,9 @@ public class ShipListUpdater : MonoBehaviour
 		foreach (GameObject ship in ships)
 		{
 			ShipInfo shipInfo = ((ShipInfo)(ship.GetComponent(typeof(ShipInfo))));
-			// Only ships of the local team with seats and at least one empty seat are listed.
-			if (((shipInfo.team == teamUI.GetLocalTeam()) && (shipInfo.seats > 0) && (shipInfo.HasEmptySeats())))
+			// Only ships of the local team with seats and at least one empty seat are listed; the
+			// bounds check keeps a full pool from overflowing.
+			if (((shipInfo.team == teamUI.GetLocalTeam()) && (shipInfo.seats > 0) && (shipInfo.HasEmptySeats()) && (listIndex < ((System.Array)(shipList)).Length)))
 			{
 				CreateActiveListedShip(ship.transform);
 			}
@@ -129,8 +130,6 @@ public class ShipListUpdater : MonoBehaviour
 	public virtual void CreateActiveListedShip(Transform ship)
 	{
 		ShipInfo shipInfo = ((ShipInfo)(ship.GetComponent(typeof(ShipInfo))));
-		// No bounds check here, unlike the pending paths: more qualifying ships than pool rows
-		// indexes past shipList.
 		GameObject Button = shipList[listIndex];
 		listIndex++;
 		Button.SetActive(true);
@@ -291,8 +290,8 @@ public class ShipListUpdater : MonoBehaviour
 			if ((id == pManager.GetLocalId()))
 			{
 				seatButton.defaultColor = Color.green;
-				// Seat 0 is the pilot seat; sitting in it is what enables Launch.
-				if ((seatNum == 0))
+				// Seat 0 is the pilot seat; sitting in it on a pending ship is what enables Launch.
+				if (((seatNum == 0) && !activeShip))
 				{
 					SetClickable(true, launchButton);
 				}

@@ -130,7 +130,7 @@ public class SpectatorCamera : MonoBehaviour
 						shipIndex = ((SectorControl)this.sectors[this.currentSectorIndex].GetComponent(typeof(SectorControl))).ships.IndexOf(this.currentShip);
 						shipIndex--;
 						this.currentShip = null;
-						if (shipIndex >= 0 && !this.currentShip)
+						while (shipIndex >= 0 && !this.currentShip)
 						{
 							this.currentShip = ((SectorControl)this.sectors[this.currentSectorIndex].GetComponent(typeof(SectorControl))).ships[shipIndex];
 							shipIndex--;

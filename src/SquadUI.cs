@@ -177,6 +177,8 @@ public class SquadUI : MonoBehaviour
 		
 		foreach(SquadInfo squad in squads)
 		{
+			//a player is in one squad at a time, and once in it
+			squad.players.Remove(p);
 			if(squad.id == id)
 			{
 				squad.players.Add(p);
@@ -267,7 +269,8 @@ public class SquadUI : MonoBehaviour
 		    	for(int seat = 0; seat < players.Length; seat++)
 		    	{
 		    		tn = (ShipInfo)g.GetComponent(typeof(ShipInfo));
-		    		tn.AddPlayer(players[seat], seat);
+		    		if(players[seat] != -1)
+		    			tn.AddPlayer(players[seat], seat);
 		    	}
 		    	break;
 	    	}
@@ -301,11 +304,7 @@ public class SquadUI : MonoBehaviour
 				Debug.Log("InitShip RPC");
 				
 				//create telemetry string for RPC
-				int[] players = new int[ship.players.Count];
-				foreach(int pos in ship.players.Keys)
-				{
-					players[pos] = ship.players[pos];
-				}
+				int[] players = DataUtils.GetIntArrayFromDictionary(ship.players, ((ShipInfo)gameObj.GetComponent(typeof(ShipInfo))).seats);
 				
 				//init each players on server and clients
 				networkView.RPC("InitShip", RPCMode.AllBuffered, nView.viewID, team, players);
@@ -319,9 +318,19 @@ public class SquadUI : MonoBehaviour
 					nView.RPC("InitSeat", temp.player, seat, 0, ship.players[seat]);
 					info.InitSeat(seat, 0, ship.players[seat]);
 				}
+				
+				//a launched ship is no longer pending, on the server and clients
+				networkView.RPC("RemovePendingShip", RPCMode.AllBuffered, shipId);
+				break;
 			}
 		}
 	
+	}
+	
+	[RPC]
+	public virtual void RemovePendingShip(int shipId)
+	{
+		pendingShips.RemoveAll(ship => ship.id == shipId);
 	}
 	
 	public virtual void ShowShipMenu()

@@ -34,13 +34,13 @@ public class TargetData : MonoBehaviour {
 	}
 
 	public virtual void Start(){
-		tempRate = myAlpha * Time.deltaTime / fadeTime;
+		tempRate = myAlpha / fadeTime;
 		spawnTime = Time.time;
 	}
 
 	public virtual void Update(){
 		if(temporary && Time.time - spawnTime > tempTime - fadeTime){
-			myAlpha -= tempRate;
+			myAlpha -= tempRate * Time.deltaTime;
 			SetAlpha(myAlpha);
 			if(!(myAlpha > 0))
 				deleteMe = true;

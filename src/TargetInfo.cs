@@ -151,6 +151,15 @@ public class TargetInfo : MonoBehaviour
 					// Weak-point markers shrink with distance: 500 m gives scale 1, 250 m gives 2.
 					data.weakPoints[i].transform.localScale = new Vector3(500/distFloat, 500/distFloat, 500/distFloat);
 				}
+				else
+				{
+					// Parked off screen like the main marker.
+					pos = data.weakPoints[i].transform.position;
+					pos.x = playerCam.GetScreenWidth() * 2.0f * 
+						playerCam.GetScreenWidth() / playerCam.GetScreenHeight();
+					pos.y = playerCam.GetScreenHeight() * 2;
+					data.weakPoints[i].transform.position = pos;
+				}
 			}
 		}
 	}
@@ -325,21 +334,19 @@ public class TargetInfo : MonoBehaviour
 		bool raySearch = false;
 		int team = teamUI.GetLocalTeam();
 		
-		if(Time.time - lastSearch >= searchDelay)
+		// Dust clouds and enemy sensor jamming block locking on every press; no search is made,
+		// and the fail sound plays at most once per searchDelay.
+		if(mySector.type == SectorType.DUST_CLOUD ||
+			(mySector != null && mySector.sensorJamTeam1.Count > 0 && team == 1) ||
+			(mySector != null && mySector.sensorJamTeam2.Count > 0 && team == 2))
 		{
-			// Dust clouds and enemy sensor jamming block locking; the fail sound plays and no
-			// search is made.
-			if(mySector.type == SectorType.DUST_CLOUD ||
-				(mySector != null && mySector.sensorJamTeam1.Count > 0 && team == 1) ||
-				(mySector != null && mySector.sensorJamTeam2.Count > 0 && team == 2))
-			{
+			if(Time.time - lastSearch >= searchDelay)
 				DataUtils.PlayClipAt(targetFailAudio.clip, seatCam.transform.position, 0);
-				return;
-			}
-			else
-			{
-				DataUtils.PlayClipAt(targetAudio.clip, seatCam.transform.position, 0);			
-			}
+			return;
+		}
+		else if(Time.time - lastSearch >= searchDelay)
+		{
+			DataUtils.PlayClipAt(targetAudio.clip, seatCam.transform.position, 0);			
 		}
 		
 		Vector3 fwd = seatCam.transform.TransformDirection(Vector3.forward);
@@ -611,14 +618,13 @@ public class TargetInfo : MonoBehaviour
 		otherTargets.Add(playerId, targetData);
 		
 		Camera seatCam = currentData.seatCam;
-		// The stored volume drops by a factor of ten on every shared lock, and the clip plays at a
-		// hundredth of it.
-		targetAudio.volume = targetAudio.volume * 0.1f;
+		// The clip plays at a hundredth of the stored volume, which is left as it is.
+		float lockVolume = targetAudio.volume * 0.1f;
 		DataUtils.PlayClipAt(
 			targetAudio.clip, 
 			seatCam.transform.position,
 			0,
-			targetAudio.volume * 0.1f);
+			lockVolume * 0.1f);
 	}
 	
 	/// <summary>

@@ -404,7 +404,7 @@ public class TeamUI : MonoBehaviour {
 				
 				PlayerData requPlayer = pManager.LookupPlayerId(player, info.team);
 				
-				if(info.GetPlayers() == null || info.GetPlayers().ContainsKey(seat)){
+				if(info.GetPlayers() != null && info.GetPlayers().ContainsKey(seat)){
 					if(requPlayer.res >= info.gunnerCost){
 						
 						PlayerData oldPlayer = pManager.LookupPlayerWithoutTeam(info.GetPlayers()[seat]);

@@ -61,6 +61,26 @@ public class LockTests
         Assert.Same(enemy.transform, missile.missileTarget);
         Assert.True(TestGame.RunUntil(() => enemy.hitPoints < enemy.maxHitpoints, 5f), "the missile hit");
     }
+
+    // A locked corvette goes behind the camera; a crewmate shares locks twice.
+    [Fact]
+    public void ALockBehindTheCameraParksItsWeakPointsAndSharedLocksKeepTheirVolume()
+    {
+        AssaultScene level = TestServer.Host();
+        GunneryTests.Aboard(level, level.teamUI.interceptor, 0);
+        ShipInfo enemy = TestServer.Ship(level.teamUI.lightCorv, 2, GunneryTests.Far + new Vector3(0f, 0f, 400f), Quaternion.identity);
+        TestGame.Press("SelectTarget", 0.1f);
+        TargetData data = level.targetInfo.myData;
+        Assert.Same(enemy.transform, data.target);
+        Assert.NotEmpty(data.weakPoints);
+        enemy.transform.position = GunneryTests.Far - new Vector3(0f, 0f, 400f);
+        Host.Run(0.1f);
+        Assert.All(data.weakPoints, w => Assert.Equal(data.transform.position.x, w.transform.position.x, 3));
+
+        float volume = level.targetInfo.targetAudio.volume;
+        for (int i = 0; i < 2; i++) level.targetInfo.SetOtherTarget(enemy.networkView.viewID, 77);
+        Assert.Equal(volume, level.targetInfo.targetAudio.volume);
+    }
 }
 
 public class BotGunneryTests

@@ -26,6 +26,20 @@ public class KickTests
     }
 
     [Fact]
+    public void AReopenedPlayersListPutsItsRowAtTheTop()
+    {
+        TestServer.Host();
+        TestGame.Press("Menu");
+        GameObject players = GameObject.Find("Button - Players");
+        players.SendMessage("OnClick");
+        Host.Step();
+        GameObject.Find("Panel - Players").transform.Find("Button - Back").SendMessage("OnClick");
+        players.SendMessage("OnClick");
+        Host.Step();
+        Assert.Equal(0f, TestGame.All<PlayerListPlayer>().Single().transform.localPosition.y);
+    }
+
+    [Fact]
     public void AKickedPlayerIsTakenBackToTheMainMenu()
     {
         using Joiner other = new Joiner(out AssaultScene level);

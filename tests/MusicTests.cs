@@ -24,4 +24,18 @@ public class MusicTests
         Assert.True(level.music.currentMusic.isPlaying);
         Assert.Equal(0.4f, level.music.currentMusic.volume, 4);
     }
+
+    // An enemy comes into the pilot's sector, goes (the music fades out), and another comes.
+    [Fact]
+    public void BattleMusicComesBackWhenCombatResumesAfterAFadeOut()
+    {
+        ShipInfo ship = FlightKeysTests.Launched(out AssaultScene level);
+        Vector3 near = ship.transform.position + ship.transform.forward * 200f;
+        ShipInfo enemy = TestServer.Ship(level.teamUI.interceptor, 1, near, Quaternion.identity);
+        Assert.True(TestGame.RunUntil(() => level.music.currentMusic.isPlaying && level.music.targetVolume > 0, 10f), "battle music");
+        Network.Destroy(enemy.gameObject);
+        Assert.True(TestGame.RunUntil(() => level.music.targetVolume == 0, 10f), "faded out");
+        TestServer.Ship(level.teamUI.interceptor, 1, near, Quaternion.identity);
+        Assert.True(TestGame.RunUntil(() => level.music.targetVolume > 0, 10f), "battle music again");
+    }
 }
