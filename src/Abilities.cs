@@ -28,6 +28,8 @@ public class SensorJammer : MonoBehaviour {
 	private float lastBotCheck;
 
 	public void Start() {
+		// Jam may have run Start already; the engine's own call then changes nothing.
+		if (info) return;
 		// Backdating by one cooldown lets the ability be used at once after spawn, and the HUD
 		// slider starts full.
 		lastUsed = Time.time - cooldown;
@@ -187,7 +189,7 @@ public class SensorStructure : MonoBehaviour {
 		if (Network.isServer) {
 			// Runs every poll seconds (10) on the server and sends every player id aboard
 			// same-team ships in the sector to TargetInfo.Overcharge.
-			if (Time.time - lastCheck > poll) {
+			if (Time.time - lastCheck > poll && pilotControls.currentSector) {
 				List<int> targets = new List<int>();
 				foreach (Transform t in pilotControls.currentSector.ships) {
 					if (t && (t.GetComponent(typeof(ShipInfo)) as ShipInfo).team == info.team) {

@@ -157,7 +157,7 @@ public class BeamCannon : MonoBehaviour
     {
         armed = !armed;
         
-        if(thirdCam.enabled == false)
+        if(!thirdCam || thirdCam.enabled == false)
         {
             TurnOnCrosshair();
         }
@@ -382,7 +382,7 @@ public class BeamCannon : MonoBehaviour
                         StartCoroutine(((MineCollision)((Transform)hit.transform).GetComponent(typeof(MineCollision))).Explode());
                     }
                     else if(((Transform)hit.transform).tag == "Missile" &&
-                        ((ShipInfo)((Transform)hit.transform).GetComponent(typeof(ShipInfo))) != null)
+                        ((MissileCollision)((Transform)hit.transform).GetComponent(typeof(MissileCollision))) != null)
                     {
                         ((MissileCollision)((Transform)hit.transform).GetComponent(typeof(MissileCollision))).Explode();
                     }

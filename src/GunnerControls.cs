@@ -239,8 +239,11 @@ public class GunnerControls : MonoBehaviour {
 		//rotate around the right axis by the pitch input and gunner sensitivity
 		this.transform.RotateAround(this.transform.position, right, pitchInput * pitchSpeed);
 		
-		// forVec and fixedForVec were sampled before the pitch rotation, so this measures the
-		// pitch from before this step's input, not after it.
+		// forVec and fixedForVec are sampled again after the turns, so this step's input is measured.
+		forVec = this.transform.TransformDirection(Vector3.forward);
+		fixedForVec = this.transform.root.InverseTransformDirection(forVec);
+		fixedForVec.y = 0;
+		fixedForVec = this.transform.root.TransformDirection(fixedForVec);
 		forwardAngle = Vector3.Angle(fixedForVec, forVec);
 		float vertDot = Vector3.Dot(up, forVec);
 			

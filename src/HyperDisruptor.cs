@@ -77,7 +77,7 @@ public class HyperDisruptor : MonoBehaviour
 	{
 		if (Network.isServer && Time.time - lastUsed > cooldown  && !pilotControls.hypering)
 		{
-			ShootDisruptor();
+			networkView.RPC("ShootDisruptor", RPCMode.All);
 		}
 	}
 

@@ -91,7 +91,7 @@ public class LockAimer : UnityEngine.MonoBehaviour {
             var shipsInRange = this.shipinfo.FindShipsWithinRange(playerTeam, this.maxLockRange, this.targetFighters, this.targetCorvettes, this.targetFrigates, this.targetCapitals, this.targetMothership, this.targetMissiles);
             // Starting one above the limit means any target inside maxLockAngle can become the
             // first pick.
-            var lowestAngle = this.maxLockAngle + 1;
+            var lowestAngle = this.maxLockAngle + 1f;
             UnityEngine.Transform closestTarget = null;
             if(shipsInRange.Count > 0) {
                 {
@@ -110,15 +110,13 @@ public class LockAimer : UnityEngine.MonoBehaviour {
                                 if(UnityEngine.Physics.Linecast(this.shipCam.transform.position, potentialTarget.position, out hit, this.layerMask)) {
                                     UnityEngine.Debug.DrawLine(this.shipCam.transform.position, hit.transform.position, UnityEngine.Color.red);
                                     if(hit.transform.root == potentialTarget) {
-                                        // The angle is cut to an int, so targets less than a
-                                        // degree apart can tie with the current best.
-                                        lowestAngle = (int)angleFromTarget;
+                                        lowestAngle = angleFromTarget;
                                         closestTarget = potentialTarget;
                                         continue;
                                     }
                                 }
                                 else {
-                                    lowestAngle = (int)angleFromTarget;
+                                    lowestAngle = angleFromTarget;
                                     closestTarget = potentialTarget;
                                     continue;
                                 }

@@ -33,6 +33,7 @@ public class MineCollision : UnityEngine.MonoBehaviour {
     public bool tracking;
     private float proxyPollTime;
     private float lastPoll;
+    private bool exploding;
     public virtual void  Start() {
         if(UnityEngine.Network.isServer) {
             // The returned target is not stored; this call only sets lastSearch.
@@ -135,7 +136,7 @@ public class MineCollision : UnityEngine.MonoBehaviour {
             if(ship && ((Projectile)ship.GetComponent(typeof(Projectile)))) {
                 this.health -= ((Projectile)ship.GetComponent(typeof(Projectile))).damage;
                 if(this.health <= 0) {
-                    // Explode can be started more than once, once for each hit or trigger.
+                    // Explode can be started once for each hit or trigger; only the first goes on.
                     this.StartCoroutine("Explode");
                 }
             }
@@ -146,6 +147,11 @@ public class MineCollision : UnityEngine.MonoBehaviour {
     }
 
     public virtual System.Collections.IEnumerator Explode() {
+        // Only the first start goes on; later hits and trigger steps find it exploding.
+        if(this.exploding) {
+            yield break;
+        }
+        this.exploding = true;
         // Proximity mines wait one second before the blast takes effect.
         if(!(this.tracking)) {
             yield return new UnityEngine.WaitForSeconds(1);

@@ -11,9 +11,9 @@ public class Projectile : MonoBehaviour {
 	public int owner;
 	public int lifeTime = 2;
 	/// <summary>
-	/// Set when the object is created, which fixes the start of both lifeTime and accelDelay.
+	/// Set in Awake, when the object is created, which fixes the start of both lifeTime and accelDelay.
 	/// </summary>
-	private float spawnTime = Time.time;
+	private float spawnTime;
 
 	public bool accel = false;
 	public float accelValue = 1.0f;
@@ -32,6 +32,10 @@ public class Projectile : MonoBehaviour {
 
 	private float collisionDelay = 2.0f;
 	public Collider myCollider;
+
+	public virtual void Awake() {
+		spawnTime = Time.time;
+	}
 
 	public virtual void OnCollisionEnter(Collision collision) {
 		// Hits on ships are ignored here and any other body counts; another projectile deals its

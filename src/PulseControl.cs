@@ -3,7 +3,11 @@ using UnityEngine;
 public class PulseControl: MonoBehaviour{
 	
 	public int lifeTime = 10;
-	private float spawnTime = Time.time;
+	private float spawnTime;
+	
+	public void Awake () {
+		spawnTime = Time.time;
+	}
 	
 	public void FixedUpdate () {
 		// Only do stuff on server

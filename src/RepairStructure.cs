@@ -99,7 +99,7 @@ public class RepairStructure : MonoBehaviour  {
 				Start();
 			// If the mothership's beam exists but no healing happened this step, the beam is
 			// removed.
-			if ( onMother == false && effects.ContainsKey(mothership) ){
+			if ( onMother == false && mothership && effects.ContainsKey(mothership) ){
 				Transform eff = effects[mothership];
 				effects.Remove(mothership);
 				Network.Destroy( eff.networkView.viewID );

@@ -6,9 +6,13 @@ using UnityEngine;
 public class RocketControl: MonoBehaviour{
 	
 	public int lifeTime = 10;
-	private float spawnTime = Time.time;
+	private float spawnTime;
 	private float parentDelay = 1;
 	private float rocketAccel = 1;
+	
+	public void Awake () {
+		spawnTime = Time.time;
+	}
 	
 	public void FixedUpdate () {
 		// Only do stuff on server

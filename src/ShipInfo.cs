@@ -458,7 +458,8 @@ public class ShipInfo : MonoBehaviour {
 				
 				if(hitPoints <= 0)
 					StartCoroutine(ShipExplode(lastEnemy, lastWeapon, false, false));
-			}else if(myShip){
+			}
+			if(myShip){
 				if(breachFadeOut){
 					float alpha = breachLabel.color.a - (Time.fixedDeltaTime / breachFadeTime);
 					Color col = breachLabel.color;
@@ -588,7 +589,7 @@ public class ShipInfo : MonoBehaviour {
 	}
 
 	public virtual int sortSavedDamage(SavedDamage dam1, SavedDamage dam2) {
-		return (int)(dam2.damage - dam1.damage);	
+		return dam2.damage.CompareTo(dam1.damage);	
 	}
 
 	public virtual List<SavedDamage> CreateOrderedSavedDamageList() {
@@ -664,7 +665,7 @@ public class ShipInfo : MonoBehaviour {
 					botMaster.WaitAndSpawnBot(player, team);
 				}
 				
-				managerNetwork.RPC("PlayerDead", RPCMode.All, deathCamNetwork.viewID, (deathCamLength + addedSeconds), player, data.name, team, killer, weapon);
+				managerNetwork.RPC("PlayerDead", RPCMode.All, (deathCamNetwork ? deathCamNetwork : networkView).viewID, (deathCamLength + addedSeconds), player, data.name, team, killer, weapon);
 			}
 		}else{
 			if(!deathCamNetwork) deathCamNetwork = networkView;
@@ -970,6 +971,7 @@ public class ShipInfo : MonoBehaviour {
 				break;
 			default:
 				mat = textureStore.neutralMat;
+				matFleet = textureStore.neutralMat;
 				break;
 		}
 		

@@ -20,7 +20,8 @@ public class TVCollision: MonoBehaviour{
 			PlayerManager pMan = (PlayerManager)(GameObject.Find("PlayerManager").GetComponent(typeof(PlayerManager)));
 			PlayerData pData = pMan.LookupPlayerWithoutTeam(missileOwner);
 			if(!pData.bot){ // If not a bot, sent command to enable missile cam
-				this.networkView.RPC("EnableMissileCam",pData.player);
+				if(Network.player != pData.player) this.networkView.RPC("EnableMissileCam",pData.player);
+				else EnableMissileCam();
 			}
 		}
 	}
@@ -55,7 +56,8 @@ public class TVCollision: MonoBehaviour{
 			PlayerManager pMan = (PlayerManager)(GameObject.Find("PlayerManager").GetComponent(typeof(PlayerManager)));
 			PlayerData pData = pMan.LookupPlayerWithoutTeam(missileOwner);
 			if(!pData.bot){ // If not a bot, sent command to change to gun cam
-				gunControls.networkView.RPC("EnableSeatCam",pData.player);
+				if(Network.player != pData.player) gunControls.networkView.RPC("EnableSeatCam",pData.player);
+				else gunControls.EnableSeatCam();
 			}
 		}
 		// Do nothing with missleCam for client

@@ -13,7 +13,7 @@ public class TVControl: MonoBehaviour{
 	public int thrustPower = 5000;
 	public float maxSpeed = 150;
 	
-	private float spawnTime = Time.time;
+	private float spawnTime;
 	
 	public GunnerControls gunControls;
 	
@@ -28,6 +28,7 @@ public class TVControl: MonoBehaviour{
 	
 	// Use this for initialization
 	public void Start () {
+		spawnTime = Time.time;
 		pMan = (PlayerManager)(GameObject.Find("PlayerManager").GetComponent(typeof(PlayerManager)));
 	}
 	

@@ -45,6 +45,16 @@ public class DeathTests
         Assert.Contains(level.pManager.kills, k => k.killedTeam == victim.team);
         Assert.True(TestGame.RunUntil(() => TestRound.BotShips().Any(s => s.GetPlayers().ContainsValue(botId)), 60f), "the bot flies again");
     }
+
+    [Fact]
+    public void ACrewedShipWithoutADeathCameraIsRemovedWhenDestroyed()
+    {
+        AssaultScene level = TestServer.Host();
+        ShipInfo ship = GunneryTests.Aboard(level, level.teamUI.interceptor, 0);
+        ship.deathCamPrefab = null;
+        ship.ApplyDamage(Mathf.CeilToInt(ship.hitPoints), -1, "test", ship.transform.position, Vector3.up, false, false, false, -1);
+        Assert.True(TestGame.RunUntil(() => ship == null, 15f), "the ship exploded");
+    }
 }
 
 public class WeakPointAndShieldTests

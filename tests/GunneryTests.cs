@@ -38,6 +38,53 @@ public class GunneryTests
         TestGame.Press("SwitchWeapons", 0.1f);
         Assert.True(medium.armed && !light.armed);
     }
+
+    // A gunner's weapon switch, as the server gets it from a beam frigate's player, twice, on a ship with no third-person camera.
+    [Fact]
+    public void SwitchingToAndBackFromABeamOnAShipWithoutAThirdPersonCameraArmsIt()
+    {
+        AssaultScene level = TestServer.Host();
+        level.teamUI.beamFrig.Find("ThirdCam").name = "Other Cam";
+        Transform seat = TestServer.Ship(level.teamUI.beamFrig, 1, Far, Quaternion.identity).GetSeatObject(1);
+        Host.Step();
+        BeamCannon beam = seat.GetComponent<BeamCannon>();
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.IO.TextWriter console = System.Console.Out;
+        System.Console.SetOut(log);
+        try { seat.GetComponent<PlayerController>().SwitchWeapons(); Host.Step(); seat.GetComponent<PlayerController>().SwitchWeapons(); Host.Step(); }
+        finally { System.Console.SetOut(console); }
+        Assert.True(beam.armed);
+        Assert.DoesNotContain("BeamCannon.ToggleArmed", log.ToString());
+    }
+
+    // A proximity mine of the blue team with a red ship inside its reach, once the mine's delay is over.
+    [Fact]
+    public void AProximityMineGoesOffOnceAtAnEnemyInItsReach()
+    {
+        AssaultScene level = TestServer.Host();
+        MineCollision mine = ((Transform)Network.Instantiate(level.teamUI.mineCorv.Find("Weapon 2").GetComponent<Minelayer>().minePrefab, Far, Quaternion.identity, 0)).GetComponent<MineCollision>();
+        mine.team = 1;
+        int damage = mine.damage;
+        ShipInfo enemy = TestServer.Ship(level.teamUI.lightCorv, 2, Far + new Vector3(0f, 0f, 60f), Quaternion.identity);
+        Assert.True(TestGame.RunUntil(() => mine == null, 15f), "the mine went off");
+        Host.Run(1f);
+        Assert.True(enemy.hitPoints > 0 && enemy.maxHitpoints - enemy.hitPoints <= damage, "one blast");
+    }
+
+    // A round that grows by 10 damage a second, less than a point each physics step.
+    [Fact]
+    public void ADamageModifierGrowsARoundsDamageByItsRate()
+    {
+        AssaultScene level = TestServer.Host();
+        Projectile round = ((Transform)Network.Instantiate(level.weapons.GetWeaponPrefab(1, ProjectileType.HEAVY_BULLET), Far, Quaternion.identity, 0)).GetComponent<Projectile>();
+        round.lifeTime = 10;
+        DamageModifier modifier = round.gameObject.AddComponent<DamageModifier>();
+        modifier.projectile = round;
+        modifier.damagePerSec = 10;
+        int damage = round.damage;
+        Host.Run(1f);
+        Assert.InRange(round.damage - damage, 9, 11);
+    }
 }
 
 public class LockTests

@@ -21,6 +21,19 @@ public class StructureTests
         Assert.True(TestGame.RunUntil(() => home.hitPoints > baseHp, 40f), "the base healed");
     }
 
+    // A repair structure and a ship of no team, which has no base, far from the map.
+    [Fact]
+    public void ARepairStructureWithoutABaseTakesItsBeamOffAHealedShip()
+    {
+        AssaultScene level = TestServer.Host();
+        TestServer.Ship(level.rules.repairPrefab, 0, GunneryTests.Far, Quaternion.identity);
+        ShipInfo ship = TestServer.Ship(level.teamUI.bomber, 0, GunneryTests.Far + new Vector3(0f, 200f, 0f), Quaternion.identity);
+        Host.Step();
+        ship.ApplyDamage(5, -1, "test", ship.transform.position, Vector3.up, false, false, false, -1);
+        Assert.True(TestGame.RunUntil(() => TestGame.All<RepairEffect>().Length > 0, 5f), "a beam");
+        Assert.True(TestGame.RunUntil(() => ship.hitPoints >= ship.maxHitpoints && TestGame.All<RepairEffect>().Length == 0, 20f), "healed, the beam went");
+    }
+
     // The host on the blue team with bots: the warm-up ends and the round resets; then the host boards a ship at the blue base.
     [Fact]
     public void AfterTheRoundsResetTheBlueSensorStructuresSweepMarksTheShipsAtTheNewBlueBase()
