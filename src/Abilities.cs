@@ -83,7 +83,7 @@ public class SensorJammer : MonoBehaviour {
 			// BotUpdate's sector scan stays cheap.
 			if (Time.time - lastBotCheck > botPoll) {
 				if (Time.time - lastUsed > cooldown) {
-					if (!pilotControls.hypering) BotUpdate();
+					if (!pilotControls.hypering && pilotControls.currentSector) BotUpdate();
 				}
 				// The poll time resets even when the cooldown blocks the check, so a bot waits a
 				// full interval after the cooldown ends.
