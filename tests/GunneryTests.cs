@@ -41,7 +41,7 @@ public class GunneryTests
 
     // A gunner's weapon switch, as the server gets it from a beam frigate's player, twice, on a ship with no third-person camera.
     [Fact]
-    public void SwitchingToAndBackFromABeamOnAShipWithoutAThirdPersonCameraArmsIt()
+    public void SwitchingToAndBackFromABeamOnAShipWithoutAThirdPersonCameraRearmsItWithoutAnError()
     {
         AssaultScene level = TestServer.Host();
         level.teamUI.beamFrig.Find("ThirdCam").name = "Other Cam";
