@@ -43,6 +43,7 @@ public class BotBomberPilot : MonoBehaviour {
 	public virtual void  Start () {
 		if(Network.isServer){
 			myTeam = transform.root.GetComponent<ShipInfo>().team;
+			pilotControls = transform.GetComponent<PilotControls>();
 			
 			PickTarget();
 			
@@ -55,8 +56,6 @@ public class BotBomberPilot : MonoBehaviour {
 			// Backdating by turnAwayLength means the turn-away window has already expired at
 			// spawn, so the bomber does not start by flying away from its target.
 			lastTurnAway = Time.time - turnAwayLength;
-			
-			pilotControls = transform.GetComponent<PilotControls>();
 		}
 	}
 	
@@ -90,16 +89,16 @@ public class BotBomberPilot : MonoBehaviour {
 					PickTarget();
 				}
 
-				SetControls();
+				// A new pick leaves target null when there is nothing left to go for.
+				if (target) SetControls();
 			}
 
 			// check if there is an enemy bothering me locally,
 			// unless the target is already a frigate or capital ship
 			if(Time.time - lastLocalCheck > localCheckInterval){
 			
-				// This block runs even when target is null, so it relies on FixedUpdate having
-				// picked a target first.
-				ShipInfo ts = target.GetComponent<ShipInfo>();
+				// This block runs even when target is null; a missing target counts as no ship.
+				ShipInfo ts = target ? target.GetComponent<ShipInfo>() : null;
 				// && binds tighter than ||, so the local scan runs when the target is not a ship,
 				// or is a ship that is neither frigate nor capital.
 				if(!ts || ts.shipClass != ShipClass.FRIGATE &&
@@ -148,9 +147,9 @@ public class BotBomberPilot : MonoBehaviour {
 			}
 		}
 	
-		// Other enemies are only considered while the target is still a sector; a bomber already
+		// Other enemies are only considered while the target is a sector or none; a bomber already
 		// chasing a ship keeps it unless a frigate or capital turns up.
-		if (!foundTarget && !target.GetComponent<ShipInfo>() ){
+		if (!foundTarget && (!target || !target.GetComponent<ShipInfo>()) ){
 			// Check for any other enemy
 			foreach (var go in gos) {								
 				tinfo = go.GetComponent<ShipInfo>();
@@ -207,7 +206,8 @@ public class BotBomberPilot : MonoBehaviour {
 	public virtual void  PickEnemy (){
 		GameObject[] gos = GameObject.FindGameObjectsWithTag("Ship");
 		// -1 means no candidate has been found yet; each pass below runs only if every earlier
-		// class pass found nothing.
+		// class pass found nothing. With no candidate at all, target stays null.
+		target = null;
 		float minDistance = -1;
 		ShipInfo tinfo = null;
 		float distance;
@@ -290,8 +290,8 @@ public class BotBomberPilot : MonoBehaviour {
 		}
 		
 		// choose weapon used
-		tinfo = target.GetComponent<ShipInfo>();
-		ChooseWeapon(tinfo.shipClass);
+		tinfo = target ? target.GetComponent<ShipInfo>() : null;
+		if (tinfo) ChooseWeapon(tinfo.shipClass);
 	}
 	
 	// Target one of the sectors around

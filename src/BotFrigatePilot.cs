@@ -26,6 +26,7 @@ public class BotFrigatePilot : MonoBehaviour {
 	public virtual void Start () {
 		if (Network.isServer) {
 			myTeam = ((ShipInfo) ((Component) transform.root).GetComponent(typeof(ShipInfo))).team;	
+			pilotControls = (PilotControls) ((Component) transform).GetComponent(typeof(PilotControls));
 			PickTarget();
 			layerMask = 1280;
 			layerMask = ~layerMask;
@@ -52,7 +53,6 @@ public class BotFrigatePilot : MonoBehaviour {
 				weaponRange = 1000;
 				collisionCheckDistance = 500;
 			}
-			pilotControls = (PilotControls) ((Component) transform).GetComponent(typeof(PilotControls));
 		}
 	}
 	
@@ -84,9 +84,8 @@ public class BotFrigatePilot : MonoBehaviour {
 					}
 				}
 				if (!(Time.time - lastLocalCheck <= localCheckInterval)) {
-					// Runs even when no target was found; GetComponent on a null target is only
-					// reached when the earlier pick left target unset.
-					ShipInfo targetInfo = (ShipInfo) ((Component) target).GetComponent(typeof(ShipInfo));
+					// Runs even when no target was found; a missing target counts as no ship.
+					ShipInfo targetInfo = ((bool) target) ? (ShipInfo) ((Component) target).GetComponent(typeof(ShipInfo)) : null;
 					// Local scanning is skipped while already engaging a frigate or capital ship,
 					// so a sector or a smaller ship can be swapped for a larger enemy but a big
 					// target is never dropped for another.
@@ -97,7 +96,7 @@ public class BotFrigatePilot : MonoBehaviour {
 				}
 				// Target details go to the crew only on a change of target, and not while the new
 				// target is mid-jump.
-				if (oldTarget != target) {
+				if (oldTarget != target && (bool) target) {
 					if ((!((bool)  ((PilotControls) ((Component) target).GetComponent(typeof(PilotControls))))) || (!((PilotControls) ((Component) target).GetComponent(typeof(PilotControls))).hypering)) {
 						SetTargetInfo();
 					}
@@ -151,7 +150,7 @@ public class BotFrigatePilot : MonoBehaviour {
 		ShipInfo myInfo = (ShipInfo) ((Component) transform.root).GetComponent(typeof(ShipInfo));
 		// Fallback pass, any visible enemy in the sector, runs only when the current target is not
 		// a ship at all and this ship is not a capital.
-		if ((!(targetFound)) && (!((bool) ((ShipInfo) ((Component) target).GetComponent(typeof(ShipInfo))))) && (myInfo.shipClass != ShipClass.CAPITAL)) {
+		if ((!(targetFound)) && (!((bool) target) || !((bool) ((ShipInfo) ((Component) target).GetComponent(typeof(ShipInfo))))) && (myInfo.shipClass != ShipClass.CAPITAL)) {
 			foreach (GameObject shipObject in shipObjects) {
 				shipInfo = (ShipInfo) shipObject.GetComponent(typeof(ShipInfo));
 				bool sameSector = ((UnityEngine.Object) pilotControls.currentSector == (UnityEngine.Object) ((PilotControls) shipObject.GetComponent(typeof(PilotControls))).currentSector);
@@ -181,10 +180,12 @@ public class BotFrigatePilot : MonoBehaviour {
 	/// <summary>
 	/// Picks the nearest visible enemy by class priority: frigate or capital, then mother, then
 	/// corvette, then fighter. targetDist stays -1 until a pass finds a match, which is what lets
-	/// the next pass run.
+	/// the next pass run. Only ships of the current sector count, and target stays null when none
+	/// does.
 	/// </summary>
 	public virtual void PickEnemy () {
-		List<Transform> enemyShips = pilotControls.currentSector.ships;
+		target = null;
+		List<Transform> enemyShips = ((bool) pilotControls.currentSector) ? pilotControls.currentSector.ships : new List<Transform>();
 		float targetDist = -1;
 		ShipInfo shipScript = null;
 		float tempDist = default(float);

@@ -57,6 +57,7 @@ public class BotInterceptorPilot : MonoBehaviour
 		if (Network.isServer)
 		{	
 			myTeam = (transform.root.GetComponent(typeof(ShipInfo)) as ShipInfo).team;
+			pilotControls = transform.GetComponent(typeof(PilotControls)) as PilotControls;
 			PickTarget();
 			// Every layer except layer 8 is used for raycasts.
 			layerMask = (1 << 8);
@@ -64,7 +65,6 @@ public class BotInterceptorPilot : MonoBehaviour
 			// Start with the turn-away window already expired so the pilot does not begin by
 			// fleeing.
 			lastTurnAway = Time.time - turnAwayLength;
-			pilotControls = transform.GetComponent(typeof(PilotControls)) as PilotControls;
 			projLauncher = transform.GetComponentInChildren(typeof(ProjectileLauncher)) as ProjectileLauncher;
 			missiles = transform.GetComponentInChildren(typeof(GuidedMissiles)) as GuidedMissiles;
 		}
@@ -95,7 +95,9 @@ public class BotInterceptorPilot : MonoBehaviour
 						PickTarget();
 				}
 				
-				SetControls();
+				// A new pick leaves target null when there is nothing left to go for.
+				if (target)
+					SetControls();
 			}
 			if (Time.time - lastLocalCheck > localCheckInterval)
 			{
@@ -172,11 +174,12 @@ public class BotInterceptorPilot : MonoBehaviour
 	/// <summary>
 	/// Search classes in priority order: fighters and corvettes, then frigates, capitals, and
 	/// motherships, taking the nearest visible enemy in the first class found. The distance value
-	/// -1 marks that none has been found yet.
+	/// -1 marks that none has been found yet, and target stays null when none is.
 	/// </summary>
 	public virtual void PickEnemy() 
 	{
 		GameObject[] shipObjects = GameObject.FindGameObjectsWithTag("Ship");
+		target = null;
 		float distance = -1;
 		ShipInfo info = null;
 		float testDistance = 0.0f;
@@ -245,9 +248,9 @@ public class BotInterceptorPilot : MonoBehaviour
 				}
 			}
 		}	
-		// If no enemy matched, target keeps its previous value and may be null here.
-		info = target.GetComponent(typeof(ShipInfo)) as ShipInfo;
-		ChooseWeapon(info.shipClass);
+		info = target ? target.GetComponent(typeof(ShipInfo)) as ShipInfo : null;
+		if (info)
+			ChooseWeapon(info.shipClass);
 	}
 	
 	public virtual bool PickSector() 
@@ -301,6 +304,7 @@ public class BotInterceptorPilot : MonoBehaviour
 	
 	public virtual void OnDrawGizmos() 
 	{
+		if (!target) return;
 		if (waypoint != null) Gizmos.color = Color.red;
 			else Gizmos.color = Color.white;
 		Gizmos.DrawLine(transform.position, target.position);

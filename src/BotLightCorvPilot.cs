@@ -36,14 +36,13 @@ public class BotLightCorvPilot : MonoBehaviour
 		if (Network.isServer == true)
 		{
 			myTeam = transform.root.GetComponent<ShipInfo>().team;
+			pilotControls = transform.GetComponent (typeof(PilotControls)) as PilotControls;
 			PickTarget();
 	
 			// Layer 8 is excluded from the collision ray and from waypoint probing; every other
 			// layer is hit.
 			layerMask = 1 << 8;
 			layerMask = ~layerMask;
-
-			pilotControls = transform.GetComponent (typeof(PilotControls)) as PilotControls;
 		}
 	}
 
@@ -87,14 +86,15 @@ public class BotLightCorvPilot : MonoBehaviour
 						PickTarget();
 					}
 				}
-				SetControls();
+				// A new pick leaves target null when there is nothing left to go for.
+				if (target)
+					SetControls();
 			}
 
 			if ((Time.time - lastLocalCheck) > localCheckInterval)
 			{
-				// This dereferences target even when no target was found, so it relies on
-				// PickTarget having set one earlier.
-				ShipInfo targetInfo = target.GetComponent(typeof(ShipInfo)) as ShipInfo;
+				// This runs even when no target was found; a missing target counts as no ship.
+				ShipInfo targetInfo = target ? target.GetComponent(typeof(ShipInfo)) as ShipInfo : null;
 				// A ship-class target is only replaced when it is not a fighter or corvette, so a
 				// bot that is already chasing a small ship keeps it between local checks.
 				if (!targetInfo || (targetInfo.shipClass != ShipClass.FIGHTER && targetInfo.shipClass != ShipClass.CORVETTE))
@@ -104,7 +104,7 @@ public class BotLightCorvPilot : MonoBehaviour
 
 			// Target info is shared only when the target changes, and never for a ship that is
 			// mid-jump.
-			if (prevTarget != target)
+			if (prevTarget != target && target)
 				if (!(target.GetComponent(typeof(PilotControls)) as PilotControls) || !((PilotControls)target.GetComponent(typeof(PilotControls))).hypering)
 					SetTargetInfo();
 		}
@@ -144,8 +144,8 @@ public class BotLightCorvPilot : MonoBehaviour
 		}
 		
 		// The fallback to any visible enemy class runs only when the current target is not a ship,
-		// such as a sector, so it never replaces a ship target with a larger ship.
-		if (!foundTarget && ! (target.GetComponent(typeof(ShipInfo)) as ShipInfo)) 
+		// such as a sector or none, so it never replaces a ship target with a larger ship.
+		if (!foundTarget && (!target || ! (target.GetComponent(typeof(ShipInfo)) as ShipInfo))) 
 		{
 			foreach (GameObject ship in ships) {
 				shipInfo = ship.GetComponent(typeof(ShipInfo)) as ShipInfo;
@@ -199,11 +199,12 @@ public class BotLightCorvPilot : MonoBehaviour
 	/// <summary>
 	/// Classes are tried in the order fighter or corvette, frigate, capital, mother, and the
 	/// nearest uncloaked ship of the first class found wins. minDist of -1 means nothing has been
-	/// found yet.
+	/// found yet, and target stays null when nothing is.
 	/// </summary>
 	public void PickEnemy ()
 	{
 		GameObject[] ships = GameObject.FindGameObjectsWithTag("Ship");
+		target = null;
 		float minDist = -1;
 		ShipInfo shipInfo = null;
 		float dist;
@@ -299,9 +300,9 @@ public class BotLightCorvPilot : MonoBehaviour
 				minDist = dist;
 			}
 		}
-		// If no enemy ship qualifies, target keeps its previous value, which may be null.
-		shipInfo = target.GetComponent(typeof(ShipInfo)) as ShipInfo;
-		ChooseWeapon (shipInfo.shipClass);
+		shipInfo = target ? target.GetComponent(typeof(ShipInfo)) as ShipInfo : null;
+		if (shipInfo)
+			ChooseWeapon (shipInfo.shipClass);
 	}
 	
 	public bool PickSector()

@@ -36,14 +36,13 @@ public class BotMinelayerPilot : MonoBehaviour
     	if (Network.isServer)
     	{
     		myTeam = ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).team;
+        	pilotControls = (PilotControls)transform.GetComponent(typeof(PilotControls));
         	PickTarget();
         	
         	// Every layer except layer 8 is hit by the collision ray and passed to waypoint
         	// placement.
         	layerMask = 1 << 8;
     		layerMask = ~layerMask;
-    		
-        	pilotControls = (PilotControls)transform.GetComponent(typeof(PilotControls));
         }
     }
     
@@ -102,23 +101,24 @@ public class BotMinelayerPilot : MonoBehaviour
 	    			&& ((Cloaking)target.GetComponent(typeof(Cloaking))).GetCloaking())
 	    			PickTarget();
 	    			
-	         	// SetControls runs even when PickTarget found nothing, and it reads
-	         	// target.position.
-	         	SetControls();
+	         	// SetControls reads target.position, and a new pick leaves target null when
+	         	// there is nothing left to go for.
+	         	if (target)
+	         		SetControls();
 	        }
     		
     		// Every 3 seconds the bot looks for nearby ships, unless it is already chasing a
     		// frigate or capital ship.
     		if (Time.time - lastLocalCheck > localCheckInterval)
     		{
-	        	// This line reads target even when none is set.
-	        	ShipInfo targetInfo = (ShipInfo)target.GetComponent(typeof(ShipInfo));
+	        	// This runs even when no target is set; a missing target counts as no ship.
+	        	ShipInfo targetInfo = target ? (ShipInfo)target.GetComponent(typeof(ShipInfo)) : null;
 	        	if (!targetInfo || (targetInfo.shipClass != ShipClass.FRIGATE && targetInfo.shipClass != ShipClass.CAPITAL))
 		    		CheckLocalSpace();
 		        lastLocalCheck = Time.time;
 	        }
 
-	        if (oldTarget != target)
+	        if (oldTarget != target && target)
 	        	if (!(PilotControls)target.GetComponent(typeof(PilotControls)) 
 		        	|| !((PilotControls)target.GetComponent(typeof(PilotControls))).hypering)
 		        	SetTargetInfo();
@@ -147,7 +147,7 @@ public class BotMinelayerPilot : MonoBehaviour
     
     /// <summary>
     /// Prefers a visible enemy frigate or capital ship in the same sector. If none is found and the
-    /// current target is not a ship, such as a sector, any visible enemy ship in the sector is
+    /// current target is not a ship, such as a sector or none, any visible enemy ship in the sector is
     /// taken instead.
     /// </summary>
     public virtual void CheckLocalSpace()
@@ -183,7 +183,7 @@ public class BotMinelayerPilot : MonoBehaviour
     	}
     	
     	if (!found)
-    		if (!(ShipInfo)target.GetComponent(typeof(ShipInfo)))
+    		if (!target || !(ShipInfo)target.GetComponent(typeof(ShipInfo)))
 		    	foreach (GameObject ship in ships)
         		{
         			shipInfo = (ShipInfo)ship.GetComponent(typeof(ShipInfo));
@@ -218,11 +218,12 @@ public class BotMinelayerPilot : MonoBehaviour
     /// <summary>
     /// Picks the nearest visible enemy, searching by class in this order: frigate or capital, then
     /// corvette, fighter, and mother. Each later pass runs only when the earlier ones found
-    /// nothing, so distance stays at -1.
+    /// nothing, so distance stays at -1; when none finds anything, target stays null.
     /// </summary>
     public virtual void PickEnemy()
     {
         GameObject[] ships = GameObject.FindGameObjectsWithTag("Ship");
+        target = null;
         float distance = -1;
         
         ShipInfo shipInfo = null;
@@ -298,9 +299,9 @@ public class BotMinelayerPilot : MonoBehaviour
 			}
 		}
 		
-		// If every pass found nothing, target keeps its previous value, which may be null.
-		shipInfo = (ShipInfo)target.GetComponent(typeof(ShipInfo));
-		ChooseWeapon(shipInfo.shipClass);
+		shipInfo = target ? (ShipInfo)target.GetComponent(typeof(ShipInfo)) : null;
+		if (shipInfo)
+			ChooseWeapon(shipInfo.shipClass);
     }
 
     public virtual bool PickSector()

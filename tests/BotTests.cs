@@ -30,6 +30,34 @@ public class BotTests
         Assert.True(Clear(way.location, target.transform.position, target.transform, null), "the second leg is clear");
         Assert.Same(way, DataUtils.SetWaypoint(way, self.transform, target.transform, 300f, mask, 20));
     }
+
+    [Fact]
+    public void PilotsWithNoSectorOrEnemyLeftToTakeWaitWithoutFaultsAndThenTakeTheNextEnemy()
+    {
+        AssaultScene level = TestServer.Host();
+        foreach (SectorControl sector in TestGame.All<SectorControl>()) sector.owner = 1;
+        foreach (ShipInfo other in TestGame.All<ShipInfo>()) other.team = 1;
+        TeamUI ui = level.teamUI;
+        (Transform prefab, System.Type pilot)[] bots = { (ui.interceptor, typeof(BotInterceptorPilot)), (ui.bomber, typeof(BotBomberPilot)),
+            (ui.lightCorv, typeof(BotLightCorvPilot)), (ui.mineCorv, typeof(BotMinelayerPilot)), (ui.missileFrig, typeof(BotFrigatePilot)) };
+        Component[] pilots = new Component[bots.Length];
+        System.IO.TextWriter console = System.Console.Out;
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        for (int i = 0; i < bots.Length; i++)
+        {
+            Transform seat = TestServer.Ship(bots[i].prefab, 1, new Vector3(60000f, 0f, 2000f * i), Quaternion.identity).GetSeatObject(0);
+            pilots[i] = seat.gameObject.AddComponent(bots[i].pilot);
+            bots[i].pilot.GetField("targetControls").SetValue(pilots[i], seat.GetComponent<PlayerControls>());
+        }
+        Host.Run(8f);
+        ShipInfo enemy = TestServer.Ship(ui.bomber, 2, new Vector3(60000f, 500f, 4000f), Quaternion.identity);
+        BotLightCorvPilot corvette = (BotLightCorvPilot)pilots[2];
+        bool taken = TestGame.RunUntil(() => corvette.target == enemy.transform, 5f);
+        System.Console.SetOut(console);
+        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.True(taken, "the enemy that turned up is taken");
+    }
 }
 
 public class BotLaunchTests
