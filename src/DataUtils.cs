@@ -245,8 +245,8 @@ public class DataUtils : MonoBehaviour {
 				waypoint = new Waypoint();
 				
 				// Offset for the waypoint
-				// Vector between obstacle and unit
-				Vector3 dirOffset = PointToSegmentVector(closest.transform.root.position, self.position, target.position);
+				// Vector between obstacle and unit: from the closest point of the unit's path to the obstacle
+				Vector3 dirOffset = closest.transform.root.position - PointToSegmentVector(closest.transform.root.position, self.position, target.position);
 				dirOffset.Normalize();
 				dirOffset *= waypointAdjust;
 				
@@ -419,9 +419,9 @@ public class DataUtils : MonoBehaviour {
 	public static void RandomizeBuiltinArray(object[] arr) {
 		int i;
 		for (i = arr.Length-1; i > 0; i--) {
-			// The integer Random.Range excludes its max, so each slot swaps with a strictly
+			// The integer Random.Range excludes its max, so each slot swaps with itself or an
 			// earlier one. Arrays of length 0 or 1 stay unchanged.
-			int randomIndex = Random.Range(0, i);
+			int randomIndex = Random.Range(0, i + 1);
 			object tmp = arr[i];
 			arr[i] = arr[randomIndex];
 			arr[randomIndex] = tmp;

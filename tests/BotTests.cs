@@ -11,11 +11,13 @@ public class BotTests
             .All(h => h.transform.root == ignoreA || h.transform.root == ignoreB);
     }
 
-    [Fact]
-    public void AWaypointLeadsAroundAnObstacleAndNoneIsGivenWhenTheWayIsClear()
+    [Theory]
+    [InlineData(60000f, 5000f, 0f)]
+    [InlineData(0f, 0f, 60000f)]
+    public void AWaypointLeadsAroundAnObstacleAndNoneIsGivenWhenTheWayIsClear(float x, float y, float z)
     {
         AssaultScene level = TestServer.Host();
-        Vector3 far = new Vector3(60000f, 5000f, 0f);
+        Vector3 far = new Vector3(x, y, z);
         ShipInfo self = TestServer.Ship(level.teamUI.interceptor, 1, far, Quaternion.identity);
         ShipInfo target = TestServer.Ship(level.teamUI.interceptor, 2, far + new Vector3(0f, 0f, 3000f), Quaternion.identity);
         Host.Step();
