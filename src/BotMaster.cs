@@ -452,15 +452,14 @@ public class BotMaster : MonoBehaviour{
             case ShipType.MINE_CORV:
                 // Small ships draw from abilities 0, 1, 2, 5, 6 and 7.
                 int[] abArray = {0, 1, 2, 5, 6, 7};
-                // Random.value can be 1.0, and then this index equals abArray.Length and is out of
-                // range; any other value maps evenly across the six entries.
-                ability = abArray[(int)(Random.value * abArray.Length)];
+                // The integer Random.Range excludes its max, so the index stays within the six entries.
+                ability = abArray[Random.Range(0, abArray.Length)];
                 break;
             
             default:
                 // Other ships can draw 3 or 4 in place of 0 and 1.
                 int[] buildUp = {3, 4, 2, 5, 6, 7};
-                ability = buildUp[(int)(Random.value * buildUp.Length)];
+                ability = buildUp[Random.Range(0, buildUp.Length)];
                 break;
         
         }

@@ -327,10 +327,6 @@ public class BotPilot : MonoBehaviour
 							currentPriority = 1;
 						else
 							currentPriority = priority;
-						
-						// Takes the first match found, not the nearest, since the loop breaks
-						// right after the match.
-						break;
 					}
 		}
 		
