@@ -249,6 +249,9 @@ public class BotCollectorPilot : MonoBehaviour {
 			// replay calls for a ship that no longer exists.
 			Network.RemoveRPCs(networkView.viewID);
 			Network.Destroy(networkView.viewID);
+			// The ship goes only at the end of the frame, so no later physics step of this
+			// frame may deliver the load again.
+			enabled = false;
 		}
 		
 		bool waypointSuccess = false;
