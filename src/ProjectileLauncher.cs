@@ -91,7 +91,7 @@ public class ProjectileLauncher:MonoBehaviour {
 
 	public virtual void ToggleArmed() {
 		armed = !armed;
-		if (!thirdCam.enabled) TurnOnCrosshair();
+		if (!thirdCam || !thirdCam.enabled) TurnOnCrosshair();
 	}
 
 	public virtual bool IsReloading() {
