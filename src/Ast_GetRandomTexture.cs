@@ -10,8 +10,8 @@ public class Ast_GetRandomTexture : MonoBehaviour
 
     public virtual void Awake()
 	{
-		// Floor of random times length gives an index; e.g. 3 textures and 0.7 give 2, and 1.0 the last.
-		rndNr = Mathf.Min(Mathf.Floor(UnityEngine.Random.value * Extensions.get_length((System.Array)textures)), Extensions.get_length((System.Array)textures) - 1);
+		// Range with int bounds excludes the max, so the index is below the texture count.
+		rndNr = UnityEngine.Random.Range(0, Extensions.get_length((System.Array)textures));
 		renderer.material.mainTexture = textures[(int)rndNr];		
 	}
 	

@@ -650,6 +650,7 @@ public class ShipInfo : MonoBehaviour {
 		if(damageDone.Count > 0) orderedDamage = CreateOrderedSavedDamageList();
 		if(players != null && players.Count > 0) {
 			BotMaster botMaster = (BotMaster)GameObject.Find("BotMaster").GetComponent(typeof(BotMaster));
+			if(!deathCamNetwork) deathCamNetwork = networkView;
 			foreach(int player in players.Values) {
 				PlayerData data = pManager.LookupPlayerId(player, team);
 				
@@ -665,7 +666,7 @@ public class ShipInfo : MonoBehaviour {
 					botMaster.WaitAndSpawnBot(player, team);
 				}
 				
-				managerNetwork.RPC("PlayerDead", RPCMode.All, (deathCamNetwork ? deathCamNetwork : networkView).viewID, (deathCamLength + addedSeconds), player, data.name, team, killer, weapon);
+				managerNetwork.RPC("PlayerDead", RPCMode.All, deathCamNetwork.viewID, (deathCamLength + addedSeconds), player, data.name, team, killer, weapon);
 			}
 		}else{
 			if(!deathCamNetwork) deathCamNetwork = networkView;

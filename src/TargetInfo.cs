@@ -619,12 +619,11 @@ public class TargetInfo : MonoBehaviour
 		
 		Camera seatCam = currentData.seatCam;
 		// The clip plays at a hundredth of the stored volume, which is left as it is.
-		float lockVolume = targetAudio.volume * 0.1f;
 		DataUtils.PlayClipAt(
 			targetAudio.clip, 
 			seatCam.transform.position,
 			0,
-			lockVolume * 0.1f);
+			targetAudio.volume * 0.1f * 0.1f);
 	}
 	
 	/// <summary>
