@@ -46,14 +46,14 @@ public class BotLightCorvPilot : MonoBehaviour
 		}
 	}
 
-	new public void SetTargetInfo ()
+	public void SetTargetInfo ()
 	{
 		// Info is sent only to the player keyed 0 on this ship, only for a ship target in the same
 		// sector, and never from a dust cloud or while this team's sensors are jammed.
 		if (target && target.GetComponent(typeof(ShipInfo)) as ShipInfo && ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).GetPlayers().ContainsKey (0) && ((PilotControls)target.GetComponent(typeof(PilotControls))).currentSector == pilotControls.currentSector && pilotControls.currentSector.type != SectorType.DUST_CLOUD && !(pilotControls.currentSector.sensorJamTeam1.Count > 0 && myTeam == 1)  && !(pilotControls.currentSector.sensorJamTeam2.Count > 0 && myTeam == 2))
 		{
-			int someTeam = (int)((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).GetPlayers()[0];
-			((TargetInfo)GameObject.Find("TargetInfo").GetComponent(typeof(TargetInfo))).SendOtherTargetInfo(target.GetComponent<NetworkView>().viewID, someTeam, (ShipInfo)transform.root.GetComponent(typeof(ShipInfo)));
+			int playerId = ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).GetPlayers()[0];
+			((TargetInfo)GameObject.Find("TargetInfo").GetComponent(typeof(TargetInfo))).SendOtherTargetInfo(target.GetComponent<NetworkView>().viewID, playerId, (ShipInfo)transform.root.GetComponent(typeof(ShipInfo)));
 		}
 	}
 
@@ -352,7 +352,7 @@ public class BotLightCorvPilot : MonoBehaviour
 		return result;
 	}
 
-	public new void SetControls ()
+	public void SetControls ()
 	{
 		// Waypoints are recomputed at most once per waypointInterval seconds, since each call may
 		// probe up to maxTries routes.
@@ -435,17 +435,15 @@ public class BotLightCorvPilot : MonoBehaviour
 		else
 			targetControls.pitchInput = 0;
 		
-		// This local hides the field of the same name, so the comparison reads the field through
-		// this.
-		float shootingAngle = Vector3.Angle(forwardLocal, targetLocal);
+		float angle = Vector3.Angle(forwardLocal, targetLocal);
 		// check and update our controls
-		if (distance <= weaponRange*2 && shootingAngle <= this.shootingAngle && forwardDot > 0 && target.GetComponent(typeof(ShipInfo)) as ShipInfo)
+		if (distance <= weaponRange*2 && angle <= shootingAngle && forwardDot > 0 && target.GetComponent(typeof(ShipInfo)) as ShipInfo)
 			targetControls.fire1 = true;
 		else
 			targetControls.fire1 = false;
 	}
 	
-	public new void Main()
+	public void Main()
 	{
 	}
 }
