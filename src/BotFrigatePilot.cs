@@ -25,31 +25,31 @@ public class BotFrigatePilot : MonoBehaviour {
 	
 	public virtual void Start () {
 		if (Network.isServer) {
-			myTeam = ((ShipInfo) ((Component) transform.root).GetComponent(typeof(ShipInfo))).team;	
-			pilotControls = (PilotControls) ((Component) transform).GetComponent(typeof(PilotControls));
+			myTeam = ((ShipInfo) transform.root.GetComponent(typeof(ShipInfo))).team;	
+			pilotControls = (PilotControls) transform.GetComponent(typeof(PilotControls));
 			PickTarget();
 			layerMask = 1280;
 			layerMask = ~layerMask;
-			ShipType shippy = ((ShipInfo) ((Component) transform).GetComponent(typeof(ShipInfo))).shipType;
-			if (shippy == (ShipType.BEAM_FRIG)) {
+			ShipType shipType = ((ShipInfo) transform.GetComponent(typeof(ShipInfo))).shipType;
+			if (shipType == (ShipType.BEAM_FRIG)) {
 				weaponRange = 700;
 				collisionCheckDistance = 300;
 			}
-			else if (shippy == (ShipType.MISSILE_FRIG)) {
+			else if (shipType == (ShipType.MISSILE_FRIG)) {
 				weaponRange = 2500;
 			}
-			else if (shippy == (ShipType.FLAK_FRIG)) {
+			else if (shipType == (ShipType.FLAK_FRIG)) {
 				weaponRange = 800;
 			}
-			else if (shippy == (ShipType.DESTROYER)) {
+			else if (shipType == (ShipType.DESTROYER)) {
 				weaponRange = 1500;
 				collisionCheckDistance = 450;
 			}
-			else if (shippy == (ShipType.CRUISER)) {
+			else if (shipType == (ShipType.CRUISER)) {
 				weaponRange = 600;
 				collisionCheckDistance = 450;
 			}
-			else if (shippy == (ShipType.CARRIER)) {
+			else if (shipType == (ShipType.CARRIER)) {
 				weaponRange = 1000;
 				collisionCheckDistance = 500;
 			}
@@ -58,50 +58,50 @@ public class BotFrigatePilot : MonoBehaviour {
 	
 	public virtual void FixedUpdate () {
 		if (Network.isServer) {
-			if (((bool) targetControls) && (!pilotControls.hypering)) {
+			if (targetControls && (!pilotControls.hypering)) {
 				Transform oldTarget = target;
 				// With no target, retries are throttled to once every targetCheckInterval seconds,
 				// so a failed pick does not rescan every physics step.
-				if ((!(bool) target) && (!(Time.time - lastTargetCheck <= targetCheckInterval))) {
+				if ((!target) && (!(Time.time - lastTargetCheck <= targetCheckInterval))) {
 					PickTarget();
 					lastTargetCheck = Time.time;
 				}
-				if (((bool) target)) {
+				if (target) {
 					// A sector target is dropped as soon as this team owns it, so the bot moves on
 					// to the next uncaptured sector or an enemy.
-					if (((bool) ((SectorControl) ((Component) target).GetComponent(typeof(SectorControl)))) && (((SectorControl) ((Component) target).GetComponent(typeof(SectorControl))).GetOwner() == myTeam)) {
+					if (((SectorControl) target.GetComponent(typeof(SectorControl))) && (((SectorControl) target.GetComponent(typeof(SectorControl))).GetOwner() == myTeam)) {
 						PickTarget();
 					}
 					else {
 						// Ship targets are dropped when they leave this sector, start a hyper jump
 						// or cloak, since the bot can only chase within its own sector.
-						if (((bool) ((PilotControls) ((Component) target).GetComponent(typeof(PilotControls)))) && ((((PilotControls) ((Component) target).GetComponent(typeof(PilotControls))).currentSector != pilotControls.currentSector) || (((PilotControls) ((Component) target).GetComponent(typeof(PilotControls))).hypering))) {
+						if (((PilotControls) target.GetComponent(typeof(PilotControls))) && ((((PilotControls) target.GetComponent(typeof(PilotControls))).currentSector != pilotControls.currentSector) || (((PilotControls) target.GetComponent(typeof(PilotControls))).hypering))) {
 							PickTarget();
 						}
-						else if ((((bool) ((Cloaking) ((Component) target).GetComponent(typeof(Cloaking)))) && (((Cloaking) ((Component) target).GetComponent(typeof(Cloaking))).GetCloaking()))) {
+						else if ((((Cloaking) target.GetComponent(typeof(Cloaking))) && (((Cloaking) target.GetComponent(typeof(Cloaking))).GetCloaking()))) {
 							PickTarget();
 						}
 					}
 				}
 				if (!(Time.time - lastLocalCheck <= localCheckInterval)) {
 					// Runs even when no target was found; a missing target counts as no ship.
-					ShipInfo targetInfo = ((bool) target) ? (ShipInfo) ((Component) target).GetComponent(typeof(ShipInfo)) : null;
+					ShipInfo targetInfo = target ? (ShipInfo) target.GetComponent(typeof(ShipInfo)) : null;
 					// Local scanning is skipped while already engaging a frigate or capital ship,
 					// so a sector or a smaller ship can be swapped for a larger enemy but a big
 					// target is never dropped for another.
-					if ((!(bool) targetInfo) || ((targetInfo.shipClass != ShipClass.FRIGATE) && (targetInfo.shipClass != ShipClass.CAPITAL))) {
+					if ((!targetInfo) || ((targetInfo.shipClass != ShipClass.FRIGATE) && (targetInfo.shipClass != ShipClass.CAPITAL))) {
 						CheckLocalSpace();
 					}
 					lastLocalCheck = Time.time;
 				}
 				// Target details go to the crew only on a change of target, and not while the new
 				// target is mid-jump.
-				if (oldTarget != target && (bool) target) {
-					if ((!((bool)  ((PilotControls) ((Component) target).GetComponent(typeof(PilotControls))))) || (!((PilotControls) ((Component) target).GetComponent(typeof(PilotControls))).hypering)) {
+				if (oldTarget != target && target) {
+					if ((!((PilotControls) target.GetComponent(typeof(PilotControls)))) || (!((PilotControls) target.GetComponent(typeof(PilotControls))).hypering)) {
 						SetTargetInfo();
 					}
 				}
-				if (((bool) target)) {
+				if (target) {
 					SetControls();
 				}
 			}
@@ -111,12 +111,12 @@ public class BotFrigatePilot : MonoBehaviour {
 	public virtual void SetTargetInfo () {
 		// Needs a ship target in the same sector, a player in slot 0 of this ship, and a sector
 		// that is not a dust cloud.
-		if (((bool) target) && (((bool) ((ShipInfo) ((Component) target).GetComponent(typeof(ShipInfo))))) && (((ShipInfo) ((Component) transform.root).GetComponent(typeof(ShipInfo))).GetPlayers().ContainsKey(0)) && (((PilotControls) ((Component) target).GetComponent(typeof(PilotControls))).currentSector == pilotControls.currentSector) && (pilotControls.currentSector.type != SectorType.DUST_CLOUD)) {
+		if (target && (((ShipInfo) target.GetComponent(typeof(ShipInfo)))) && (((ShipInfo) transform.root.GetComponent(typeof(ShipInfo))).GetPlayers().ContainsKey(0)) && (((PilotControls) target.GetComponent(typeof(PilotControls))).currentSector == pilotControls.currentSector) && (pilotControls.currentSector.type != SectorType.DUST_CLOUD)) {
 			// Nothing is sent while the enemy has a sensor jam active against this team, for team
 			// 1 and team 2 alike.
 			if (((pilotControls.currentSector.sensorJamTeam1.Count <= 0) || (myTeam != 1)) && ((pilotControls.currentSector.sensorJamTeam2.Count <= 0) || (myTeam != 2))) {
-				int playerId = ((ShipInfo) ((Component) transform.root).GetComponent(typeof(ShipInfo))).GetPlayers()[0];
-				((TargetInfo) GameObject.Find("TargetInfo").GetComponent(typeof(TargetInfo))).SendOtherTargetInfo(((Component) target).networkView.viewID, playerId, (ShipInfo) ((Component) transform.root).GetComponent(typeof(ShipInfo)));
+				int playerId = ((ShipInfo) transform.root.GetComponent(typeof(ShipInfo))).GetPlayers()[0];
+				((TargetInfo) GameObject.Find("TargetInfo").GetComponent(typeof(TargetInfo))).SendOtherTargetInfo(target.networkView.viewID, playerId, (ShipInfo) transform.root.GetComponent(typeof(ShipInfo)));
 			}
 		}
 	}
@@ -132,13 +132,13 @@ public class BotFrigatePilot : MonoBehaviour {
 		ShipInfo shipInfo = null;
 		foreach (GameObject shipObject in shipObjects) {
 			shipInfo = (ShipInfo) shipObject.GetComponent(typeof(ShipInfo));
-			bool sameSector = (((UnityEngine.Object) pilotControls.currentSector != (UnityEngine.Object) null) && ((UnityEngine.Object) pilotControls.currentSector == (UnityEngine.Object) ((PilotControls) shipObject.GetComponent(typeof(PilotControls))).currentSector));
+			bool sameSector = ((pilotControls.currentSector != null) && (pilotControls.currentSector == ((PilotControls) shipObject.GetComponent(typeof(PilotControls))).currentSector));
 			if (shipInfo.team != myTeam) {
 				// Mother ships count as large targets only for non-flak frigates; a flak frigate
 				// leaves them to the fallback pass.
-				if (((shipInfo.shipClass == ShipClass.FRIGATE) || (shipInfo.shipClass == ShipClass.CAPITAL) || ((shipInfo.shipClass == ShipClass.MOTHER) && (((ShipInfo) ((Component) transform).GetComponent(typeof(ShipInfo))).shipType != ShipType.FLAK_FRIG)))) {
+				if (((shipInfo.shipClass == ShipClass.FRIGATE) || (shipInfo.shipClass == ShipClass.CAPITAL) || ((shipInfo.shipClass == ShipClass.MOTHER) && (((ShipInfo) transform.GetComponent(typeof(ShipInfo))).shipType != ShipType.FLAK_FRIG)))) {
 					if (sameSector) {
-						if (!((bool) ((Cloaking) shipObject.GetComponent(typeof(Cloaking)))) || !((Cloaking) shipObject.GetComponent(typeof(Cloaking))).GetCloaking()) {
+						if (!((Cloaking) shipObject.GetComponent(typeof(Cloaking))) || !((Cloaking) shipObject.GetComponent(typeof(Cloaking))).GetCloaking()) {
 							target = shipObject.transform;
 							targetFound = true;
 							break;
@@ -147,16 +147,16 @@ public class BotFrigatePilot : MonoBehaviour {
 				}
 			}
 		}
-		ShipInfo myInfo = (ShipInfo) ((Component) transform.root).GetComponent(typeof(ShipInfo));
+		ShipInfo myInfo = (ShipInfo) transform.root.GetComponent(typeof(ShipInfo));
 		// Fallback pass, any visible enemy in the sector, runs only when the current target is not
 		// a ship at all and this ship is not a capital.
-		if ((!(targetFound)) && (!((bool) target) || !((bool) ((ShipInfo) ((Component) target).GetComponent(typeof(ShipInfo))))) && (myInfo.shipClass != ShipClass.CAPITAL)) {
+		if ((!(targetFound)) && (!target || !((ShipInfo) target.GetComponent(typeof(ShipInfo)))) && (myInfo.shipClass != ShipClass.CAPITAL)) {
 			foreach (GameObject shipObject in shipObjects) {
 				shipInfo = (ShipInfo) shipObject.GetComponent(typeof(ShipInfo));
-				bool sameSector = ((UnityEngine.Object) pilotControls.currentSector == (UnityEngine.Object) ((PilotControls) shipObject.GetComponent(typeof(PilotControls))).currentSector);
+				bool sameSector = (pilotControls.currentSector == ((PilotControls) shipObject.GetComponent(typeof(PilotControls))).currentSector);
 				if (shipInfo.team != myTeam) {
 					if (sameSector) {
-						if (!((bool) ((Cloaking) shipObject.GetComponent(typeof(Cloaking)))) || !((Cloaking) shipObject.GetComponent(typeof(Cloaking))).GetCloaking()) {
+						if (!((Cloaking) shipObject.GetComponent(typeof(Cloaking))) || !((Cloaking) shipObject.GetComponent(typeof(Cloaking))).GetCloaking()) {
 							target = shipObject.transform;
 							break;
 						}
@@ -185,19 +185,19 @@ public class BotFrigatePilot : MonoBehaviour {
 	/// </summary>
 	public virtual void PickEnemy () {
 		target = null;
-		List<Transform> enemyShips = ((bool) pilotControls.currentSector) ? pilotControls.currentSector.ships : new List<Transform>();
+		List<Transform> enemyShips = pilotControls.currentSector ? pilotControls.currentSector.ships : new List<Transform>();
 		float targetDist = -1;
 		ShipInfo shipScript = null;
 		float tempDist = default(float);
 		foreach (Transform enemyShip in enemyShips) {
-			shipScript = (ShipInfo) ((Component) enemyShip).GetComponent(typeof(ShipInfo));
-			tempDist = Vector3.Distance(transform.position, ((Component) enemyShip).transform.position);
+			shipScript = (ShipInfo) enemyShip.GetComponent(typeof(ShipInfo));
+			tempDist = Vector3.Distance(transform.position, enemyShip.transform.position);
 			if ((shipScript.team != myTeam) && ((shipScript.shipClass == ShipClass.FRIGATE) || (shipScript.shipClass == ShipClass.CAPITAL))) {
 				// Accepts the first candidate or any strictly closer one; a tie keeps the earlier
 				// ship.
 				if ((targetDist == -1) || !(tempDist >= targetDist)) {
-					if (!((bool) ((Cloaking) ((Component) enemyShip).GetComponent(typeof(Cloaking)))) || !((Cloaking) ((Component) enemyShip).GetComponent(typeof(Cloaking))).GetCloaking()) {
-						target = ((Component) enemyShip).transform;
+					if (!((Cloaking) enemyShip.GetComponent(typeof(Cloaking))) || !((Cloaking) enemyShip.GetComponent(typeof(Cloaking))).GetCloaking()) {
+						target = enemyShip.transform;
 						targetDist = tempDist;
 					}
 				}
@@ -205,12 +205,12 @@ public class BotFrigatePilot : MonoBehaviour {
 		}
 		if ((targetDist == -1)) {
 			foreach (Transform enemyShip in enemyShips) {
-				shipScript = (ShipInfo) ((Component) enemyShip).GetComponent(typeof(ShipInfo));
-				tempDist = Vector3.Distance(transform.position, ((Component) enemyShip).transform.position);
+				shipScript = (ShipInfo) enemyShip.GetComponent(typeof(ShipInfo));
+				tempDist = Vector3.Distance(transform.position, enemyShip.transform.position);
 				if (((shipScript.team != myTeam) && (shipScript.shipClass == ShipClass.MOTHER))) {
 					if ((targetDist == -1) || !(tempDist >= targetDist)) {
-						if (!((bool) ((Cloaking) ((Component) enemyShip).GetComponent(typeof(Cloaking)))) || !((Cloaking) ((Component) enemyShip).GetComponent(typeof(Cloaking))).GetCloaking()) {
-							target = ((Component) enemyShip).transform;
+						if (!((Cloaking) enemyShip.GetComponent(typeof(Cloaking))) || !((Cloaking) enemyShip.GetComponent(typeof(Cloaking))).GetCloaking()) {
+							target = enemyShip.transform;
 							targetDist = tempDist;
 						}
 					}
@@ -219,12 +219,12 @@ public class BotFrigatePilot : MonoBehaviour {
 		}
 		if ((targetDist == -1)) {
 			foreach (Transform enemyShip in enemyShips) {
-				shipScript = (ShipInfo) ((Component) enemyShip).GetComponent(typeof(ShipInfo));
-				tempDist = Vector3.Distance(transform.position, ((Component) enemyShip).transform.position);
+				shipScript = (ShipInfo) enemyShip.GetComponent(typeof(ShipInfo));
+				tempDist = Vector3.Distance(transform.position, enemyShip.transform.position);
 				if (((shipScript.team != myTeam) && (shipScript.shipClass == ShipClass.CORVETTE))) {
 					if ((targetDist == -1) || !(tempDist >= targetDist)) {
-						if (!((bool) ((Cloaking) ((Component) enemyShip).GetComponent(typeof(Cloaking)))) || !((Cloaking) ((Component) enemyShip).GetComponent(typeof(Cloaking))).GetCloaking()) {
-							target = ((Component) enemyShip).transform;
+						if (!((Cloaking) enemyShip.GetComponent(typeof(Cloaking))) || !((Cloaking) enemyShip.GetComponent(typeof(Cloaking))).GetCloaking()) {
+							target = enemyShip.transform;
 							targetDist = tempDist;
 						}
 					}
@@ -233,12 +233,12 @@ public class BotFrigatePilot : MonoBehaviour {
 		}
 		if ((targetDist == -1)) {
 			foreach (Transform enemyShip in enemyShips) {
-				shipScript = (ShipInfo) ((Component) enemyShip).GetComponent(typeof(ShipInfo));
-				tempDist = Vector3.Distance(transform.position, ((Component) enemyShip).transform.position);
+				shipScript = (ShipInfo) enemyShip.GetComponent(typeof(ShipInfo));
+				tempDist = Vector3.Distance(transform.position, enemyShip.transform.position);
 				if (((shipScript.team != myTeam) && (shipScript.shipClass == ShipClass.FIGHTER))) {
 					if ((targetDist == -1) || !(tempDist >= targetDist)) {
-						if (!((bool) ((Cloaking) ((Component) enemyShip).GetComponent(typeof(Cloaking)))) || !((Cloaking) ((Component) enemyShip).GetComponent(typeof(Cloaking))).GetCloaking()) {
-							target = ((Component) enemyShip).transform;
+						if (!((Cloaking) enemyShip.GetComponent(typeof(Cloaking))) || !((Cloaking) enemyShip.GetComponent(typeof(Cloaking))).GetCloaking()) {
+							target = enemyShip.transform;
 							targetDist = tempDist;
 						}
 					}
@@ -251,8 +251,8 @@ public class BotFrigatePilot : MonoBehaviour {
 		bool targetFound = false;
 		// The sector the bot is in wins over every other unowned sector, so it captures where it
 		// stands before jumping away.
-		if (((bool) pilotControls) && (((bool) pilotControls.currentSector)) && (pilotControls.currentSector.GetOwner() != myTeam)) {
-			target = ((Component) pilotControls.currentSector).transform;
+		if (pilotControls && (pilotControls.currentSector) && (pilotControls.currentSector.GetOwner() != myTeam)) {
+			target = pilotControls.currentSector.transform;
 			targetFound = true;
 		}
 		else {
@@ -270,7 +270,7 @@ public class BotFrigatePilot : MonoBehaviour {
 				// Random.Range with int bounds excludes the upper bound, so the index is always
 				// valid for the list.
 				int targetIndex = UnityEngine.Random.Range(0, sectorList.Count);
-				target = ((Component) sectorList[targetIndex]).transform;
+				target = sectorList[targetIndex].transform;
 				targetFound = true;
 			}
 		}
@@ -280,7 +280,7 @@ public class BotFrigatePilot : MonoBehaviour {
 	public virtual Transform CollisionCheck () {
 		Transform collidedWith = null;
 		Vector3 forward = transform.TransformDirection(Vector3.forward);
-		RaycastHit[] hits = (RaycastHit[]) null;
+		RaycastHit[] hits = null;
 		// Only hits within collisionCheckDistance straight ahead count; hits on this ship's own
 		// hierarchy are ignored below.
 		hits = Physics.RaycastAll(transform.position, forward, collisionCheckDistance, layerMask);
@@ -296,7 +296,7 @@ public class BotFrigatePilot : MonoBehaviour {
 		// Waypoints are recomputed at most once per waypointInterval seconds because SetWaypoint
 		// may try up to maxTries placements.
 		if (!(Time.time - lastWaypoint <= waypointInterval)) {
-			if (((bool) target) && (!(pilotControls.hypering))) {
+			if (target && (!(pilotControls.hypering))) {
 				waypoint = DataUtils.SetWaypoint(waypoint, transform.root, target, waypointAdjust, layerMask, maxTries);
 			}
 			else {
@@ -316,12 +316,12 @@ public class BotFrigatePilot : MonoBehaviour {
 		Transform collisionTarget = CollisionCheck();
 		float forwardDot = Vector3.Dot(forward, relative);
 		// Only ship targets can put the bot in weapon range; sector targets never do.
-		bool inWeaponRange = ((((Component) target).tag == "Ship") ? (distanceToTarget <= weaponRange) : false);
+		bool inWeaponRange = ((target.tag == "Ship") ? (distanceToTarget <= weaponRange) : false);
 		// An obstacle ahead takes priority: full reverse thrust before any approach or hold.
-		if ((bool) collisionTarget) {
+		if (collisionTarget) {
 			targetControls.thrustInput = -1;
 		}
-		else if (distanceToTarget < captureDistance && (bool) ((SectorControl) ((Component) target).GetComponent(typeof(SectorControl))) && ((SectorControl) ((Component) target).GetComponent(typeof(SectorControl))).capturable || inWeaponRange) {
+		else if (distanceToTarget < captureDistance && ((SectorControl) target.GetComponent(typeof(SectorControl))) && ((SectorControl) target.GetComponent(typeof(SectorControl))).capturable || inWeaponRange) {
 			targetControls.thrustInput = 0;
 		}
 		else {
@@ -336,11 +336,11 @@ public class BotFrigatePilot : MonoBehaviour {
 		else {
 			targetControls.hyper = false;
 		}
-		if ((bool) pilotControls.currentSector) {
-			float ssRadius = ((Component) ((Component) pilotControls.currentSector).transform).GetComponentInChildren<SphereCollider>().radius;
+		if (pilotControls.currentSector) {
+			float ssRadius = pilotControls.currentSector.transform.GetComponentInChildren<SphereCollider>().radius;
 			// A target beyond the current sector's sphere radius means it lies in another sector,
 			// so a jump is requested.
-			if (!(Vector3.Distance(((Component) pilotControls.currentSector).transform.position, target.position) <= ssRadius)) {
+			if (!(Vector3.Distance(pilotControls.currentSector.transform.position, target.position) <= ssRadius)) {
 				targetControls.hyper = true;
 			}
 		}
@@ -380,7 +380,7 @@ public class BotFrigatePilot : MonoBehaviour {
 		float angleCheck = Vector3.Angle(forward, target.position - transform.position);
 		// Ships carrying a beam cannon must also be within weaponRange to fire; other ships fire
 		// at any range once lined up.
-		if (angleCheck <= shootingAngle && forwardDot > 0 && ((bool) ((ShipInfo) ((Component) target).GetComponent(typeof(ShipInfo)))) && (!((bool) ((BeamCannon) ((Component) this).GetComponent(typeof(BeamCannon)))) || !(distanceToTarget > weaponRange))) {
+		if (angleCheck <= shootingAngle && forwardDot > 0 && ((ShipInfo) target.GetComponent(typeof(ShipInfo))) && (!((BeamCannon) GetComponent(typeof(BeamCannon))) || !(distanceToTarget > weaponRange))) {
 			targetControls.fire1 = true;
 		}
 		else {
