@@ -135,12 +135,12 @@ public class BotMinelayerPilot : MonoBehaviour
     	{
     		case ShipClass.FIGHTER:
 			case ShipClass.CORVETTE:
-        		((Minelayer)((Transform)transform.Find("Weapon 2")).GetComponent(typeof(Minelayer))).armed = true;
-        		((Minelayer)((Transform)transform.Find("Weapon 1")).GetComponent(typeof(Minelayer))).armed = false;
+        		((Minelayer)transform.Find("Weapon 2").GetComponent(typeof(Minelayer))).armed = true;
+        		((Minelayer)transform.Find("Weapon 1").GetComponent(typeof(Minelayer))).armed = false;
     			break;
     		default:
-        		((Minelayer)((Transform)transform.Find("Weapon 2")).GetComponent(typeof(Minelayer))).armed = false;
-        		((Minelayer)((Transform)transform.Find("Weapon 1")).GetComponent(typeof(Minelayer))).armed = true;
+        		((Minelayer)transform.Find("Weapon 2").GetComponent(typeof(Minelayer))).armed = false;
+        		((Minelayer)transform.Find("Weapon 1").GetComponent(typeof(Minelayer))).armed = true;
     			break;
     	}
     }
