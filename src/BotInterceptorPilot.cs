@@ -146,8 +146,7 @@ public class BotInterceptorPilot : MonoBehaviour
 	/// </summary>
 	public virtual void ChooseWeapon(ShipClass targetClass) 
 	{
-		ShipClass shipClass = targetClass;
-		switch (shipClass)
+		switch (targetClass)
 		{
 			case ShipClass.FIGHTER:
 				(transform.Find("Weapon 2").GetComponent(typeof(GuidedMissiles)) as GuidedMissiles).armed = true;
