@@ -56,7 +56,7 @@ public class BotGunner : MonoBehaviour {
 		}
 		
 		//Get layer mask don't worry about shooting your own...
-		layerMask = (1 << (int) 8);
+		layerMask = (1 << 8);
 		// Inverting the single-layer mask makes every raycast and linecast that passes it see all
 		// layers except layer 8.
 		layerMask = ~layerMask;
@@ -371,10 +371,10 @@ public class BotGunner : MonoBehaviour {
 		else if(mySeat == 3) ChooseBeamFrigWeapon(targetClass);
 		else{
 			// With no target yet (at Start) the missiles are armed.
-			float dir = target ? Vector3.Distance(transform.position, target.position) : 0;
+			float distance = target ? Vector3.Distance(transform.position, target.position) : 0;
 			// Guided missiles are armed only inside maxLockRange; past it the pulse cannon takes
 			// over with a fixed range of 1200.
-			if(dir > (transform.GetComponent(typeof(GuidedMissiles)) as GuidedMissiles).maxLockRange){
+			if(distance > (transform.GetComponent(typeof(GuidedMissiles)) as GuidedMissiles).maxLockRange){
 				(transform.GetComponent(typeof(GuidedMissiles)) as GuidedMissiles).armed = false;
 				(transform.GetComponent(typeof(PulseCannon)) as PulseCannon).armed = true;
 				weaponRange = 1200;
@@ -432,8 +432,8 @@ public class BotGunner : MonoBehaviour {
 		else{
 			// With no target yet, as above. Seats other than 3 and 5 change only the
 			// weaponRange of whichever seat matched.
-			float dir = target ? Vector3.Distance(transform.position, target.position) : 0;
-			if(dir > (transform.GetComponent(typeof(GuidedMissiles)) as GuidedMissiles).maxLockRange){
+			float distance = target ? Vector3.Distance(transform.position, target.position) : 0;
+			if(distance > (transform.GetComponent(typeof(GuidedMissiles)) as GuidedMissiles).maxLockRange){
 				if(mySeat == 3){
 					(transform.GetComponent(typeof(GuidedMissiles)) as GuidedMissiles).armed = false;
 					(transform.GetComponent(typeof(PulseCannon)) as PulseCannon).armed = true;
@@ -615,7 +615,7 @@ public class BotGunner : MonoBehaviour {
 		if(myCam) camForward = myCam.TransformDirection(Vector3.forward);
 		else camForward = transform.TransformDirection(Vector3.forward);
 		Vector3 targetDir = camForward;
-		float dir = 0.0f;
+		float distance = 0.0f;
 		Vector3 right = Vector3.zero;
 		Vector3 up = Vector3.zero;
 		if(!target){
@@ -625,7 +625,7 @@ public class BotGunner : MonoBehaviour {
 		}else{
 			
 			//Get the vectors for pitch and yaw inputs
-			dir = Vector3.Distance(transform.position, target.position);
+			distance = Vector3.Distance(transform.position, target.position);
 			right = transform.TransformDirection(Vector3.right);
 			up = transform.TransformDirection(Vector3.up);
 		
@@ -700,7 +700,7 @@ public class BotGunner : MonoBehaviour {
 		// degrees and the target in front.
 		if(directTarget
 			|| (lineOfSight
-			&& dir <= weaponRange
+			&& distance <= weaponRange
 			&& angleToGo <= shootingAngle
 			&& dot > 0
 				&& target
