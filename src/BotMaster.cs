@@ -20,7 +20,7 @@ public class BotMaster : MonoBehaviour{
     
     int botNumber = 1;
     
-    float botWaitSpawnWait = 5f;
+    float botSpawnWait = 5f;
     List<int> botList = new List<int>();
     
     public ShipLister shipLister;
@@ -56,21 +56,21 @@ public class BotMaster : MonoBehaviour{
     {
         botCount = num;
         
-        int existingBots = 0;
+        int humanPlayers = 0;
             
             if(replaceBotsWithPlayers)
             {
                 // Humans are counted as all players on both teams minus the bots, so the bots plus
                 // humans are kept at num rather than the bots alone.
-                existingBots += pManager.teamOnePlayerInfo.Count + pManager.teamTwoPlayerInfo.Count - botList.Count;
+                humanPlayers += pManager.teamOnePlayerInfo.Count + pManager.teamTwoPlayerInfo.Count - botList.Count;
             }
             //remove if we need less bots
             
-        if(existingBots + botList.Count > num)
+        if(humanPlayers + botList.Count > num)
         {
             // The Count > 0 guard stops the loop when humans by themselves already exceed num,
             // since RemoveBot(team) indexes botList[0].
-            while(existingBots + botList.Count > num && botList.Count > 0)
+            while(humanPlayers + botList.Count > num && botList.Count > 0)
             {
                 RemoveBot();
             }
@@ -80,7 +80,7 @@ public class BotMaster : MonoBehaviour{
         {
             // Each AddBot adds one entry to botList, so this loop ends once bots plus humans reach
             // num.
-            while (existingBots + botList.Count < num)
+            while (humanPlayers + botList.Count < num)
             {
                 //we need more bots
                 AddBot();
@@ -199,7 +199,7 @@ public class BotMaster : MonoBehaviour{
     
     virtual public IEnumerator WaitThenSpawn(int botId, int team)
     {
-        yield return new WaitForSeconds(botWaitSpawnWait);
+        yield return new WaitForSeconds(botSpawnWait);
         
         SpawnBot(botId, team);
     }
@@ -458,8 +458,8 @@ public class BotMaster : MonoBehaviour{
             
             default:
                 // Other ships can draw 3 or 4 in place of 0 and 1.
-                int[] buildUp = {3, 4, 2, 5, 6, 7};
-                ability = buildUp[Random.Range(0, buildUp.Length)];
+                int[] largeAbArray = {3, 4, 2, 5, 6, 7};
+                ability = largeAbArray[Random.Range(0, largeAbArray.Length)];
                 break;
         
         }
