@@ -51,17 +51,17 @@ public class SectorWayPoints : MonoBehaviour
     public void DrawTeamWaypoints(ArrayList wps, Color col)
     {
         Gizmos.color = col;
-        Waypoint waypoint1 = null;
+        Waypoint previous = null;
         if (wps == null)
             return;
 
         foreach (object item in wps)
         {
-            Waypoint waypoint2 = item as Waypoint;
-            if (waypoint1 != null)
-                Gizmos.DrawLine(waypoint1.location, waypoint2.location);
+            Waypoint current = item as Waypoint;
+            if (previous != null)
+                Gizmos.DrawLine(previous.location, current.location);
 
-            waypoint1 = waypoint2;
+            previous = current;
         }
     }
 
