@@ -188,7 +188,7 @@ public class BotFrigatePilot : MonoBehaviour {
 		List<Transform> enemyShips = pilotControls.currentSector ? pilotControls.currentSector.ships : new List<Transform>();
 		float targetDist = -1;
 		ShipInfo shipScript = null;
-		float tempDist = default(float);
+		float tempDist = 0;
 		foreach (Transform enemyShip in enemyShips) {
 			shipScript = (ShipInfo) enemyShip.GetComponent(typeof(ShipInfo));
 			tempDist = Vector3.Distance(transform.position, enemyShip.transform.position);
