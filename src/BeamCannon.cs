@@ -257,8 +257,6 @@ public class BeamCannon : MonoBehaviour
     //
     public void FixedUpdate() 
     {
-        bool temp = true;
-        
         // We only do beam-updates if (a) we're the server, and (b) the weapon is armed
         if(Network.isServer && armed)
         {
@@ -404,7 +402,7 @@ public class BeamCannon : MonoBehaviour
         }
         
         // Everyone also has to set their HUD
-        if(controller.enabled == temp && armed) 
+        if(controller.enabled == true && armed) 
         {
             hudWeapon.ammo.text = string.Format("{0:000}", energy);
             hudWeapon.max.text = string.Format("{0:000}", maxEnergy);

@@ -42,8 +42,7 @@ public class DualKineticGun : MonoBehaviour
 	void  OnGUI (){
 		
 		// draw gun info
-		bool enabled = true; // need this for the conditional else Unity gets angry
-		if (((PlayerController)GetComponent(typeof(PlayerController))).enabled == enabled && armed){
+		if (((PlayerController)GetComponent(typeof(PlayerController))).enabled == true && armed){
 		
 			GUILayout.Space(Screen.height*2/3);
 			GUILayout.BeginHorizontal();

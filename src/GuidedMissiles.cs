@@ -189,7 +189,6 @@ public class GuidedMissiles : MonoBehaviour
 	
 	public virtual void  FixedUpdate (){
 		
-		bool enabled = true; // need this for the conditional else Unity gets angry
 		if (armed){
 			//Track the lock-ons locally
 			
@@ -352,7 +351,7 @@ public class GuidedMissiles : MonoBehaviour
 			}
 		
 		//Update Lock Before displaying or we get a delay
-		if (playerController.enabled == enabled && armed){
+		if (playerController.enabled == true && armed){
 			hudWeapon.ammo.text = String.Format("{0:000}",loadedMissiles);
 			hudWeapon.max.text = String.Format("{0:000}",maxMissiles);
 			hudWeapon.weaponName.text = weaponName;

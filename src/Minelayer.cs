@@ -91,7 +91,6 @@ public class Minelayer : MonoBehaviour {
 	}
 
 	public virtual void FixedUpdate() {
-		bool localScope = true;
 		if (Network.isServer && armed) {
 			// fireRate here is a minimum gap in seconds between mines: 2.0 gives at most one mine
 			// every two seconds.
@@ -146,7 +145,7 @@ public class Minelayer : MonoBehaviour {
 			}
 		}
 
-		if (this.controller.enabled==localScope && armed) {
+		if (this.controller.enabled==true && armed) {
 			hudWeapon.ammo.text = String.Format("{0:000}", (loadedMines));
 			hudWeapon.max.text = String.Format("{0:000}", (maxMines));
 			hudWeapon.weaponName.text = weaponName;

@@ -179,24 +179,21 @@ public float maxSpeed = 80; //max speed
 	}
 
 	public virtual void LeavingSector() {
-		bool on = true;
-		
 		if ( !hypering ) {
 			leaveTime = Time.time;
 			outsideSector = true;
 		 	// The countdown label is only shown when the PlayerController is enabled. AI or remote
 		 	// copies of the ship still run the timer without any UI.
-		 	if ( GetComponent(typeof(PlayerController)) && (GetComponent(typeof(PlayerController)) as PlayerController).enabled == on ) 
+		 	if ( GetComponent(typeof(PlayerController)) && (GetComponent(typeof(PlayerController)) as PlayerController).enabled == true ) 
 				leavingLabel.gameObject.SetActive(true);			
 		} 
 		else currentSector = null;
 	}
 
 	public virtual void EnteringSector(SectorControl sector) {
-		bool on = true;
 		outsideSector = false;
 		currentSector = sector;
-		if ( leavingLabel && GetComponent(typeof(PlayerController)) && (GetComponent(typeof(PlayerController)) as PlayerController).enabled == on ) 
+		if ( leavingLabel && GetComponent(typeof(PlayerController)) && (GetComponent(typeof(PlayerController)) as PlayerController).enabled == true ) 
 			leavingLabel.gameObject.SetActive(false);
 	}
 	

@@ -120,7 +120,6 @@ public class ProjectileLauncher:MonoBehaviour {
 	}
 
 	public virtual void FixedUpdate () {
-		bool localScope = true;
 		if (Network.isServer) {
 			// Spread cools every tick, even while unarmed, so it recovers while another weapon is
 			// in use.
@@ -214,7 +213,7 @@ public class ProjectileLauncher:MonoBehaviour {
 		}
 
 		//update loadedProjectiles on client
-		if (this.playerController.enabled==localScope && armed) {
+		if (this.playerController.enabled==true && armed) {
 			hudWeapon.ammo.text = String.Format("{0:000}", (loadedProjectiles));
 			hudWeapon.max.text = String.Format("{0:000}", (maxProjectiles));
 			hudWeapon.weaponName.text = weaponName;

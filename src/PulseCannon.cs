@@ -49,8 +49,7 @@ public class PulseCannon : MonoBehaviour {
 	}
 
 	public virtual void OnGUI() {
-		bool localScope = true;
-		if (controller.enabled==localScope && armed) {
+		if (controller.enabled==true && armed) {
 			string readyText = String.Empty;
 			// The GUI reports READY above 25%, but firing needs GetEnergy() >= pulseEnergyCost,
 			// which is 150 of 600, exactly 25%; at exactly 25% it says COOLING yet can fire.

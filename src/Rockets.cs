@@ -51,9 +51,8 @@ public class Rockets: MonoBehaviour{
 	}
 	
 	public void OnGUI(){
-		bool showHUD = true;
 		// Draws the ammo panel only for the controlling player while armed.
-		if( controller.enabled == showHUD && armed){
+		if( controller.enabled == true && armed){
 			GUILayout.Space(Screen.height*2/3);
 			GUILayout.BeginHorizontal();
 			GUILayout.Space(Screen.width*3/4);

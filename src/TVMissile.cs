@@ -124,8 +124,6 @@ public class TVMissile: MonoBehaviour{
 	}
 	
 	public void FixedUpdate () {
-		// Confirm player is set to HUD weapon and armed
-		bool showHUD = true;
 		// Only do stuff on server
 		if(Network.isServer){
 			// Fires only when not reloading, which is at most once per reloadTime.
@@ -191,7 +189,8 @@ public class TVMissile: MonoBehaviour{
 			}
 		}
 		
-		if( controller.enabled == showHUD && armed){
+		// Confirm player is set to HUD weapon and armed
+		if( controller.enabled == true && armed){
 			// Ammo reads 000 while reloading and 001 when ready, with a max of 001.
 			hudWeapon.ammo.text = string.Format("{0:000}",(reloading) ? 0 : 1);
 			hudWeapon.max.text = string.Format("{0:000}",1);
