@@ -36,7 +36,7 @@ public class ShieldDecals : MonoBehaviour
 		m_UVRectangleIndex++;
 		// Wraps the index so decals cycle through the prefab's UV rectangles. With 4 rectangles
 		// the sequence is 0, 1, 2, 3, 0.
-		if ( m_UVRectangleIndex >= ((Edelweiss.DecalSystem.GenericDecalsBase)m_Decals).uvRectangles.Length )
+		if ( m_UVRectangleIndex >= m_Decals.uvRectangles.Length )
 		{
 			m_UVRectangleIndex = 0;
 		}
@@ -44,8 +44,8 @@ public class ShieldDecals : MonoBehaviour
 
 	public virtual void Start()
 	{
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(decalsPrefab);
-		m_Decals = (DS_Decals)gameObject.GetComponentInChildren(typeof(DS_Decals));
+		GameObject decalsObject = (GameObject)UnityEngine.Object.Instantiate(decalsPrefab);
+		m_Decals = (DS_Decals)decalsObject.GetComponentInChildren(typeof(DS_Decals));
 		// Without DS_Decals, Start returns before the decals mesh and cutter are built.
 		if ( m_Decals == null )
 		{
@@ -54,7 +54,7 @@ public class ShieldDecals : MonoBehaviour
 		}
 		m_DecalsMesh = new Edelweiss.DecalSystem.DecalsMesh(m_Decals);
 		m_DecalsMeshCutter = new Edelweiss.DecalSystem.DecalsMeshCutter();
-		m_WorldToDecalsMatrix = ((Edelweiss.DecalSystem.GenericDecalsBase)m_Decals).CachedTransform.worldToLocalMatrix;
+		m_WorldToDecalsMatrix = m_Decals.CachedTransform.worldToLocalMatrix;
 	}
 
 	public virtual void DrawDecal( Vector3 position, Quaternion rotation, MeshRenderer meshR )
@@ -64,28 +64,26 @@ public class ShieldDecals : MonoBehaviour
 		// 50.
 		if ( m_DecalProjectors.Count >= 50 )
 		{
-			decalProjector = (Edelweiss.DecalSystem.DecalProjector)m_DecalProjectors[0];
+			decalProjector = m_DecalProjectors[0];
 			m_DecalProjectors.RemoveAt(0);
-			((Edelweiss.DecalSystem.GenericDecalsMesh<Edelweiss.DecalSystem.Decals,Edelweiss.DecalSystem.DecalProjectorBase, Edelweiss.DecalSystem.DecalsMesh>)m_DecalsMesh).RemoveProjector((Edelweiss.DecalSystem.DecalProjectorBase)decalProjector);
+			m_DecalsMesh.RemoveProjector(decalProjector);
 		}
-		Vector3 position2 = position;
-		Quaternion rotation2 = rotation;
-		Mesh mesh = ((MeshFilter)((Component)((Component)meshR).transform).GetComponent(typeof(MeshFilter))).mesh;
+		Mesh mesh = ((MeshFilter)meshR.transform.GetComponent(typeof(MeshFilter))).mesh;
 		// With no mesh, nothing is added and the UV index does not advance.
 		if ( !( mesh == null ) )
 		{
 			// The current rectangle index is passed for both index arguments.
-			Edelweiss.DecalSystem.DecalProjector decalProjector2 = new Edelweiss.DecalSystem.DecalProjector(position2, rotation2, decalScale, cullingAngle, meshOffset, m_UVRectangleIndex, m_UVRectangleIndex);
-			m_DecalProjectors.Add(decalProjector2);
-			((Edelweiss.DecalSystem.GenericDecalsMesh<Edelweiss.DecalSystem.Decals,Edelweiss.DecalSystem.DecalProjectorBase, Edelweiss.DecalSystem.DecalsMesh>)m_DecalsMesh).AddProjector((Edelweiss.DecalSystem.DecalProjectorBase)decalProjector2);
-			Matrix4x4 meshWorldToLocalMatrix = ((Renderer)meshR).worldToLocalMatrix;
-			Matrix4x4 meshLocalToWorldMatrix = ((Renderer)meshR).localToWorldMatrix;
+			Edelweiss.DecalSystem.DecalProjector newDecalProjector = new Edelweiss.DecalSystem.DecalProjector(position, rotation, decalScale, cullingAngle, meshOffset, m_UVRectangleIndex, m_UVRectangleIndex);
+			m_DecalProjectors.Add(newDecalProjector);
+			m_DecalsMesh.AddProjector(newDecalProjector);
+			Matrix4x4 meshWorldToLocalMatrix = meshR.worldToLocalMatrix;
+			Matrix4x4 meshLocalToWorldMatrix = meshR.localToWorldMatrix;
 			// The projector is added first so the target mesh is registered for it. Then come
 			// cutting, offsetting and pushing to the renderer, in that order.
 			m_DecalsMesh.Add(mesh, meshWorldToLocalMatrix, meshLocalToWorldMatrix);
-			((Edelweiss.DecalSystem.GenericDecalsMeshCutter<Edelweiss.DecalSystem.Decals,Edelweiss.DecalSystem.DecalProjectorBase, Edelweiss.DecalSystem.DecalsMesh>)m_DecalsMeshCutter).CutDecalsPlanes(m_DecalsMesh);
+			m_DecalsMeshCutter.CutDecalsPlanes(m_DecalsMesh);
 			m_DecalsMesh.OffsetActiveProjectorVertices();
-			((Edelweiss.DecalSystem.Decals)m_Decals).UpdateDecalsMeshes(m_DecalsMesh);
+			m_Decals.UpdateDecalsMeshes(m_DecalsMesh);
 			NextUVRectangleIndex();
 		}
 	}
