@@ -78,29 +78,28 @@ public class ParticleStore : MonoBehaviour
 	/// </summary>
 	public virtual Transform PickSmoke( ShipClass shipClass )
 	{
-		Transform transform = null;
-		ShipClass shipClass2 = shipClass;
-		if ( shipClass2 == ShipClass.FIGHTER )
+		Transform smoke = null;
+		if ( shipClass == ShipClass.FIGHTER )
 		{
-			transform = fighterSmoke;
+			smoke = fighterSmoke;
 		}
-		else if ( shipClass2 == ShipClass.CORVETTE )
+		else if ( shipClass == ShipClass.CORVETTE )
 		{
-			transform = corvSmoke;
+			smoke = corvSmoke;
 		}
-		else if ( shipClass2 == ShipClass.FRIGATE )
+		else if ( shipClass == ShipClass.FRIGATE )
 		{
-			transform = frigSmoke;
+			smoke = frigSmoke;
 		}
-		else if ( shipClass2 == ShipClass.CAPITAL )
+		else if ( shipClass == ShipClass.CAPITAL )
 		{
-			transform = capSmoke;
+			smoke = capSmoke;
 		}
-		else if ( shipClass2 == ShipClass.MOTHER )
+		else if ( shipClass == ShipClass.MOTHER )
 		{
-			transform = motherSmoke;
+			smoke = motherSmoke;
 		}
-		return transform;
+		return smoke;
 	}
 
 	/// <summary>
