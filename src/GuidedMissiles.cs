@@ -295,18 +295,18 @@ public class GuidedMissiles : MonoBehaviour
 				{
 					lastFire = Time.time;
 					
-					Transform currentMissile = null;
+					Transform currentMuzzle = null;
 				
-					currentMissile = muzzles[muzzleIndex];
+					currentMuzzle = muzzles[muzzleIndex];
 					muzzleIndex++;
 					// Launches cycle through the muzzles in turn and wrap back to the first.
 					if(muzzleIndex >= muzzles.Length) muzzleIndex = 0;
 		
-					Transform launchedMissile = (Transform)Network.Instantiate(missile,currentMissile.position,currentMissile.rotation,0);
+					Transform launchedMissile = (Transform)Network.Instantiate(missile,currentMuzzle.position,currentMuzzle.rotation,0);
 					
 					launchedMissile.networkView.RPC("SetTargetRPC",RPCMode.All,currentLockingEnemy.networkView.viewID);
 						
-					launchedMissile.rigidbody.velocity = transform.root.rigidbody.velocity + currentMissile.forward * missileInitSpeed;
+					launchedMissile.rigidbody.velocity = transform.root.rigidbody.velocity + currentMuzzle.forward * missileInitSpeed;
 					
 					((MissileCollision)launchedMissile.GetComponent(typeof(MissileCollision))).enabled = true;
 					((MissileCollision)launchedMissile.GetComponent(typeof(MissileCollision))).missileOwner = playerController.player;
@@ -332,7 +332,7 @@ public class GuidedMissiles : MonoBehaviour
 					
 					if(audioStore){
 						int soundIndex = (int)audioEffect;
-						audioStore.networkView.RPC("ClientSoundEffect", RPCMode.All, new object[] {soundIndex, currentMissile.position, currentMissile.rotation});
+						audioStore.networkView.RPC("ClientSoundEffect", RPCMode.All, new object[] {soundIndex, currentMuzzle.position, currentMuzzle.rotation});
 					}
 				}
 				
