@@ -105,7 +105,7 @@ public class MineCollision : UnityEngine.MonoBehaviour {
     public virtual UnityEngine.Transform FindTarget() {
         UnityEngine.Transform finalTarget = null;
         // One beyond the range, so any ship within range can become the first pick.
-        var curDistance = this.trackingRange + 1;
+        var closestDistance = this.trackingRange + 1;
         var ships = UnityEngine.GameObject.FindGameObjectsWithTag("Ship");
         {
             var ship = ships;
@@ -115,9 +115,9 @@ public class MineCollision : UnityEngine.MonoBehaviour {
                 if(((ShipInfo)ship[index].GetComponent(typeof(ShipInfo))).team != this.team) {
                     var currentDistance = UnityEngine.Vector3.Distance(ship[index].transform.position, this.transform.position);
                     if(!(currentDistance > this.trackingRange)) {
-                        if(!(currentDistance >= curDistance)) {
+                        if(!(currentDistance >= closestDistance)) {
                             finalTarget = ship[index].transform;
-                            curDistance = currentDistance;
+                            closestDistance = currentDistance;
                         }
                     }
                 }
