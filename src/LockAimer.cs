@@ -50,10 +50,9 @@ public class LockAimer : UnityEngine.MonoBehaviour {
             // The marker is drawn only when the target is in front of the camera and the
             // third-person camera is off.
             if(!(dot <= 0) && !(this.thirdCam.enabled)) {
-                var currentFraction = (float)this.maxLock;
                 // Width shrinks from 4x to 1x the default as lock fills: with 60 it goes from 240
                 // at no lock to 150 at half lock to 60 at full lock.
-                var currentLockWidth = this.defaultLockTextWidth * 4.0f - (((float)this.currentLock / currentFraction) * 3.0f * this.defaultLockTextWidth);
+                var currentLockWidth = this.defaultLockTextWidth * 4.0f - (((float)this.currentLock / this.maxLock) * 3.0f * this.defaultLockTextWidth);
                 var enemyScreenPos = this.shipCam.WorldToScreenPoint(this.currentLockingEnemy.position);
                 // GUI y runs from the top while screen y runs from the bottom, so y is flipped and
                 // the rectangle centred on the target.
