@@ -332,13 +332,13 @@ public class BeamCannon : MonoBehaviour
                 RaycastHit hit = new RaycastHit();
                 if (Physics.Linecast(muzzle.position, (muzzle.position + muzzle.forward * beamRange), out hit, layerMask)) 
                 {
-                    if(((Transform)hit.transform).GetComponent(typeof(ShipInfo)) != null)
+                    if(hit.transform.GetComponent(typeof(ShipInfo)) != null)
                     {
                         // Hull damage applies only when the target has no shield or its shield
                         // collider is off; otherwise a fixed beamShieldDamage is taken from the
                         // shield.
-                        if(((ShipInfo)((Transform)hit.transform).GetComponent(typeof(ShipInfo))).shipShield == null ||
-                            !((ShipInfo)((Transform)hit.transform).GetComponent(typeof(ShipInfo))).shipShield.shieldCollider.enabled)
+                        if(((ShipInfo)hit.transform.GetComponent(typeof(ShipInfo))).shipShield == null ||
+                            !((ShipInfo)hit.transform.GetComponent(typeof(ShipInfo))).shipShield.shieldCollider.enabled)
                         {
                             bool weakPoint = false;
                             bool explode = false;
@@ -353,7 +353,7 @@ public class BeamCannon : MonoBehaviour
                                 // At a weak point the ramped damage is multiplied by both
                                 // multipliers.
                                 finalBeamDamage *= 
-                                    ((WeakPoint)((Transform)hit.collider.transform).GetComponent(typeof(WeakPoint))).multiplier * damageMultiplier;
+                                    ((WeakPoint)hit.collider.transform.GetComponent(typeof(WeakPoint))).multiplier * damageMultiplier;
                                 weakPoint = true;
                                 explode = true;
                             }
@@ -363,7 +363,7 @@ public class BeamCannon : MonoBehaviour
                                 seat = ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).GetPlayerInSeat(0);
                                 
                             // Apply damage to the ship we hit
-                            ((ShipInfo)((Transform)hit.transform).GetComponent(typeof(ShipInfo))).ApplyDamage( (int)finalBeamDamage,
+                            ((ShipInfo)hit.transform.GetComponent(typeof(ShipInfo))).ApplyDamage( (int)finalBeamDamage,
                                                                                                                controller.player, 
                                                                                                                ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).shipName,
                                                                                                                hit.point, hit.normal, false, weakPoint, explode, 
@@ -371,18 +371,18 @@ public class BeamCannon : MonoBehaviour
                         }
                         else
                         {
-                            if(((ShipInfo)((Transform)hit.transform).GetComponent(typeof(ShipInfo))).shipShield != null)
-                                ((ShipInfo)((Transform)hit.transform).GetComponent(typeof(ShipInfo))).shipShield.ApplyShieldDamage(beamShieldDamage);
+                            if(((ShipInfo)hit.transform.GetComponent(typeof(ShipInfo))).shipShield != null)
+                                ((ShipInfo)hit.transform.GetComponent(typeof(ShipInfo))).shipShield.ApplyShieldDamage(beamShieldDamage);
                         }
                     }
-                    else if(((Transform)hit.transform).tag == "Mine")
+                    else if(hit.transform.tag == "Mine")
                     {
-                        StartCoroutine(((MineCollision)((Transform)hit.transform).GetComponent(typeof(MineCollision))).Explode());
+                        StartCoroutine(((MineCollision)hit.transform.GetComponent(typeof(MineCollision))).Explode());
                     }
-                    else if(((Transform)hit.transform).tag == "Missile" &&
-                        ((MissileCollision)((Transform)hit.transform).GetComponent(typeof(MissileCollision))) != null)
+                    else if(hit.transform.tag == "Missile" &&
+                        ((MissileCollision)hit.transform.GetComponent(typeof(MissileCollision))) != null)
                     {
-                        ((MissileCollision)((Transform)hit.transform).GetComponent(typeof(MissileCollision))).Explode();
+                        ((MissileCollision)hit.transform.GetComponent(typeof(MissileCollision))).Explode();
                     }
                 }
                 else

@@ -21,7 +21,7 @@ public class BulletCollision : MonoBehaviour
             // cause the explosion.
             if(parent != null && parent.GetComponent(typeof(ShipInfo)) != null)
             {
-                ((ShipInfo)parent.GetComponent(typeof(ShipInfo))).ApplyDamage((int)bulletDamage, bulletOwner, shipType, 
+                ((ShipInfo)parent.GetComponent(typeof(ShipInfo))).ApplyDamage(bulletDamage, bulletOwner, shipType, 
                                                             collision.contacts[0].point, collision.contacts[0].normal,
                                                             false, false, false, -1);
             }

@@ -45,7 +45,7 @@ public class Cloaking : MonoBehaviour
 		controls = (PlayerControls)GetComponent(typeof(PlayerControls));
 		pilotControls = (PilotControls)GetComponent(typeof(PilotControls));
 		info = (ShipInfo)GetComponent(typeof(ShipInfo));
-		allControls = (PlayerControls[])transform.GetComponentsInChildren<PlayerControls>();
+		allControls = transform.GetComponentsInChildren<PlayerControls>();
 		targetInfo = ((TargetInfo)GameObject.Find("TargetInfo").GetComponent(typeof(TargetInfo)));
 
 		slider = ((UISlider)GameObject.Find("UI Root (2D) - Ship").transform.Find("Camera/Anchor - Bottom Left/Panel/Progress Bar - Ability").GetComponent(typeof(UISlider)));

@@ -24,7 +24,7 @@ public class LockSounds : MonoBehaviour
 			target = control.missileTarget;
 			
 			if(target){
-				PlayerController[] playerInChildren = target.transform.GetComponentsInChildren<PlayerController>() as PlayerController[];
+				PlayerController[] playerInChildren = target.transform.GetComponentsInChildren<PlayerController>();
 				foreach(PlayerController pc in playerInChildren){
 					if(pc.enabled){						
                          myPlayerController = pc;

@@ -40,10 +40,10 @@ public class Projectile : MonoBehaviour {
 	public virtual void OnCollisionEnter(Collision collision) {
 		// Hits on ships are ignored here and any other body counts; another projectile deals its
 		// damage to this one's health, anything else explodes it at once.
-		if (Network.isServer && !(ShipCollision)((Transform)collision.collider.transform.root).GetComponent(typeof(ShipCollision))) {
+		if (Network.isServer && !(ShipCollision)collision.collider.transform.root.GetComponent(typeof(ShipCollision))) {
 			Transform projectile = collision.collider.transform.root;
-			if (projectile && (Projectile)((Transform)collision.collider.transform.root).GetComponent(typeof(Projectile))) {
-				this.health -= ((Projectile)((Transform)collision.collider.transform.root).GetComponent(typeof(Projectile))).damage;
+			if (projectile && (Projectile)collision.collider.transform.root.GetComponent(typeof(Projectile))) {
+				this.health -= ((Projectile)collision.collider.transform.root.GetComponent(typeof(Projectile))).damage;
 				if (health<=0) {
 					this.Explode();
 				}

@@ -65,7 +65,7 @@ public class Rockets: MonoBehaviour{
 			
 			// The crosshair is drawn only in first-person view; its width is used for both sides,
 			// so it is always square.
-			if(!thirdCam.enabled) GUI.DrawTexture(new Rect((float)(Screen.width/2 - crosshairTexture.width/2),(float)(Screen.height/2 - crosshairTexture.width/2),(float)(crosshairTexture.width),(float)(crosshairTexture.width)),crosshairTexture,ScaleMode.ScaleToFit,true,0);
+			if(!thirdCam.enabled) GUI.DrawTexture(new Rect(Screen.width/2 - crosshairTexture.width/2,Screen.height/2 - crosshairTexture.width/2,crosshairTexture.width,crosshairTexture.width),crosshairTexture,ScaleMode.ScaleToFit,true,0);
 		}
 	}
 	

@@ -10,7 +10,7 @@ public class ShipDestruction : MonoBehaviour {
 	public virtual void ShipExplode() {
 		Instantiate(explosionPrefab, transform.position, transform.rotation);
 		if(Network.isServer) {
-			foreach(Transform missile in (System.Collections.Generic.List<Transform>)((ShipInfo)GetComponent(typeof(ShipInfo))).GetFollowingMissiles()) {
+			foreach(Transform missile in ((ShipInfo)GetComponent(typeof(ShipInfo))).GetFollowingMissiles()) {
 				((MissileControl)missile.GetComponent(typeof(MissileControl))).TargetLost();
 			}
 		}

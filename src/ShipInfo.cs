@@ -288,7 +288,7 @@ public class ShipInfo : MonoBehaviour {
 			if(pData.playerId != -1) {
 				enemyName = pData.name;
 				if(enemy == 0) Debug.Log("ApplyDamage from " + weapon + "("+enemyName+") to "+shipType + " collision: " + collision + " hypering: " + hypering + " pilot: " + pilot);
-				SaveDamage(enemy, pilot, (float)dam, pData.team);
+				SaveDamage(enemy, pilot, dam, pData.team);
 			}
 
 			if(!pData.bot && pData.playerId != -1) {

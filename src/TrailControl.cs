@@ -28,8 +28,8 @@ public class TrailControl : MonoBehaviour
 		{
 			if ( hooked )
 			{
-				((Component)this).transform.position = mockParent.position;
-				((Component)this).transform.rotation = mockParent.rotation;
+				transform.position = mockParent.position;
+				transform.rotation = mockParent.rotation;
 			}
 		}
 		if ( !hooked )
@@ -38,7 +38,7 @@ public class TrailControl : MonoBehaviour
 			// 12.0 s.
 			if ( !( (Time.time - unhookTime) <= destroyDelay ) )
 			{
-				UnityEngine.Object.Destroy(((Component)this).gameObject);
+				UnityEngine.Object.Destroy(gameObject);
 			}
 		}
 	}
