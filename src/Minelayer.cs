@@ -124,8 +124,8 @@ public class Minelayer : MonoBehaviour {
 				// Buffered so clients that join later still get the team color.
 				mine.networkView.RPC("SetMineColor", RPCMode.AllBuffered, team);
 				if (audioStore) {
-					int audioE = (int)audioEffect;
-					audioStore.networkView.RPC("ClientSoundEffect", RPCMode.All, audioE, muzzle.position,
+					int soundIndex = (int)audioEffect;
+					audioStore.networkView.RPC("ClientSoundEffect", RPCMode.All, soundIndex, muzzle.position,
 							muzzle.rotation);
 				}
 			}

@@ -191,8 +191,8 @@ public class ProjectileLauncher:MonoBehaviour {
 				}
 
 				if (audioStore) {
-					int audioE = (int)audioEffect;
-					audioStore.networkView.RPC("ClientSoundEffect", RPCMode.All, audioE, muzzle.position,
+					int soundIndex = (int)audioEffect;
+					audioStore.networkView.RPC("ClientSoundEffect", RPCMode.All, soundIndex, muzzle.position,
 							muzzle.rotation);
 				}
 			}

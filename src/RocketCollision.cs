@@ -19,11 +19,11 @@ public class RocketCollision: MonoBehaviour{
 				((ShipInfo)(contactTransform.GetComponent(typeof(ShipInfo)))).ApplyDamage(rocketDamage,rocketOwner,shipType,collision.contacts[0].point,collision.contacts[0].normal,false,false,false,-1);
 			}
 			// The enum is sent as an int so it can travel through the RPC.
-			int d = (int)rocketExplosion;
+			int explosionInt = (int)rocketExplosion;
 			// Requires an object named ParticleStore with a NetworkView in the scene; the
 			// explosion is played through it.
 			GameObject pStore = GameObject.Find("ParticleStore");
-			pStore.networkView.RPC("ClientExplosion",RPCMode.All,d,transform.position,transform.rotation);
+			pStore.networkView.RPC("ClientExplosion",RPCMode.All,explosionInt,transform.position,transform.rotation);
 			Network.RemoveRPCs(this.networkView.viewID);
 			Network.Destroy(this.networkView.viewID);
 		}

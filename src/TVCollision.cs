@@ -61,9 +61,9 @@ public class TVCollision: MonoBehaviour{
 			}
 		}
 		// Do nothing with missleCam for client
-		int d = (int)missileExplosion;
+		int explosionInt = (int)missileExplosion;
 		GameObject pStore = GameObject.Find("ParticleStore");
-		pStore.networkView.RPC("ClientExplosion",RPCMode.All,d,transform.position,transform.rotation);
+		pStore.networkView.RPC("ClientExplosion",RPCMode.All,explosionInt,transform.position,transform.rotation);
 		Network.RemoveRPCs(this.networkView.viewID);
 		Network.Destroy(this.networkView.viewID);
 	}

@@ -170,8 +170,8 @@ public class TVMissile: MonoBehaviour{
 				
 				// Play sound effect
 				if(audioStore){
-					int d = (int)audioEffect;
-					audioStore.networkView.RPC("ClientSoundEffect",RPCMode.All,d,muzzle.position,muzzle.rotation);
+					int soundIndex = (int)audioEffect;
+					audioStore.networkView.RPC("ClientSoundEffect",RPCMode.All,soundIndex,muzzle.position,muzzle.rotation);
 				}
 			}
 			// When reload ends, only human owners are told; bots need no camera or display update.
