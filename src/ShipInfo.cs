@@ -924,12 +924,12 @@ public class ShipInfo : MonoBehaviour {
 			}
 		}
 		if(missiles) {
-			GameObject[] shipsWithGoals = GameObject.FindGameObjectsWithTag("Missile");
-			foreach(GameObject shipWithGoal in shipsWithGoals) {
-				if((ShipInfo)shipWithGoal.GetComponent(typeof(ShipInfo))) {
-					if(((ShipInfo)shipWithGoal.GetComponent(typeof(ShipInfo))).team == team || ((ShipInfo)shipWithGoal.GetComponent(typeof(ShipInfo))).team == 0) {
-						if(range == 0 || Vector3.Distance(shipWithGoal.transform.position, transform.position) <= range) {
-							targets.Add (shipWithGoal.transform);	
+			GameObject[] missileObjects = GameObject.FindGameObjectsWithTag("Missile");
+			foreach(GameObject missileObject in missileObjects) {
+				if((ShipInfo)missileObject.GetComponent(typeof(ShipInfo))) {
+					if(((ShipInfo)missileObject.GetComponent(typeof(ShipInfo))).team == team || ((ShipInfo)missileObject.GetComponent(typeof(ShipInfo))).team == 0) {
+						if(range == 0 || Vector3.Distance(missileObject.transform.position, transform.position) <= range) {
+							targets.Add (missileObject.transform);	
 						}
 					}
 				}
