@@ -128,29 +128,29 @@ public class TVMissile: MonoBehaviour{
 		if(Network.isServer){
 			// Fires only when not reloading, which is at most once per reloadTime.
 			if(controls.fire1 && !reloading && armed){
-				Transform missilet = (Transform) Network.Instantiate(missilePrefab, muzzle.position, muzzle.rotation, 0);
-				missilet.rigidbody.velocity = transform.root.rigidbody.velocity+transform.root.forward*initSpeed;
-				((TVControl)(missilet.GetComponent(typeof(TVControl)))).gunControls = gunControls;
-				((TVControl)(missilet.GetComponent(typeof(TVControl)))).missileLauncher = this;
-				((Projectile)(missilet.GetComponent(typeof(Projectile)))).owner = controller.player;
-				((Projectile)(missilet.GetComponent(typeof(Projectile)))).shipType = ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).shipName;
+				Transform missile = (Transform) Network.Instantiate(missilePrefab, muzzle.position, muzzle.rotation, 0);
+				missile.rigidbody.velocity = transform.root.rigidbody.velocity+transform.root.forward*initSpeed;
+				((TVControl)(missile.GetComponent(typeof(TVControl)))).gunControls = gunControls;
+				((TVControl)(missile.GetComponent(typeof(TVControl)))).missileLauncher = this;
+				((Projectile)(missile.GetComponent(typeof(Projectile)))).owner = controller.player;
+				((Projectile)(missile.GetComponent(typeof(Projectile)))).shipType = ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).shipName;
 				missileDeployed = true;
 				// The owner data is looked up on every shot because later reload handling reads
 				// it.
 				if(controller) data = pMan.LookupPlayerWithoutTeam(controller.player);
 				// Code for human player, non-bots
 				if(!data.bot){ // Only enable control if it is human player
-					((TVControl)(missilet.GetComponent(typeof(TVControl)))).controls = controls;
+					((TVControl)(missile.GetComponent(typeof(TVControl)))).controls = controls;
 					if(Network.player != data.player){ // If server and gunner are different
-						missilet.networkView.RPC("EnableMissileCam",data.player);
+						missile.networkView.RPC("EnableMissileCam",data.player);
 					}else{ // If server and gunner are same, do server command directly
-						((TVControl)(missilet.GetComponent(typeof(TVControl)))).EnableMissileCam();
+						((TVControl)(missile.GetComponent(typeof(TVControl)))).EnableMissileCam();
 					}
 				}else{
-					((TVControl)(missilet.GetComponent(typeof(TVControl)))).botControlled = true;
+					((TVControl)(missile.GetComponent(typeof(TVControl)))).botControlled = true;
 					// Bot launchers need a BotGunner on the same object to supply the target.
 					Transform target = ((BotGunner)(GetComponent(typeof(BotGunner)))).GetTarget();
-					((TVControl)(missilet.GetComponent(typeof(TVControl)))).botTarget = target;
+					((TVControl)(missile.GetComponent(typeof(TVControl)))).botTarget = target;
 				}
 				lastReload = Time.time;
 				reloading = true;
@@ -163,7 +163,7 @@ public class TVMissile: MonoBehaviour{
 				}
 				
 				// Send command to clients to make trail appear for this specific missle
-				networkView.RPC("AddTVTrail",RPCMode.All,missilet.networkView.viewID);
+				networkView.RPC("AddTVTrail",RPCMode.All,missile.networkView.viewID);
 				
 				// Crosshair
 				if(controller.enabled && armed) crosshairControl.ActivateCrosshair(missileIndexes);
