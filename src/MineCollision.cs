@@ -58,10 +58,9 @@ public class MineCollision : UnityEngine.MonoBehaviour {
         }
         var mineParticles = this.transform.GetComponentsInChildren<UnityEngine.ParticleSystem>();
         {
-            var particleChild = mineParticles;
-            var particleCount = particleChild.Length;
+            var particleCount = mineParticles.Length;
             for(var index = 0; index < particleCount; ++index) {
-                particleChild[index].startColor = mineColor;
+                mineParticles[index].startColor = mineColor;
             }
         }
     }
@@ -108,15 +107,14 @@ public class MineCollision : UnityEngine.MonoBehaviour {
         var closestDistance = this.trackingRange + 1;
         var ships = UnityEngine.GameObject.FindGameObjectsWithTag("Ship");
         {
-            var ship = ships;
-            var shipCount = ship.Length;
+            var shipCount = ships.Length;
             for(var index = 0; index < shipCount; ++index) {
                 // Every object tagged Ship is assumed to carry a ShipInfo.
-                if(((ShipInfo)ship[index].GetComponent(typeof(ShipInfo))).team != this.team) {
-                    var currentDistance = UnityEngine.Vector3.Distance(ship[index].transform.position, this.transform.position);
+                if(((ShipInfo)ships[index].GetComponent(typeof(ShipInfo))).team != this.team) {
+                    var currentDistance = UnityEngine.Vector3.Distance(ships[index].transform.position, this.transform.position);
                     if(!(currentDistance > this.trackingRange)) {
                         if(!(currentDistance >= closestDistance)) {
-                            finalTarget = ship[index].transform;
+                            finalTarget = ships[index].transform;
                             closestDistance = currentDistance;
                         }
                     }
@@ -158,19 +156,18 @@ public class MineCollision : UnityEngine.MonoBehaviour {
         }
         var ships = UnityEngine.GameObject.FindGameObjectsWithTag("Ship");
         {
-            var ship = ships;
-            var shipCount = ship.Length;
+            var shipCount = ships.Length;
             for(var index = 0; index < shipCount; ++index) {
                 // The ray only hits if something is in the way, and damage uses the first hit's
                 // distance, so cover can take damage in place of the ship.
-                if(!(UnityEngine.Vector3.Distance(this.transform.position, ship[index].transform.position) > this.explosionRadius)) {
+                if(!(UnityEngine.Vector3.Distance(this.transform.position, ships[index].transform.position) > this.explosionRadius)) {
                     var hitInfo = new UnityEngine.RaycastHit();
-                    var ray = ship[index].transform.position - this.transform.position;
+                    var ray = ships[index].transform.position - this.transform.position;
                     if(UnityEngine.Physics.Raycast(this.transform.position, ray, out hitInfo)) {
                         // Linear falloff: with 400 damage and a radius of 100, a hit at 25 does
                         // 400 * 0.75 = 300.
                         var actualDamage = (int)(this.damage * (1 - (hitInfo.distance / this.explosionRadius)));
-                        ((ShipInfo)ship[index].GetComponent(typeof(ShipInfo))).ApplyDamage(actualDamage, this.owner, this.shipType, hitInfo.point, hitInfo.normal, false, false, true, this.pilotId);
+                        ((ShipInfo)ships[index].GetComponent(typeof(ShipInfo))).ApplyDamage(actualDamage, this.owner, this.shipType, hitInfo.point, hitInfo.normal, false, false, true, this.pilotId);
                     }
                 }
             }

@@ -69,13 +69,12 @@ public class MissileControl : UnityEngine.MonoBehaviour {
     public virtual void  SetTargetRPC( UnityEngine.NetworkViewID transformViewID  ) {
         var ships = UnityEngine.GameObject.FindGameObjectsWithTag("Ship");
         {
-            var ship = ships;
-            var shipCount = ship.Length;
+            var shipCount = ships.Length;
             for(var index = 0; index < shipCount; ++index) {
                 // Every object tagged Ship is assumed to carry a NetworkView.
-                var shipNetView = (UnityEngine.NetworkView)ship[index].GetComponent(typeof(UnityEngine.NetworkView));
+                var shipNetView = (UnityEngine.NetworkView)ships[index].GetComponent(typeof(UnityEngine.NetworkView));
                 if(shipNetView.viewID == transformViewID) {
-                    this.missileTarget = ship[index].transform;
+                    this.missileTarget = ships[index].transform;
                     break;
                 }
             }
