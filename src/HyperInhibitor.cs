@@ -105,7 +105,6 @@ public class HyperInhibitor : MonoBehaviour {
 			pilotControls.currentSector.inhibitTeam2.Add( transform );
 		else if ( info.team == 2 )
 			pilotControls.currentSector.inhibitTeam1.Add( transform );
-		return;
 	}
 	
 	/// <summary>
@@ -117,7 +116,6 @@ public class HyperInhibitor : MonoBehaviour {
 			pilotControls.currentSector.inhibitTeam2.Remove( transform );
 		else if ( info.team == 2 )
 			pilotControls.currentSector.inhibitTeam1.Remove( transform );
-		return;
 	}
 	
 	[RPC]
@@ -141,7 +139,6 @@ public class HyperInhibitor : MonoBehaviour {
 		// The cooldown is counted from when the effect stops, not from when it started, so a full
 		// 10 s inhibit gives a 70 s cycle.
 		lastUsed = Time.time;
-		return;
 	}
 	
 	public void  UpdateSlider (){
@@ -149,7 +146,6 @@ public class HyperInhibitor : MonoBehaviour {
 		// 30 s after stopping gives 30/60 = 0.5.
 		if ( !inhibiting )
 			slider.sliderValue = Mathf.Min(( Time.time - lastUsed ) / cooldown, 1 );
-		return;
 	}
 	
 	public void BotUpdate(){

@@ -89,7 +89,6 @@ public class OverchargeSensors : MonoBehaviour  {
 	
 	public void  UpdateSlider (){
 		slider.sliderValue = Mathf.Min(( Time.time - lastUsed ) / cooldown, 1 );
-		return;
 	}
 	
 	public void BotUpdate(){
