@@ -51,9 +51,8 @@ public class Rockets: MonoBehaviour{
 	}
 	
 	public void OnGUI(){
-		bool showHUD = true;
 		// Draws the ammo panel only for the controlling player while armed.
-		if( controller.enabled == showHUD && armed){
+		if( controller.enabled == true && armed){
 			GUILayout.Space(Screen.height*2/3);
 			GUILayout.BeginHorizontal();
 			GUILayout.Space(Screen.width*3/4);
@@ -66,7 +65,7 @@ public class Rockets: MonoBehaviour{
 			
 			// The crosshair is drawn only in first-person view; its width is used for both sides,
 			// so it is always square.
-			if(!thirdCam.enabled) GUI.DrawTexture(new Rect((float)(Screen.width/2 - crosshairTexture.width/2),(float)(Screen.height/2 - crosshairTexture.width/2),(float)(crosshairTexture.width),(float)(crosshairTexture.width)),crosshairTexture,ScaleMode.ScaleToFit,true,0);
+			if(!thirdCam.enabled) GUI.DrawTexture(new Rect(Screen.width/2 - crosshairTexture.width/2,Screen.height/2 - crosshairTexture.width/2,crosshairTexture.width,crosshairTexture.width),crosshairTexture,ScaleMode.ScaleToFit,true,0);
 		}
 	}
 	

@@ -288,7 +288,7 @@ public class ShipInfo : MonoBehaviour {
 			if(pData.playerId != -1) {
 				enemyName = pData.name;
 				if(enemy == 0) Debug.Log("ApplyDamage from " + weapon + "("+enemyName+") to "+shipType + " collision: " + collision + " hypering: " + hypering + " pilot: " + pilot);
-				SaveDamage(enemy, pilot, (float)dam, pData.team);
+				SaveDamage(enemy, pilot, dam, pData.team);
 			}
 
 			if(!pData.bot && pData.playerId != -1) {
@@ -924,12 +924,12 @@ public class ShipInfo : MonoBehaviour {
 			}
 		}
 		if(missiles) {
-			GameObject[] shipsWithGoals = GameObject.FindGameObjectsWithTag("Missile");
-			foreach(GameObject shipWithGoal in shipsWithGoals) {
-				if((ShipInfo)shipWithGoal.GetComponent(typeof(ShipInfo))) {
-					if(((ShipInfo)shipWithGoal.GetComponent(typeof(ShipInfo))).team == team || ((ShipInfo)shipWithGoal.GetComponent(typeof(ShipInfo))).team == 0) {
-						if(range == 0 || Vector3.Distance(shipWithGoal.transform.position, transform.position) <= range) {
-							targets.Add (shipWithGoal.transform);	
+			GameObject[] missileObjects = GameObject.FindGameObjectsWithTag("Missile");
+			foreach(GameObject missileObject in missileObjects) {
+				if((ShipInfo)missileObject.GetComponent(typeof(ShipInfo))) {
+					if(((ShipInfo)missileObject.GetComponent(typeof(ShipInfo))).team == team || ((ShipInfo)missileObject.GetComponent(typeof(ShipInfo))).team == 0) {
+						if(range == 0 || Vector3.Distance(missileObject.transform.position, transform.position) <= range) {
+							targets.Add (missileObject.transform);	
 						}
 					}
 				}

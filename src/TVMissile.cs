@@ -124,35 +124,33 @@ public class TVMissile: MonoBehaviour{
 	}
 	
 	public void FixedUpdate () {
-		// Confirm player is set to HUD weapon and armed
-		bool showHUD = true;
 		// Only do stuff on server
 		if(Network.isServer){
 			// Fires only when not reloading, which is at most once per reloadTime.
 			if(controls.fire1 && !reloading && armed){
-				Transform missilet = (Transform) Network.Instantiate(missilePrefab, muzzle.position, muzzle.rotation, 0);
-				missilet.rigidbody.velocity = transform.root.rigidbody.velocity+transform.root.forward*initSpeed;
-				((TVControl)(missilet.GetComponent(typeof(TVControl)))).gunControls = gunControls;
-				((TVControl)(missilet.GetComponent(typeof(TVControl)))).missileLauncher = this;
-				((Projectile)(missilet.GetComponent(typeof(Projectile)))).owner = controller.player;
-				((Projectile)(missilet.GetComponent(typeof(Projectile)))).shipType = ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).shipName;
+				Transform missile = (Transform) Network.Instantiate(missilePrefab, muzzle.position, muzzle.rotation, 0);
+				missile.rigidbody.velocity = transform.root.rigidbody.velocity+transform.root.forward*initSpeed;
+				((TVControl)(missile.GetComponent(typeof(TVControl)))).gunControls = gunControls;
+				((TVControl)(missile.GetComponent(typeof(TVControl)))).missileLauncher = this;
+				((Projectile)(missile.GetComponent(typeof(Projectile)))).owner = controller.player;
+				((Projectile)(missile.GetComponent(typeof(Projectile)))).shipType = ((ShipInfo)transform.root.GetComponent(typeof(ShipInfo))).shipName;
 				missileDeployed = true;
 				// The owner data is looked up on every shot because later reload handling reads
 				// it.
 				if(controller) data = pMan.LookupPlayerWithoutTeam(controller.player);
 				// Code for human player, non-bots
 				if(!data.bot){ // Only enable control if it is human player
-					((TVControl)(missilet.GetComponent(typeof(TVControl)))).controls = controls;
+					((TVControl)(missile.GetComponent(typeof(TVControl)))).controls = controls;
 					if(Network.player != data.player){ // If server and gunner are different
-						missilet.networkView.RPC("EnableMissileCam",data.player);
+						missile.networkView.RPC("EnableMissileCam",data.player);
 					}else{ // If server and gunner are same, do server command directly
-						((TVControl)(missilet.GetComponent(typeof(TVControl)))).EnableMissileCam();
+						((TVControl)(missile.GetComponent(typeof(TVControl)))).EnableMissileCam();
 					}
 				}else{
-					((TVControl)(missilet.GetComponent(typeof(TVControl)))).botControlled = true;
+					((TVControl)(missile.GetComponent(typeof(TVControl)))).botControlled = true;
 					// Bot launchers need a BotGunner on the same object to supply the target.
 					Transform target = ((BotGunner)(GetComponent(typeof(BotGunner)))).GetTarget();
-					((TVControl)(missilet.GetComponent(typeof(TVControl)))).botTarget = target;
+					((TVControl)(missile.GetComponent(typeof(TVControl)))).botTarget = target;
 				}
 				lastReload = Time.time;
 				reloading = true;
@@ -165,15 +163,15 @@ public class TVMissile: MonoBehaviour{
 				}
 				
 				// Send command to clients to make trail appear for this specific missle
-				networkView.RPC("AddTVTrail",RPCMode.All,missilet.networkView.viewID);
+				networkView.RPC("AddTVTrail",RPCMode.All,missile.networkView.viewID);
 				
 				// Crosshair
 				if(controller.enabled && armed) crosshairControl.ActivateCrosshair(missileIndexes);
 				
 				// Play sound effect
 				if(audioStore){
-					int d = (int)audioEffect;
-					audioStore.networkView.RPC("ClientSoundEffect",RPCMode.All,d,muzzle.position,muzzle.rotation);
+					int soundIndex = (int)audioEffect;
+					audioStore.networkView.RPC("ClientSoundEffect",RPCMode.All,soundIndex,muzzle.position,muzzle.rotation);
 				}
 			}
 			// When reload ends, only human owners are told; bots need no camera or display update.
@@ -191,7 +189,8 @@ public class TVMissile: MonoBehaviour{
 			}
 		}
 		
-		if( controller.enabled == showHUD && armed){
+		// Confirm player is set to HUD weapon and armed
+		if( controller.enabled == true && armed){
 			// Ammo reads 000 while reloading and 001 when ready, with a max of 001.
 			hudWeapon.ammo.text = string.Format("{0:000}",(reloading) ? 0 : 1);
 			hudWeapon.max.text = string.Format("{0:000}",1);
