@@ -16,10 +16,9 @@ public class BetterCaptureBar : MonoBehaviour {
 	
 	public virtual void SetBarColor (Color val)
 	{
-		UIFilledSprite[] temp5_array = sprites;
-		int length = temp5_array.Length;
+		int length = sprites.Length;
 		for (int i = 0; i < length; i++) {
-			UIFilledSprite sprite = temp5_array [i];
+			UIFilledSprite sprite = sprites [i];
 			sprite.color = val;
 		}
 	}
@@ -49,10 +48,9 @@ public class BetterCaptureBar : MonoBehaviour {
 	/// </summary>
 	public virtual void SetValue (float val)
 	{
-		UIFilledSprite[] temp6_array = sprites;
-		int length = temp6_array.Length;
+		int length = sprites.Length;
 		for (int i = 0; i < length; i++) {
-			UIFilledSprite sprite = temp6_array [i];
+			UIFilledSprite sprite = sprites [i];
 			sprite.fillAmount = 1 - val;
 		}
 		
@@ -66,10 +64,9 @@ public class BetterCaptureBar : MonoBehaviour {
 	public virtual void ToggleVis (bool visible, bool capturable)
 	{
 		gameObject.SetActive (visible);
-		UIFilledSprite[] temp8_array = sprites;
-		int length = temp8_array.Length;
+		int length = sprites.Length;
 		for (int i = 0; i < length; i++) {
-			UIFilledSprite sprite = temp8_array [i];
+			UIFilledSprite sprite = sprites [i];
 			sprite.gameObject.SetActive (visible && capturable);
 		}
 		

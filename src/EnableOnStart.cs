@@ -16,10 +16,9 @@ public class EnableOnStart : MonoBehaviour {
 		// or offline play.
 		if (Network.isClient == client) {
 			int i = 0;
-			GameObject[] temp1_array = toEnable;
-			int length = temp1_array.Length;
+			int length = toEnable.Length;
 			while (i < length) {
-				temp1_array [i].SetActive (true);
+				toEnable [i].SetActive (true);
 				i++;
 			}
 		} 

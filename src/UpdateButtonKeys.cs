@@ -15,23 +15,22 @@ public class UpdateButtonKeys : MonoBehaviour {
 	public virtual void OnClick ()
 	{
 		int i = 0;
-		UIButtonKeys[] temp6_array = applyTo;
-		int length = temp6_array.Length;
+		int length = applyTo.Length;
 		while (i < length) {
 			if (newUp) {
-				temp6_array [i].selectOnUp = newUp;
+				applyTo [i].selectOnUp = newUp;
 			} 
 			
 			if (newDown) {
-				temp6_array [i].selectOnDown = newDown;
+				applyTo [i].selectOnDown = newDown;
 			} 
 			
 			if (newLeft) {
-				temp6_array [i].selectOnLeft = newLeft;
+				applyTo [i].selectOnLeft = newLeft;
 			} 
 			
 			if (newRight) {
-				temp6_array [i].selectOnRight = newRight;
+				applyTo [i].selectOnRight = newRight;
 			} 
 			i++;
 		}
