@@ -25,9 +25,9 @@ public class EscapeMenu : UnityEngine.MonoBehaviour
         escapePanel.SetActive(false);
         UnityEngine.Screen.lockCursor = true;
         // Control comes back on closing only for a living player, as only then did opening stop it.
-        if (teamUI.PlayerAlive() && (UnityEngine.Object) this.myController != (UnityEngine.Object) null)
+        if (teamUI.PlayerAlive() && myController != null)
         {
-          (this.myController as UnityEngine.Behaviour).enabled = true;
+          myController.enabled = true;
         }
       }
       else
@@ -37,9 +37,9 @@ public class EscapeMenu : UnityEngine.MonoBehaviour
         // Focuses the chosen button so NGUI key navigation starts from it.
         UICamera.selectedObject = selectedButton.gameObject;
         // Control is only stopped while the player is alive.
-        if (teamUI.PlayerAlive() && (UnityEngine.Object) this.myController != (UnityEngine.Object) null)
+        if (teamUI.PlayerAlive() && myController != null)
         {
-          (this.myController as UnityEngine.Behaviour).enabled = false;
+          myController.enabled = false;
         }
       }
     }

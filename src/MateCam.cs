@@ -17,16 +17,16 @@ public class MateCam : UnityEngine.MonoBehaviour
   {
     currentCam = info.GetSeatCam(seat);
     // Falls back to the child "RearCam" when the seat has no camera.
-    if ((UnityEngine.Object) this.currentCam == (UnityEngine.Object) null)
+    if (currentCam == null)
     {
       currentCam = this.transform.Find("RearCam").GetComponent(typeof(UnityEngine.Camera)) as UnityEngine.Camera;
     }
     // Sets a normalized viewport in the lower right corner, from x 0.75 to 0.98 and y 0.02 to
     // 0.27.
-    currentCam.rect = new UnityEngine.Rect((float) 0.75, (float) 0.02, (float) 0.23, (float) 0.25);
-    (currentCam as UnityEngine.Behaviour).enabled = true;
+    currentCam.rect = new UnityEngine.Rect(0.75f, 0.02f, 0.23f, 0.25f);
+    currentCam.enabled = true;
     // Depth 2 makes this camera render after lower-depth cameras, so the inset draws on top.
-    currentCam.depth = (float) 2;
+    currentCam.depth = 2;
     currentSeat = seat;
     // Assumes at least one tagged object exists. Its sibling "SpaceCamera2" follows the inset
     // camera.
@@ -38,14 +38,14 @@ public class MateCam : UnityEngine.MonoBehaviour
   {
     // Puts the previous camera back to full screen and turns it off. Without this, each switch
     // would leave another inset running.
-    if ((UnityEngine.Object) currentCam != (UnityEngine.Object) null)
+    if (currentCam != null)
     {
-        currentCam.rect = new UnityEngine.Rect((float) 0, (float) 0, (float) 1, (float) 1);
-        (currentCam as UnityEngine.Behaviour).enabled = false;
-        currentCam.depth = (float) 0;
+        currentCam.rect = new UnityEngine.Rect(0, 0, 1, 1);
+        currentCam.enabled = false;
+        currentCam.depth = 0;
         currentCam.clearFlags = UnityEngine.CameraClearFlags.Depth;
         UnityEngine.GameObject[] objs = UnityEngine.GameObject.FindGameObjectsWithTag("SpaceScene_Camera");
-        (((objs[0].transform.parent.Find("SpaceCamera2")).GetComponent(typeof(SU_SpaceSceneCamera))) as SU_SpaceSceneCamera).SetParentCamera((UnityEngine.Camera) null);
+        (((objs[0].transform.parent.Find("SpaceCamera2")).GetComponent(typeof(SU_SpaceSceneCamera))) as SU_SpaceSceneCamera).SetParentCamera(null);
     }
   }
   public virtual void Update()

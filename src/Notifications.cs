@@ -28,22 +28,22 @@ public class Notifications : UnityEngine.MonoBehaviour
       }
       else
       {
-        currentMessage = (string) null;
-        (notificationLabel as UnityEngine.Behaviour).enabled = false;
+        currentMessage = null;
+        notificationLabel.enabled = false;
       }
     }
-    if (currentMessage != (string) null)
+    if (currentMessage != null)
     {
       DrawMessage(currentMessage);
     }
   }
   public virtual void DrawMessage(string message)
   {
-    (notificationLabel as UnityEngine.Behaviour).enabled = true;
+    notificationLabel.enabled = true;
     notificationLabel.text = message;
     // Alpha is sin(π·t/messageTime), where t is the time shown so far. With 5 s, it peaks at 1
     // when t = 2.5.
-    float sine = UnityEngine.Mathf.Sin((float) 3.14159274101257 * (1 - ((messageTime - (UnityEngine.Time.time - lastMessage)) / messageTime)));
+    float sine = UnityEngine.Mathf.Sin(UnityEngine.Mathf.PI * (1 - ((messageTime - (UnityEngine.Time.time - lastMessage)) / messageTime)));
     UnityEngine.Color c = notificationLabel.color;
     c.a = sine;
     notificationLabel.color = c;
@@ -78,17 +78,17 @@ public class Notifications : UnityEngine.MonoBehaviour
   }
   public virtual void SendEveryoneNotification(string note)
   {
-    (this.networkView as UnityEngine.Component).networkView.RPC("AddNotification", UnityEngine.RPCMode.All, new object[]{note});
+    networkView.RPC("AddNotification", UnityEngine.RPCMode.All, new object[]{note});
   }
   public virtual void SendPlayerNotification(UnityEngine.NetworkPlayer player, string note)
   {
-    (this.networkView as UnityEngine.Component).networkView.RPC("AddNotification", (UnityEngine.NetworkPlayer) player, new object[]{note});
+    networkView.RPC("AddNotification", player, new object[]{note});
   }
   public Notifications()
   {
     messages = new System.Collections.Generic.Queue<string>();
     // Display time per message, in seconds.
-    messageTime = (float) 5;
+    messageTime = 5;
   }
   public virtual void Main()
   {
