@@ -28,11 +28,11 @@ public class SpectatorCamera : MonoBehaviour
 	public SpectatorCamera()
 	{
 		this.currentShipIndex = -1;
-		this.horizAngle = (float)-4;
-		this.vertAngle = (float)2;
-		this.zoomSpeed = (float)100;
-		this.zoomMult = (float)1;
-		this.forwardMove = (float)1;
+		this.horizAngle = -4;
+		this.vertAngle = 2;
+		this.zoomSpeed = 100;
+		this.zoomMult = 1;
+		this.forwardMove = 1;
 		this.freeCam = true;
 		this.targetPollTime = 0.5f;
 	}
@@ -268,13 +268,13 @@ public class SpectatorCamera : MonoBehaviour
 		float distance = Vector3.Distance(base.transform.position, base.transform.parent.position);
 		if (distance > 2500f)
 		{
-			base.transform.localPosition = new Vector3((float)0, (float)0, (float)0);
-			base.transform.Translate(new Vector3((float)0, (float)0, (float)-2500));
+			base.transform.localPosition = Vector3.zero;
+			base.transform.Translate(new Vector3(0, 0, -2500));
 		}
 		if (distance < 30f)
 		{
-			base.transform.localPosition = new Vector3((float)0, (float)0, (float)0);
-			base.transform.Translate(new Vector3((float)0, (float)0, (float)-30));
+			base.transform.localPosition = Vector3.zero;
+			base.transform.Translate(new Vector3(0, 0, -30));
 		}
 		this.lastZoom = zoom;
 	}
@@ -297,9 +297,9 @@ public class SpectatorCamera : MonoBehaviour
 			this.sectors = GameObject.FindGameObjectsWithTag("Sector");
 		}
 		base.transform.parent = this.sectors[this.currentSectorIndex].transform;
-		base.transform.localPosition = new Vector3((float)0, (float)0, (float)0);
+		base.transform.localPosition = Vector3.zero;
 		// Starts 2500 units behind the sector centre, which matches the MoveCam maximum distance.
-		base.transform.Translate(new Vector3((float)0, (float)0, (float)-2500));
+		base.transform.Translate(new Vector3(0, 0, -2500));
 		SectorControl sectorControl = (SectorControl)this.sectors[this.currentSectorIndex].GetComponent(typeof(SectorControl));
 		sectorControl.PushSector();
 	}
@@ -309,43 +309,43 @@ public class SpectatorCamera : MonoBehaviour
 		{
 			base.transform.parent = this.currentShip;
 			// Back-off distance per ship class; any other class uses 24 units.
-			float zoom = (float)-24;
+			float zoom = -24;
 			ShipClass shipClass = ((ShipInfo)base.transform.parent.GetComponent(typeof(ShipInfo))).shipClass;
 			if (shipClass == ShipClass.FIGHTER)
 			{
-				zoom = (float)-30;
+				zoom = -30;
 			}
 			else
 			{
 				if (shipClass == ShipClass.CORVETTE)
 				{
-					zoom = (float)-50;
+					zoom = -50;
 				}
 				else
 				{
 					if (shipClass == ShipClass.FRIGATE)
 					{
-						zoom = (float)-250;
+						zoom = -250;
 					}
 					else
 					{
 						if (shipClass == ShipClass.CAPITAL)
 						{
-							zoom = (float)-450;
+							zoom = -450;
 						}
 						else
 						{
 							if (shipClass == ShipClass.MOTHER)
 							{
-								zoom = (float)-2400;
+								zoom = -2400;
 							}
 						}
 					}
 				}
 			}
 			this.currentZoom = zoom;
-			base.transform.localPosition = new Vector3((float)0, (float)0, (float)0);
-			base.transform.Translate(new Vector3((float)0, (float)0, this.currentZoom));
+			base.transform.localPosition = Vector3.zero;
+			base.transform.Translate(new Vector3(0, 0, this.currentZoom));
 		}
 		else
 		{
