@@ -66,7 +66,7 @@ public class ShipListUpdater : MonoBehaviour
 
 	public virtual void DeactivateRemainingList()
 	{
-		while ((listIndex < ((System.Array)(shipList)).Length))
+		while ((listIndex < shipList.Length))
 		{
 			GameObject listItem = shipList[listIndex];
 			if (listItem)
@@ -103,7 +103,7 @@ public class ShipListUpdater : MonoBehaviour
 			ship = ((PendingTeamShip)(RuntimeServices.Coerce(item, typeof(PendingTeamShip))));
 			// Stops at the first match, so at most one row is used for the local pending ship; the
 			// bounds check keeps a full pool from overflowing.
-			if (((teamUI.myPendingShipId == ship.id) && (listIndex < ((System.Array)(shipList)).Length)))
+			if (((teamUI.myPendingShipId == ship.id) && (listIndex < shipList.Length)))
 			{
 				CreatePendingListedShip(ship);
 				UnityRuntimeServices.Update(enumerator, ship);
@@ -120,7 +120,7 @@ public class ShipListUpdater : MonoBehaviour
 			ShipInfo shipInfo = ((ShipInfo)(ship.GetComponent(typeof(ShipInfo))));
 			// Only ships of the local team with seats and at least one empty seat are listed; the
 			// bounds check keeps a full pool from overflowing.
-			if (((shipInfo.team == teamUI.GetLocalTeam()) && (shipInfo.seats > 0) && (shipInfo.HasEmptySeats()) && (listIndex < ((System.Array)(shipList)).Length)))
+			if (((shipInfo.team == teamUI.GetLocalTeam()) && (shipInfo.seats > 0) && (shipInfo.HasEmptySeats()) && (listIndex < shipList.Length)))
 			{
 				CreateActiveListedShip(ship.transform);
 			}
@@ -130,23 +130,22 @@ public class ShipListUpdater : MonoBehaviour
 	public virtual void CreateActiveListedShip(Transform ship)
 	{
 		ShipInfo shipInfo = ((ShipInfo)(ship.GetComponent(typeof(ShipInfo))));
-		GameObject Button = shipList[listIndex];
+		GameObject row = shipList[listIndex];
 		listIndex++;
-		Button.SetActive(true);
-		ListedShip st = ((ListedShip)(Button.GetComponent(typeof(ListedShip))));
-		UILabel NameLabel = ((UILabel)(Button.transform.Find("NameLabel").GetComponent(typeof(UILabel))));
-		NameLabel.text = shipInfo.shipName;
-		UILabel Location = ((UILabel)(Button.transform.Find("Location").GetComponent(typeof(UILabel))));
+		row.SetActive(true);
+		UILabel nameLabel = ((UILabel)(row.transform.Find("NameLabel").GetComponent(typeof(UILabel))));
+		nameLabel.text = shipInfo.shipName;
+		UILabel locationLabel = ((UILabel)(row.transform.Find("Location").GetComponent(typeof(UILabel))));
 		PilotControls pc = ((PilotControls)(ship.GetComponent(typeof(PilotControls))));
 		if (pc.currentSector)
 		{
-			Location.text = ("Sector " + pc.currentSector.sectorName);
+			locationLabel.text = ("Sector " + pc.currentSector.sectorName);
 		}
 		else
 		{
-			Location.text = "Hypering";
+			locationLabel.text = "Hypering";
 		}
-		SeatGrid grid = ((SeatGrid)(Button.transform.GetComponentInChildren(typeof(SeatGrid))));
+		SeatGrid grid = ((SeatGrid)(row.transform.GetComponentInChildren(typeof(SeatGrid))));
 		if (((bool)(grid) && grid.seats != null))
 		{
 			for (int i = 0; (i < grid.seats.Length); i++)
@@ -163,12 +162,12 @@ public class ShipListUpdater : MonoBehaviour
 					// Seats are keyed by seat index; an absent key means the seat is empty.
 					if (shipInfo.GetPlayers().ContainsKey(i))
 					{
-						UpdateListedSeat(shipInfo.GetPlayers()[i], -1, true, ((UIButton)(((Component)(seat.transform.Find("Button"))).GetComponent(typeof(UIButton)))), i);
+						UpdateListedSeat(shipInfo.GetPlayers()[i], -1, true, ((UIButton)(seat.transform.Find("Button").GetComponent(typeof(UIButton)))), i);
 					}
 					else
 					{
 						int cost = shipInfo.gunnerCost;
-						ClearListedSeat(((UIButton)(((Component)(seat.transform.Find("Button"))).GetComponent(typeof(UIButton)))), cost);
+						ClearListedSeat(((UIButton)(seat.transform.Find("Button").GetComponent(typeof(UIButton)))), cost);
 					}
 				}
 				else
@@ -189,7 +188,7 @@ public class ShipListUpdater : MonoBehaviour
 			ship = ((PendingTeamShip)(RuntimeServices.Coerce(item, typeof(PendingTeamShip))));
 			// Skips the local player's own pending ship, already drawn first, and ships of other
 			// teams.
-			if (((teamUI.myPendingShipId != ship.id) && (listIndex < ((System.Array)(shipList)).Length) && (ship.team == teamUI.GetLocalTeam())))
+			if (((teamUI.myPendingShipId != ship.id) && (listIndex < shipList.Length) && (ship.team == teamUI.GetLocalTeam())))
 			{
 				CreatePendingListedShip(ship);
 				UnityRuntimeServices.Update(enumerator, ship);
@@ -200,16 +199,16 @@ public class ShipListUpdater : MonoBehaviour
 	public virtual void CreatePendingListedShip(PendingTeamShip pShip)
 	{
 		ShipInfo shipInfo = ((ShipInfo)(pShip.shipPrefab.GetComponent(typeof(ShipInfo))));
-		GameObject Button = shipList[listIndex];
+		GameObject row = shipList[listIndex];
 		listIndex++;
-		Button.SetActive(true);
-		ListedShip st = ((ListedShip)(Button.GetComponent(typeof(ListedShip))));
-		st.ownerId = pShip.owner;
-		UILabel NameLabel = ((UILabel)(Button.transform.Find("NameLabel").GetComponent(typeof(UILabel))));
-		NameLabel.text = shipInfo.shipName;
-		UILabel Location = ((UILabel)(Button.transform.Find("Location").GetComponent(typeof(UILabel))));
-		Location.text = "Shipyard";
-		SeatGrid grid = ((SeatGrid)(Button.transform.GetComponentInChildren(typeof(SeatGrid))));
+		row.SetActive(true);
+		ListedShip listedShip = ((ListedShip)(row.GetComponent(typeof(ListedShip))));
+		listedShip.ownerId = pShip.owner;
+		UILabel nameLabel = ((UILabel)(row.transform.Find("NameLabel").GetComponent(typeof(UILabel))));
+		nameLabel.text = shipInfo.shipName;
+		UILabel locationLabel = ((UILabel)(row.transform.Find("Location").GetComponent(typeof(UILabel))));
+		locationLabel.text = "Shipyard";
+		SeatGrid grid = ((SeatGrid)(row.transform.GetComponentInChildren(typeof(SeatGrid))));
 		if (grid)
 		{
 			for (int i = 0; (i < grid.seats.Length); i++)
@@ -222,7 +221,7 @@ public class ShipListUpdater : MonoBehaviour
 					ls.InitSeat(shipInfo.seatDescriptions[i], i, pShip.id, false, shipInfo.gunnerCost);
 					if (pShip.players.ContainsKey(i))
 					{
-						UIButton seatButton = ((UIButton)(((Component)(seat.transform.Find("Button"))).GetComponent(typeof(UIButton))));
+						UIButton seatButton = ((UIButton)(seat.transform.Find("Button").GetComponent(typeof(UIButton))));
 						UpdateListedSeat(pShip.players[i], pShip.owner, false, seatButton, i);
 					}
 					else
@@ -234,7 +233,7 @@ public class ShipListUpdater : MonoBehaviour
 						{
 							cost = 0;
 						}
-						ClearListedSeat(((UIButton)(((Component)(seat.transform.Find("Button"))).GetComponent(typeof(UIButton)))), cost);
+						ClearListedSeat(((UIButton)(seat.transform.Find("Button").GetComponent(typeof(UIButton)))), cost);
 					}
 				}
 				else
@@ -247,10 +246,10 @@ public class ShipListUpdater : MonoBehaviour
 
 	public virtual void ClearListedSeat(UIButton seatButton, int seatCost)
 	{
-		UILabel Label = ((UILabel)(((Component)(seatButton.transform.Find("Label - Player"))).GetComponent(typeof(UILabel))));
-		UILabel Label2 = ((UILabel)(((Component)(seatButton.transform.Find("Label - Action"))).GetComponent(typeof(UILabel))));
-		Label.text = "Empty";
-		Label2.text = ((("Take Seat\n(Cost: " + seatCost) + ")"));
+		UILabel playerLabel = ((UILabel)(seatButton.transform.Find("Label - Player").GetComponent(typeof(UILabel))));
+		UILabel actionLabel = ((UILabel)(seatButton.transform.Find("Label - Action").GetComponent(typeof(UILabel))));
+		playerLabel.text = "Empty";
+		actionLabel.text = ((("Take Seat\n(Cost: " + seatCost) + ")"));
 		((ListedSeat)(seatButton.transform.parent.GetComponent(typeof(ListedSeat)))).actionKick = false;
 		SetClickable(true, seatButton);
 		seatButton.defaultColor = Color.white;
@@ -263,27 +262,27 @@ public class ShipListUpdater : MonoBehaviour
 		PlayerData player = pManager.LookupPlayerWithoutTeam(id);
 		if (player != null)
 		{
-			UILabel Label = ((UILabel)(((Component)(seatButton.transform.Find("Label - Player"))).GetComponent(typeof(UILabel))));
-			UILabel Label2 = ((UILabel)(((Component)(seatButton.transform.Find("Label - Action"))).GetComponent(typeof(UILabel))));
-			Label.text = player.name;
+			UILabel playerLabel = ((UILabel)(seatButton.transform.Find("Label - Player").GetComponent(typeof(UILabel))));
+			UILabel actionLabel = ((UILabel)(seatButton.transform.Find("Label - Action").GetComponent(typeof(UILabel))));
+			playerLabel.text = player.name;
 			// On pending ships only: the owner sees Kick on others' seats, a seated player sees
 			// Leave on their own, everyone else sees Occupied. Seats on flying ships are always
 			// Occupied.
 			if (((!activeShip && (owner == pManager.GetLocalId())) && (id != pManager.GetLocalId())))
 			{
-				Label2.text = "Kick";
+				actionLabel.text = "Kick";
 				((ListedSeat)(seatButton.transform.parent.GetComponent(typeof(ListedSeat)))).actionKick = true;
 				SetClickable(true, seatButton);
 			}
 			else if (((!activeShip && (id == pManager.GetLocalId()))))
 			{
-				Label2.text = "Leave";
+				actionLabel.text = "Leave";
 				((ListedSeat)(seatButton.transform.parent.GetComponent(typeof(ListedSeat)))).actionKick = true;
 				SetClickable(true, seatButton);
 			}
 			else
 			{
-				Label2.text = "Occupied";
+				actionLabel.text = "Occupied";
 				((ListedSeat)(seatButton.transform.parent.GetComponent(typeof(ListedSeat)))).actionKick = false;
 				SetClickable(false, seatButton);
 			}
@@ -305,7 +304,7 @@ public class ShipListUpdater : MonoBehaviour
 
 	public virtual void SetClickable(bool enableButton, UIButton button)
 	{
-		((Collider)(((Component)(button)).collider)).enabled = enableButton;
+		button.collider.enabled = enableButton;
 		button.UpdateColor(enableButton, true);
 	}
 
