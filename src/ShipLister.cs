@@ -56,15 +56,15 @@ public class ShipLister : MonoBehaviour
 	public virtual void ResetList()
 	{
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(listedShips);
-		ListedShip station;
+		ListedShip listedShip;
 		while (enumerator.MoveNext())
 		{
 			object item = enumerator.Current;
-			station = ((ListedShip)(RuntimeServices.Coerce(item, typeof(ListedShip))));
-			if (station)
+			listedShip = ((ListedShip)(RuntimeServices.Coerce(item, typeof(ListedShip))));
+			if (listedShip)
 			{
-				Object.Destroy(((Component)(station)).gameObject);
-				UnityRuntimeServices.Update(enumerator, station);
+				Object.Destroy(listedShip.gameObject);
+				UnityRuntimeServices.Update(enumerator, listedShip);
 			}
 		}
 		// Replaces the list rather than clearing it, so enumeration above is never mutated.
@@ -112,47 +112,47 @@ public class ShipLister : MonoBehaviour
 		UpdateAllKeys();
 	}
 
-	public virtual void BuildButtonKeysLinks(ListedShip listedData)
+	public virtual void BuildButtonKeysLinks(ListedShip listedShip)
 	{
-		ListedShip upKeyGameObject = null;
-		ListedShip downKeyGameObject = null;
+		ListedShip upShip = null;
+		ListedShip downShip = null;
 		ListedShip[] allListedShips = System.Array.FindAll(GetComponentsInChildren<ListedShip>(true), listedShips.Contains);
-		foreach (ListedShip ibks in allListedShips)
+		foreach (ListedShip other in allListedShips)
 		{
 			// Up neighbour is the row with the largest shipId below this one, down neighbour the
 			// smallest above, so key navigation follows shipId order whatever the grid order.
-			if (((ibks.shipId < listedData.shipId) && (((upKeyGameObject == null) || (ibks.shipId > upKeyGameObject.shipId)))))
+			if (((other.shipId < listedShip.shipId) && (((upShip == null) || (other.shipId > upShip.shipId)))))
 			{
-				upKeyGameObject = ibks;
+				upShip = other;
 			}
-			if (((ibks.shipId > listedData.shipId) && (((downKeyGameObject == null) || (ibks.shipId < downKeyGameObject.shipId)))))
+			if (((other.shipId > listedShip.shipId) && (((downShip == null) || (other.shipId < downShip.shipId)))))
 			{
-				downKeyGameObject = ibks;
+				downShip = other;
 			}
 		}
 		UIButtonKeys upKeys = null;
 		UIButtonKeys downKeys = null;
 		// With no neighbour the grid's own edge key becomes the link, so the first and last rows
 		// connect to the controls above and below the list.
-		if ((upKeyGameObject == null))
+		if ((upShip == null))
 		{
 			upKeys = gridUpKey;
-			gridUpKey.selectOnDown = listedData.GetFirstButtonKey();
+			gridUpKey.selectOnDown = listedShip.GetFirstButtonKey();
 		}
 		else
 		{
-			upKeyGameObject.UpdateDownKeys(listedData.GetFirstButtonKey(), listedData);
+			upShip.UpdateDownKeys(listedShip.GetFirstButtonKey(), listedShip);
 		}
-		if ((downKeyGameObject == null))
+		if ((downShip == null))
 		{
 			downKeys = gridDownKey;
-			gridDownKey.selectOnUp = listedData.GetFirstButtonKey();
+			gridDownKey.selectOnUp = listedShip.GetFirstButtonKey();
 		}
 		else
 		{
-			downKeyGameObject.UpdateUpKeys(listedData.GetFirstButtonKey(), listedData);
+			downShip.UpdateUpKeys(listedShip.GetFirstButtonKey(), listedShip);
 		}
-		listedData.InitButtonKeys(upKeys, downKeys, upKeyGameObject, downKeyGameObject);
+		listedShip.InitButtonKeys(upKeys, downKeys, upShip, downShip);
 	}
 
 	public virtual void ListActiveShip(Transform ship)
@@ -183,7 +183,6 @@ public class ShipLister : MonoBehaviour
 		newShipButton.shipId = shipId;
 		newShipButton.abilityLabel.text = abilityName;
 		newShipButton.seats = shipInfo.seats;
-		SeatGrid grid = newShipButton.seatGrid;
 		for (int i = 0; (i < newShipButton.seatGrid.seats.Length); i++)
 		{
 			ListedSeat seat = newShipButton.seatGrid.seats[i];
@@ -222,7 +221,7 @@ public class ShipLister : MonoBehaviour
 		shipGrid.Reposition();
 		// Scrolls to the newly listed local ship only when the scrollbar background is showing,
 		// that is when the list overflows.
-		if ((localShip && ((Component)(scrollBar.transform.Find("Background"))).gameObject.activeSelf))
+		if ((localShip && scrollBar.transform.Find("Background").gameObject.activeSelf))
 		{
 			setToBottom = true;
 		}
@@ -239,7 +238,7 @@ public class ShipLister : MonoBehaviour
 	{
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(listedShips);
 		ListedShip ship;
-		ListedSeat ibs;
+		ListedSeat listedSeat;
 		while (enumerator.MoveNext())
 		{
 			object item = enumerator.Current;
@@ -247,12 +246,12 @@ public class ShipLister : MonoBehaviour
 			if ((ship.shipId == shipId))
 			{
 				// The seat index is not range-checked against the seat grid.
-				ibs = ship.seatGrid.seats[seat];
+				listedSeat = ship.seatGrid.seats[seat];
 				UnityRuntimeServices.Update(enumerator, ship);
-				ibs.playerId = player;
-				if (ibs.seatButton)
+				listedSeat.playerId = player;
+				if (listedSeat.seatButton)
 				{
-					UpdateListedSeat(player, ship.ownerId, active, ibs.seatButton, seat, ibs.cost);
+					UpdateListedSeat(player, ship.ownerId, active, listedSeat.seatButton, seat, listedSeat.cost);
 					UnityRuntimeServices.Update(enumerator, ship);
 				}
 			}
@@ -263,20 +262,20 @@ public class ShipLister : MonoBehaviour
 	{
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(listedShips);
 		ListedShip lShip;
-		ListedSeat ibs;
+		ListedSeat listedSeat;
 		while (enumerator.MoveNext())
 		{
 			object item = enumerator.Current;
 			lShip = ((ListedShip)(RuntimeServices.Coerce(item, typeof(ListedShip))));
 			if ((lShip.shipId == ship.id))
 			{
-				ibs = lShip.seatGrid.seats[seat];
+				listedSeat = lShip.seatGrid.seats[seat];
 				UnityRuntimeServices.Update(enumerator, lShip);
-				if (seat == 0 && ibs.playerId == pManager.GetLocalId())
+				if (seat == 0 && listedSeat.playerId == pManager.GetLocalId())
 					SetClickable(false, launchButton);
 				// -1 marks an empty seat; RemovePlayerActive matches seats by playerId.
-				ibs.playerId = -1;
-				ClearListedSeat(ibs.seatButton, ibs.cost, ibs.description);
+				listedSeat.playerId = -1;
+				ClearListedSeat(listedSeat.seatButton, listedSeat.cost, listedSeat.description);
 			}
 		}
 	}
@@ -314,40 +313,40 @@ public class ShipLister : MonoBehaviour
 		PlayerData player = pManager.LookupPlayerWithoutTeam(id);
 		if (player != null)
 		{
-			UILabel Label = ((UILabel)(((Component)(seatButton.transform.Find("Label - Player"))).GetComponent(typeof(UILabel))));
-			UILabel Label2 = ((UILabel)(((Component)(seatButton.transform.Find("Label - Action"))).GetComponent(typeof(UILabel))));
-			Label.text = player.name;
+			UILabel playerLabel = ((UILabel)(seatButton.transform.Find("Label - Player").GetComponent(typeof(UILabel))));
+			UILabel actionLabel = ((UILabel)(seatButton.transform.Find("Label - Action").GetComponent(typeof(UILabel))));
+			playerLabel.text = player.name;
 			bool isFull = false;
 			if (((!activeShip && (owner == pManager.GetLocalId())) && (id != pManager.GetLocalId())))
 			{
-				Label2.text = "Kick";
+				actionLabel.text = "Kick";
 				((ListedSeat)(seatButton.transform.parent.GetComponent(typeof(ListedSeat)))).actionKick = true;
 				SetClickable(true, seatButton);
 			}
 			else if (((!activeShip && (id == pManager.GetLocalId()))))
 			{
-				Label2.text = "Leave";
+				actionLabel.text = "Leave";
 				((ListedSeat)(seatButton.transform.parent.GetComponent(typeof(ListedSeat)))).actionKick = true;
 				SetClickable(true, seatButton);
 			}
 			else if (player.bot)
 			{
 				((ListedSeat)(seatButton.transform.parent.GetComponent(typeof(ListedSeat)))).actionKick = false;
-				Label2.text = ((("Take Seat\n(Cost: " + seatCost) + ")"));
+				actionLabel.text = ((("Take Seat\n(Cost: " + seatCost) + ")"));
 				SetClickable(true, seatButton);
 				isFull = false;
 			}
 			else
 			{
 				((ListedSeat)(seatButton.transform.parent.GetComponent(typeof(ListedSeat)))).actionKick = false;
-				Label2.text = "Occupied";
+				actionLabel.text = "Occupied";
 				SetClickable(false, seatButton);
 				isFull = true;
 			}
 			if ((id == pManager.GetLocalId()))
 			{
 				seatButton.defaultColor = Color.green;
-				((UIWidget)(((UISprite)(((UIButtonColor)seatButton).tweenTarget.GetComponent(typeof(UISprite)))))).color = Color.green;
+				((UISprite)seatButton.tweenTarget.GetComponent(typeof(UISprite))).color = Color.green;
 				if ((seatNum == 0))
 				{
 					SetClickable(true, launchButton);
@@ -356,7 +355,7 @@ public class ShipLister : MonoBehaviour
 			else if ((!isFull))
 			{
 				seatButton.defaultColor = Color.white;
-				((UIWidget)(((UISprite)(((UIButtonColor)seatButton).tweenTarget.GetComponent(typeof(UISprite)))))).color = Color.white;
+				((UISprite)seatButton.tweenTarget.GetComponent(typeof(UISprite))).color = Color.white;
 			}
 		}
 	}
@@ -365,24 +364,24 @@ public class ShipLister : MonoBehaviour
 	{
 		if (seatButton)
 		{
-			UILabel labelp = ((UILabel)(((Component)(seatButton.transform.Find("Label - Player"))).GetComponent(typeof(UILabel))));
-			UILabel labela = ((UILabel)(((Component)(seatButton.transform.Find("Label - Action"))).GetComponent(typeof(UILabel))));
-			labelp.text = desc;
-			labela.text = ((("Take Seat\n(Cost: " + seatCost) + ")"));
+			UILabel playerLabel = ((UILabel)(seatButton.transform.Find("Label - Player").GetComponent(typeof(UILabel))));
+			UILabel actionLabel = ((UILabel)(seatButton.transform.Find("Label - Action").GetComponent(typeof(UILabel))));
+			playerLabel.text = desc;
+			actionLabel.text = ((("Take Seat\n(Cost: " + seatCost) + ")"));
 			((ListedSeat)(seatButton.transform.parent.GetComponent(typeof(ListedSeat)))).actionKick = false;
 			SetClickable(true, seatButton);
 			seatButton.defaultColor = Color.white;
-			((UIWidget)(((UISprite)(((UIButtonColor)seatButton).tweenTarget.GetComponent(typeof(UISprite)))))).color = Color.white;
+			((UISprite)seatButton.tweenTarget.GetComponent(typeof(UISprite))).color = Color.white;
 		}
 	}
 
 	public virtual void SetClickable(bool enableButton, UIButton button)
 	{
 		button.UpdateColor(enableButton, true);
-		((Collider)(((Component)(button)).collider)).enabled = enableButton;
+		button.collider.enabled = enableButton;
 		if ((!enableButton))
 		{
-			((UIWidget)(((UISprite)(((UIButtonColor)button).tweenTarget.GetComponent(typeof(UISprite)))))).color = button.disabledColor;
+			((UISprite)button.tweenTarget.GetComponent(typeof(UISprite))).color = button.disabledColor;
 		}
 	}
 
