@@ -52,16 +52,16 @@ public class HUDCrew : MonoBehaviour
             string name = string.Empty;
             if(players.ContainsKey(i))
             {
-                PlayerData temp = pManager.LookupPlayerWithoutTeam(players[i]);
+                PlayerData player = pManager.LookupPlayerWithoutTeam(players[i]);
                 // The local player gets a bracketed seat number, or only a dash when there is one
                 // seat.
                 if(players[i] == pManager.GetLocalId())
                     if(seats == 1)
-                        name = temp.name + "-";
+                        name = player.name + "-";
                     else
-                        name = temp.name + "-[" + (i+1) + "]";    
+                        name = player.name + "-[" + (i+1) + "]";    
                 else
-                    name = temp.name + tSeat;
+                    name = player.name + tSeat;
             }
             else
                 name = tSeat;

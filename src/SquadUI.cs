@@ -78,25 +78,25 @@ public class SquadUI : MonoBehaviour
 	[RPC]
 	public virtual void RequestJoinSquad(int team, int id, int player)
 	{
-		bool success = false;
+		bool failed = false;
 		if(team != 0)
 		{
 			if(SquadFull(team,id))
-				success = true;
+				failed = true;
 			else
 				networkView.RPC("JoinSquad", RPCMode.AllBuffered, team, id, player);
 		}
 		else
-			success = true;
+			failed = true;
 			
-		if(success)
+		if(failed)
 			Debug.Log("Join an existing squad!");
 	}
 	
 	[RPC]
 	public virtual void RequestNewSquad(int team)
 	{
-		bool success = false;
+		bool failed = false;
 		if(team != 0)
 		{
 			if(AllSquadsFull(team))
@@ -105,12 +105,12 @@ public class SquadUI : MonoBehaviour
 				networkView.RPC("AddSquad", RPCMode.AllBuffered, team, squadNum);
 			}
 			else
-				success = true;
+				failed = true;
 		}
 		else
-			success = true;
+			failed = true;
 			
-		if(success)
+		if(failed)
 			Debug.Log("Join an existing squad!");
 	}
 	
@@ -258,19 +258,19 @@ public class SquadUI : MonoBehaviour
 		Debug.Log("InitShip");
 		
 		GameObject[] list = GameObject.FindGameObjectsWithTag("Ship");
-		ShipInfo tn = null;
+		ShipInfo shipInfo = null;
 		foreach (GameObject g in list)
 		{
 			NetworkView nview = (NetworkView)g.GetComponent(typeof(NetworkView));
 			if(nview.viewID == transformViewID)
 			{
-		    	tn = (ShipInfo)g.GetComponent(typeof(ShipInfo));
-		    	tn.team = team;
+		    	shipInfo = (ShipInfo)g.GetComponent(typeof(ShipInfo));
+		    	shipInfo.team = team;
 		    	for(int seat = 0; seat < players.Length; seat++)
 		    	{
-		    		tn = (ShipInfo)g.GetComponent(typeof(ShipInfo));
+		    		shipInfo = (ShipInfo)g.GetComponent(typeof(ShipInfo));
 		    		if(players[seat] != -1)
-		    			tn.AddPlayer(players[seat], seat);
+		    			shipInfo.AddPlayer(players[seat], seat);
 		    	}
 		    	break;
 	    	}
@@ -286,7 +286,7 @@ public class SquadUI : MonoBehaviour
 				alive = true;
 				mainCam.enabled = false;
 				showShips = false;
-				tn.myShip = true;
+				shipInfo.myShip = true;
 			}
 		}
 	}
@@ -313,9 +313,9 @@ public class SquadUI : MonoBehaviour
 				foreach(int seat in ship.players.Keys)
 				{
 					Debug.Log("Trying to InitSeat for seat("+seat+") and player("+ship.players[seat]+")");					
-					PlayerData temp = pManager.LookupPlayerId(ship.players[seat], 0);
+					PlayerData player = pManager.LookupPlayerId(ship.players[seat], 0);
 					
-					nView.RPC("InitSeat", temp.player, seat, 0, ship.players[seat]);
+					nView.RPC("InitSeat", player.player, seat, 0, ship.players[seat]);
 					info.InitSeat(seat, 0, ship.players[seat]);
 				}
 				
@@ -377,21 +377,21 @@ public class SquadUI : MonoBehaviour
 		GUILayout.Label("Pending Ships:");
 		GUILayout.EndHorizontal();
 		
-		foreach(PendingShip shipId in pendingShips)
+		foreach(PendingShip ship in pendingShips)
 		{
-			info = (ShipInfo)shipId.shipPrefab.GetComponent(typeof(ShipInfo));
-			if(mySquad == shipId.squad)
+			info = (ShipInfo)ship.shipPrefab.GetComponent(typeof(ShipInfo));
+			if(mySquad == ship.squad)
 			{
 				GUILayout.BeginHorizontal();
 				GUILayout.Space(20);
 				GUILayout.BeginHorizontal("box");
 				GUILayout.BeginVertical();
 				GUILayout.Label(info.shipName);
-				if(shipId.players.ContainsKey(0) && shipId.players[0] == localId)
+				if(ship.players.ContainsKey(0) && ship.players[0] == localId)
 				{
 					if(GUILayout.Button("Launch Ship"))
 					{
-						networkView.RPC("LaunchShip", RPCMode.Server, shipId.id, localTeam);
+						networkView.RPC("LaunchShip", RPCMode.Server, ship.id, localTeam);
 					}
 				}
 				GUILayout.EndVertical();
@@ -399,17 +399,17 @@ public class SquadUI : MonoBehaviour
 				{
 					GUILayout.BeginVertical("box");
 					GUILayout.Label(info.seatDescriptions[seat]);
-					if(!shipId.players.ContainsKey(seat))
+					if(!ship.players.ContainsKey(seat))
 					{
 						if(GUILayout.Button("Take Position"))
 						{
-							TryTakePendingSeat(shipId.id, seat);
+							TryTakePendingSeat(ship.id, seat);
 						}
 					}
 					else
 					{
-						PlayerData temp = pManager.LookupPlayerId(shipId.players[seat], localTeam);
-						GUILayout.Label(temp.name, "box");
+						PlayerData player = pManager.LookupPlayerId(ship.players[seat], localTeam);
+						GUILayout.Label(player.name, "box");
 					}
 					GUILayout.EndVertical();
 				}			
@@ -546,8 +546,7 @@ public class SquadUI : MonoBehaviour
 	
 	public virtual void TryPendingShip(ShipType type)
 	{
-		int nType = (int)type;
-		networkView.RPC("RequestPendingShip", RPCMode.Server, mySquad.id, nType);
+		networkView.RPC("RequestPendingShip", RPCMode.Server, mySquad.id, (int)type);
 	}
 	
 	[RPC]
@@ -649,7 +648,7 @@ public class SquadUI : MonoBehaviour
 	[RPC]
 	public virtual void RequestTakePendingSeat(int shipId, int seat, int player)
 	{
-		bool success = true;
+		bool failed = true;
 		foreach(PendingShip ship in pendingShips)
 		{
 			if(ship.id == shipId)
@@ -657,13 +656,13 @@ public class SquadUI : MonoBehaviour
 				if(!ship.players.ContainsKey(seat))
 				{
 					networkView.RPC("TakePendingSeat", RPCMode.AllBuffered, shipId, seat, player);
-					success = false;
+					failed = false;
 					break;
 				}
 			}
 		}
 		
-		if(success)
+		if(failed)
 			Debug.Log("This seat is taken!");
 	}
 	
