@@ -32,14 +32,14 @@ public class FreeCam : MonoBehaviour {
 	{
 		// The Roll axis drives yaw around local up and the Pitch axis drives pitch around local
 		// right; horizAngle -4 inverts horizontal input.
-		float deltaPitch = cInput.GetAxis ("Roll");
-		float deltaYaw = cInput.GetAxis ("Pitch");
+		float roll = cInput.GetAxis ("Roll");
+		float pitch = cInput.GetAxis ("Pitch");
 		Vector3 cachedPos = transform.localPosition;
 		Quaternion cachedRot = transform.localRotation;
 		transform.localPosition = gameCam.localCurrentPos;
 		transform.localRotation = gameCam.localCurrentRot;
-		transform.RotateAround (transform.parent.position, transform.up, horizAngle * deltaPitch);
-		transform.RotateAround (transform.parent.position, transform.right, vertAngle * deltaYaw);
+		transform.RotateAround (transform.parent.position, transform.up, horizAngle * roll);
+		transform.RotateAround (transform.parent.position, transform.right, vertAngle * pitch);
 		gameCam.localCurrentPos = transform.localPosition;
 		gameCam.localCurrentRot = transform.localRotation;
 		transform.localPosition = cachedPos;
