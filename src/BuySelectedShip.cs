@@ -58,8 +58,7 @@ public class BuySelectedShip : MonoBehaviour
         { 
         	// Only reachable when the collider is enabled, which UpdateButtonText allows only when
         	// both selections are set.
-        	int shipType = (int)selectedButton.shipPrefab.GetComponent<ShipInfo>().shipType;
-            teamUI.TryPendingTeamShip((ShipType)shipType, teamUI.GetLocalId(), selectedAbility.abilityIndex, selectedAbility.abilityName);        
+            teamUI.TryPendingTeamShip(selectedButton.shipPrefab.GetComponent<ShipInfo>().shipType, teamUI.GetLocalId(), selectedAbility.abilityIndex, selectedAbility.abilityName);        
         }
     }
 }

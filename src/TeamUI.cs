@@ -252,7 +252,7 @@ public class TeamUI : MonoBehaviour {
 	
 	public virtual  bool IsShipQueued(int shipId){
 		foreach(PendingTeamShip ship in pendingShips){
-			Transform baseObject = (Transform)rules.GetBase(ship.team);
+			Transform baseObject = rules.GetBase(ship.team);
 			if(ship.id == shipId && baseObject != null)
 				return ((ShipQueue)baseObject.GetComponent(typeof(ShipQueue))).IsShipQueued(shipId, (int)((ShipInfo)ship.shipPrefab.GetComponent(typeof(ShipInfo))).shipClass);
 		}
@@ -261,7 +261,7 @@ public class TeamUI : MonoBehaviour {
 	
 	[RPC]
 	public virtual void QueueShip(int shipId, int team, int[] players, int shipClass){
-		Transform baseObject = (Transform)rules.GetBase(team);
+		Transform baseObject = rules.GetBase(team);
 		
 		if(baseObject != null){
 			ShipQueue queue = (ShipQueue)baseObject.GetComponent(typeof(ShipQueue));
