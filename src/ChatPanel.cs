@@ -125,9 +125,7 @@ public class ChatPanel : MonoBehaviour {
 			networkView.RPC("ReceiveChat", RPCMode.All, line, playerId, mType, isServer);
 		}
 		else{
-			PlayerData player;
-			foreach(PlayerData p_player in playerList){
-				player = p_player as PlayerData;
+			foreach(PlayerData player in playerList){
 				if(Network.player != player.player){
 					networkView.RPC("ReceiveChat", player.player, line, playerId, mType, isServer);
 				}

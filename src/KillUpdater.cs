@@ -36,10 +36,8 @@ public class KillUpdater : MonoBehaviour {
 	
 	public virtual void UpdateGrid(){
 		int index = 0;
-		KillData kData;
 		KillRecord kRecord;
-		foreach(KillData p_kData in pManager.kills){
-			kData = p_kData as KillData;
+		foreach(KillData kData in pManager.kills){
 			if(index >= grid.Length)
 				break;
 			kRecord = grid[index].GetComponent(typeof(KillRecord)) as KillRecord;
