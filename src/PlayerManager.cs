@@ -138,7 +138,6 @@ public class PlayerManager : MonoBehaviour{
 		//make a list of NetworkPlayer objects
 		List<NetworkPlayer> players = new List<NetworkPlayer>();
 		
-		int i = 0;
 		foreach(PlayerData p in myTeam){
 			//ignore the bot, no need to stream them audio
 			if(!p.bot){
@@ -207,13 +206,10 @@ public class PlayerManager : MonoBehaviour{
 	
 	public List<PlayerData> GetAllPlayers(){
 		List<PlayerData> allPlayers = new List<PlayerData>();
-		PlayerData info;
-		foreach(PlayerData info2 in teamOnePlayerInfo){
-			info = info2;
+		foreach(PlayerData info in teamOnePlayerInfo){
 			allPlayers.Add(info);
 		}
-		foreach(PlayerData info2 in teamTwoPlayerInfo){
-			info = info2;
+		foreach(PlayerData info in teamTwoPlayerInfo){
 			allPlayers.Add(info);
 		}
 		return allPlayers;
@@ -221,17 +217,13 @@ public class PlayerManager : MonoBehaviour{
 	
 	public List<PlayerData> GetAllPlayersPlusSpec(){
 		List<PlayerData> allPlayers = new List<PlayerData>();
-		PlayerData info;
-		foreach(PlayerData info2 in teamOnePlayerInfo){
-			info = info2;
+		foreach(PlayerData info in teamOnePlayerInfo){
 			allPlayers.Add(info);
 		}
-		foreach(PlayerData info2 in teamTwoPlayerInfo){
-			info = info2;
+		foreach(PlayerData info in teamTwoPlayerInfo){
 			allPlayers.Add(info);
 		}
-		foreach(PlayerData info2 in specPlayerInfo){
-			info = info2;
+		foreach(PlayerData info in specPlayerInfo){
 			allPlayers.Add(info);
 		}
 		
@@ -906,10 +898,8 @@ public class PlayerManager : MonoBehaviour{
 		if(ship){
 			int[] playerIds = (((ShipInfo)ship.GetComponent(typeof(ShipInfo))).GetPlayersArray());
 			List<PlayerData> result = new List<PlayerData>();
-			PlayerData data;
 			foreach(int id in playerIds){
-				data = LookupPlayerWithoutTeam(id);
-				result.Add(data);
+				result.Add(LookupPlayerWithoutTeam(id));
 			}
 			return result;
 		}
@@ -1056,9 +1046,9 @@ public class PlayerManager : MonoBehaviour{
 		if(Time.time-lastHit<hitMarkerTime){
 			GUI.color = Color.white;
 			float alpha = 1.0f - ((Time.time-lastHit)/hitMarkerTime);
-			Color foo = GUI.color;
-			foo.a = alpha;
-			GUI.color = foo;
+			Color faded = GUI.color;
+			faded.a = alpha;
+			GUI.color = faded;
 			GUI.DrawTexture(new Rect(Screen.width/2 - hitMarkerWidth/2, Screen.height/2 - hitMarkerWidth/2, hitMarkerWidth, hitMarkerWidth), hitMarkerTexture, ScaleMode.ScaleToFit, true, 0);
 		}
 	}
@@ -1130,12 +1120,12 @@ public class PlayerManager : MonoBehaviour{
 		var writer = new BinaryWriter(stream);
 		writer.Write(updates.Count);
 		foreach(ScoreUpdate entry in updates){
-			writer.Write((int)entry.playerId);
-			writer.Write((int)entry.kills);
-			writer.Write((int)entry.score);
-			writer.Write((int)entry.deaths);
-			writer.Write((int)entry.res);
-			writer.Write((int)entry.ping);
+			writer.Write(entry.playerId);
+			writer.Write(entry.kills);
+			writer.Write(entry.score);
+			writer.Write(entry.deaths);
+			writer.Write(entry.res);
+			writer.Write(entry.ping);
 		}
 		writer.Flush();
         string base64 = System.Convert.ToBase64String(stream.ToArray());
