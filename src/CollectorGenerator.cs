@@ -22,9 +22,9 @@ public class CollectorGenerator : MonoBehaviour
 		this.sectors = new Dictionary<SectorControl, float>();
 		this.generationRate = 30;
 		this.queue = new Queue<SectorControl>();
-		this.queueDelay = (float)4;
+		this.queueDelay = 4f;
 		this.launchSpeed = 60;
-		this.goalResPerMin = (float)6;
+		this.goalResPerMin = 6f;
 	}
 	public virtual void Init()
 	{
@@ -38,7 +38,7 @@ public class CollectorGenerator : MonoBehaviour
 				{
 					// Seeding the timestamp one full period in the past makes every owned sector
 					// eligible on the first FixedUpdate.
-					this.sectors[(SectorControl)sectorObjects[index].GetComponent(typeof(SectorControl))] = Time.time - (float)this.generationRate;
+					this.sectors[(SectorControl)sectorObjects[index].GetComponent(typeof(SectorControl))] = Time.time - this.generationRate;
 				}
 			}
 			// Integer division: with 10 sectors, (10-2)/2 = 4 and 60/30 = 2, so each collector
@@ -59,7 +59,7 @@ public class CollectorGenerator : MonoBehaviour
 			List<SectorControl> list = new List<SectorControl>();
 			foreach (SectorControl sectorControl in this.sectors.Keys)
 			{
-				if (sectorControl.GetOwner() == this.myTeam && Time.time - this.sectors[sectorControl] > (float)this.generationRate)
+				if (sectorControl.GetOwner() == this.myTeam && Time.time - this.sectors[sectorControl] > this.generationRate)
 				{
 					list.Add(sectorControl);
 				}
@@ -80,12 +80,12 @@ public class CollectorGenerator : MonoBehaviour
 	{
 		// Team, sector and capacity are set on the server's instance; InitShip is then buffered so
 		// late-joining clients also receive the team.
-		Transform transform = (Transform)Network.Instantiate(this.collectorPrefab, this.collectorSpawn.position, this.collectorSpawn.rotation, 0);
-		transform.rigidbody.velocity = this.collectorSpawn.forward * (float)this.launchSpeed;
-		((BotCollectorPilot)transform.GetComponent(typeof(BotCollectorPilot))).sector = sector.transform;
-		((ShipInfo)transform.GetComponent(typeof(ShipInfo))).team = this.myTeam;
-		((BotCollectorPilot)transform.GetComponent(typeof(BotCollectorPilot))).maxResources = this.collectorMaxRes;
-		transform.networkView.RPC("InitShip", RPCMode.AllBuffered, new object[]
+		Transform collector = (Transform)Network.Instantiate(this.collectorPrefab, this.collectorSpawn.position, this.collectorSpawn.rotation, 0);
+		collector.rigidbody.velocity = this.collectorSpawn.forward * this.launchSpeed;
+		((BotCollectorPilot)collector.GetComponent(typeof(BotCollectorPilot))).sector = sector.transform;
+		((ShipInfo)collector.GetComponent(typeof(ShipInfo))).team = this.myTeam;
+		((BotCollectorPilot)collector.GetComponent(typeof(BotCollectorPilot))).maxResources = this.collectorMaxRes;
+		collector.networkView.RPC("InitShip", RPCMode.AllBuffered, new object[]
 		{
 			this.myTeam,
 			string.Empty,
