@@ -44,33 +44,33 @@ public class ResNode : MonoBehaviour
 				// screen point is then mirrored, so the label is pinned to a screen edge instead.
 				float facing = Vector3.Dot(camForward, toNode);
 				Vector3 screenPos = camera.WorldToScreenPoint(base.transform.position);
-				GUIStyle teamStyle = this.pManager.GetTeamStyle(owner);
-				GUIStyle teamStyle2 = this.pManager.GetTeamStyle(captureTeam);
+				GUIStyle ownerStyle = this.pManager.GetTeamStyle(owner);
+				GUIStyle captureStyle = this.pManager.GetTeamStyle(captureTeam);
 				int capturePercent = (int)captureLevel;
-				if (facing >= (float)0)
+				if (facing >= 0)
 				{
 					// In front of the camera the label is clamped to a 20 to width-60 by 30 to
 					// height-30 box so it stays readable.
-					if (screenPos.x < (float)20)
+					if (screenPos.x < 20)
 					{
-						screenPos.x = (float)20;
+						screenPos.x = 20;
 					}
 					else
 					{
-						if (screenPos.x > (float)(camera.GetScreenWidth() - 60))
+						if (screenPos.x > camera.GetScreenWidth() - 60)
 						{
-							screenPos.x = (float)(camera.GetScreenWidth() - 60);
+							screenPos.x = camera.GetScreenWidth() - 60;
 						}
 					}
-					if (screenPos.y < (float)30)
+					if (screenPos.y < 30)
 					{
-						screenPos.y = (float)30;
+						screenPos.y = 30;
 					}
 					else
 					{
-						if (screenPos.y > (float)(camera.GetScreenHeight() - 30))
+						if (screenPos.y > camera.GetScreenHeight() - 30)
 						{
-							screenPos.y = (float)(camera.GetScreenHeight() - 30);
+							screenPos.y = camera.GetScreenHeight() - 30;
 						}
 					}
 				}
@@ -81,28 +81,28 @@ public class ResNode : MonoBehaviour
 					bool placed = false;
 					float targetX = screenPos.x;
 					float targetY = screenPos.y;
-					float centerX = (float)(camera.GetScreenWidth() / 2);
-					float centerY = (float)(camera.GetScreenHeight() / 2);
+					float centerX = camera.GetScreenWidth() / 2;
+					float centerY = camera.GetScreenHeight() / 2;
 					float edgeX1 = 0f;
-					float edgeY1 = (float)camera.GetScreenHeight();
-					float edgeX2 = (float)camera.GetScreenWidth();
-					float edgeY2 = (float)camera.GetScreenHeight();
+					float edgeY1 = camera.GetScreenHeight();
+					float edgeX2 = camera.GetScreenWidth();
+					float edgeY2 = camera.GetScreenHeight();
 					// Tries the top, bottom, left and right edges in turn on the line from the
 					// screen centre to the mirrored point; the first hit in range places the
 					// label.
 					intersectX = DataUtils.IntersectX(targetX, targetY, centerX, centerY, edgeX1, edgeY1, edgeX2, edgeY2);
-					if (intersectX >= (float)0 && intersectX <= (float)camera.GetScreenWidth() && centerY > targetY)
+					if (intersectX >= 0 && intersectX <= camera.GetScreenWidth() && centerY > targetY)
 					{
-						screenPos.y = (float)(camera.GetScreenHeight() - 30);
-						if (intersectX < (float)20)
+						screenPos.y = camera.GetScreenHeight() - 30;
+						if (intersectX < 20)
 						{
-							screenPos.x = (float)20;
+							screenPos.x = 20;
 						}
 						else
 						{
-							if (intersectX > (float)(camera.GetScreenWidth() - 60))
+							if (intersectX > camera.GetScreenWidth() - 60)
 							{
-								screenPos.x = (float)(camera.GetScreenWidth() - 60);
+								screenPos.x = camera.GetScreenWidth() - 60;
 							}
 							else
 							{
@@ -115,21 +115,21 @@ public class ResNode : MonoBehaviour
 					{
 						edgeX1 = 0f;
 						edgeY1 = 0f;
-						edgeX2 = (float)camera.GetScreenWidth();
+						edgeX2 = camera.GetScreenWidth();
 						edgeY2 = 0f;
 						intersectX = DataUtils.IntersectX(targetX, targetY, centerX, centerY, edgeX1, edgeY1, edgeX2, edgeY2);
-						if (intersectX >= (float)0 && intersectX <= (float)camera.GetScreenWidth() && centerY < targetY)
+						if (intersectX >= 0 && intersectX <= camera.GetScreenWidth() && centerY < targetY)
 						{
-							screenPos.y = (float)30;
-							if (intersectX < (float)20)
+							screenPos.y = 30;
+							if (intersectX < 20)
 							{
-								screenPos.x = (float)20;
+								screenPos.x = 20;
 							}
 							else
 							{
-								if (intersectX > (float)(camera.GetScreenWidth() - 60))
+								if (intersectX > camera.GetScreenWidth() - 60)
 								{
-									screenPos.x = (float)(camera.GetScreenWidth() - 60);
+									screenPos.x = camera.GetScreenWidth() - 60;
 								}
 								else
 								{
@@ -144,20 +144,20 @@ public class ResNode : MonoBehaviour
 						edgeX1 = 0f;
 						edgeY1 = 0f;
 						edgeX2 = 0f;
-						edgeY2 = (float)camera.GetScreenHeight();
+						edgeY2 = camera.GetScreenHeight();
 						intersectY = DataUtils.IntersectY(targetX, targetY, centerX, centerY, edgeX1, edgeY1, edgeX2, edgeY2);
-						if (intersectY >= (float)0 && intersectY <= (float)camera.GetScreenHeight() && centerX < targetX)
+						if (intersectY >= 0 && intersectY <= camera.GetScreenHeight() && centerX < targetX)
 						{
-							screenPos.x = (float)20;
-							if (intersectY < (float)30)
+							screenPos.x = 20;
+							if (intersectY < 30)
 							{
-								screenPos.y = (float)30;
+								screenPos.y = 30;
 							}
 							else
 							{
-								if (intersectY > (float)(camera.GetScreenHeight() - 30))
+								if (intersectY > camera.GetScreenHeight() - 30)
 								{
-									screenPos.y = (float)(camera.GetScreenHeight() - 30);
+									screenPos.y = camera.GetScreenHeight() - 30;
 								}
 								else
 								{
@@ -169,23 +169,23 @@ public class ResNode : MonoBehaviour
 					}
 					if (!placed)
 					{
-						edgeX1 = (float)camera.GetScreenWidth();
+						edgeX1 = camera.GetScreenWidth();
 						edgeY1 = 0f;
-						edgeX2 = (float)camera.GetScreenWidth();
-						edgeY2 = (float)camera.GetScreenHeight();
+						edgeX2 = camera.GetScreenWidth();
+						edgeY2 = camera.GetScreenHeight();
 						intersectY = DataUtils.IntersectY(targetX, targetY, centerX, centerY, edgeX1, edgeY1, edgeX2, edgeY2);
-						if (intersectY >= (float)0 && intersectY <= (float)camera.GetScreenHeight() && centerX > targetX)
+						if (intersectY >= 0 && intersectY <= camera.GetScreenHeight() && centerX > targetX)
 						{
-							screenPos.x = (float)(camera.GetScreenWidth() - 60);
-							if (intersectY < (float)30)
+							screenPos.x = camera.GetScreenWidth() - 60;
+							if (intersectY < 30)
 							{
-								screenPos.y = (float)30;
+								screenPos.y = 30;
 							}
 							else
 							{
-								if (intersectY > (float)(camera.GetScreenHeight() - 30))
+								if (intersectY > camera.GetScreenHeight() - 30)
 								{
-									screenPos.y = (float)(camera.GetScreenHeight() - 30);
+									screenPos.y = camera.GetScreenHeight() - 30;
 								}
 								else
 								{
@@ -198,8 +198,8 @@ public class ResNode : MonoBehaviour
 				}
 				// Screen coordinates have y upward and GUI coordinates y downward, hence height
 				// minus y.
-				GUI.Label(new Rect(screenPos.x, (float)camera.GetScreenHeight() - screenPos.y, (float)100, (float)100), this.nodeName, teamStyle);
-				GUI.Label(new Rect(screenPos.x, (float)camera.GetScreenHeight() - screenPos.y - (float)20, (float)100, (float)100), capturePercent + "%", teamStyle2);
+				GUI.Label(new Rect(screenPos.x, camera.GetScreenHeight() - screenPos.y, 100, 100), this.nodeName, ownerStyle);
+				GUI.Label(new Rect(screenPos.x, camera.GetScreenHeight() - screenPos.y - 20, 100, 100), capturePercent + "%", captureStyle);
 			}
 		}
 	}
@@ -264,12 +264,12 @@ public class ResNode : MonoBehaviour
 				}
 				// Each seat adds 0.03 per physics step, e.g. a 2-seat ship adds 0.06, about 1667
 				// steps from 0 to 100.
-				this.captureLevel += this.captureRate * (float)direction * (float)shipInfo.seats;
+				this.captureLevel += this.captureRate * direction * shipInfo.seats;
 				// Ownership only passes once the level would exceed the maximum, and the owner RPC
 				// is resent on every step spent at the cap.
-				if (this.captureLevel > (float)this.maxCapture)
+				if (this.captureLevel > this.maxCapture)
 				{
-					this.captureLevel = (float)this.maxCapture;
+					this.captureLevel = this.maxCapture;
 					this.owner = this.captureTeam;
 					base.networkView.RPC("SetOwner", RPCMode.Others, new object[]
 					{
@@ -277,9 +277,9 @@ public class ResNode : MonoBehaviour
 					});
 				}
 				// Draining to zero clears both the capturing team and the owner.
-				if (this.captureLevel <= (float)0)
+				if (this.captureLevel <= 0)
 				{
-					this.captureLevel = (float)0;
+					this.captureLevel = 0;
 					this.captureTeam = 0;
 					this.owner = 0;
 					base.networkView.RPC("SetOwner", RPCMode.Others, new object[]
