@@ -16,7 +16,7 @@ public class AuthServerNetworkLogic : MonoBehaviour
 		if ( Network.isServer )
 		{
 			// The label is shown only while this peer is the server.
-			GUI.Label(new Rect((float)20, (float)(Screen.height - 50), (float)200, (float)20), "Running as a dedicated server");
+			GUI.Label(new Rect(20, Screen.height - 50, 200, 20), "Running as a dedicated server");
 		}
 	}
 }

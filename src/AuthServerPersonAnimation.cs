@@ -22,57 +22,57 @@ public class AuthServerPersonAnimation : MonoBehaviour
 	/// </summary>
 	public virtual void Awake()
 	{
-		((Component)this).animation.wrapMode = WrapMode.Loop;
-		((Component)this).animation["jump"].wrapMode = WrapMode.ClampForever;
-		((Component)this).animation.Stop();
-		((Component)this).animation.Play("idle");
+		animation.wrapMode = WrapMode.Loop;
+		animation["jump"].wrapMode = WrapMode.ClampForever;
+		animation.Stop();
+		animation.Play("idle");
 	}
 
 	public virtual void Update()
 	{
-		ThirdPersonController personController = (ThirdPersonController)((Component)this).GetComponent(typeof(ThirdPersonController));
+		ThirdPersonController personController = (ThirdPersonController)GetComponent(typeof(ThirdPersonController));
 		float speed = personController.GetSpeed();
 		// Above walkSpeed plays run, above 0.1 plays walk, otherwise idle. With walkSpeed 3, speed
 		// 4 runs and speed 2 walks.
 		if ( speed > personController.walkSpeed )
 		{
-			((Component)this).animation.CrossFade("run");
-			((Component)this).animation.Blend("jumpland", (float)0);
-			((Component)this).SendMessage("SyncAnimation", "run");
+			animation.CrossFade("run");
+			animation.Blend("jumpland", 0);
+			SendMessage("SyncAnimation", "run");
 		}
 		else
 		{
 			if ( speed > 0.1f )
 			{
-				((Component)this).animation.CrossFade("walk");
-				((Component)this).animation.Blend("jumpland", (float)0);
-				((Component)this).SendMessage("SyncAnimation", "walk");
+				animation.CrossFade("walk");
+				animation.Blend("jumpland", 0);
+				SendMessage("SyncAnimation", "walk");
 			}
 			else
 			{
-				((Component)this).animation.CrossFade("idle");
-				((Component)this).SendMessage("SyncAnimation", "idle");
+				animation.CrossFade("idle");
+				SendMessage("SyncAnimation", "idle");
 			}
 		}
-		((Component)this).animation["run"].normalizedSpeed = runSpeedScale;
-		((Component)this).animation["walk"].normalizedSpeed = walkSpeedScale;
+		animation["run"].normalizedSpeed = runSpeedScale;
+		animation["walk"].normalizedSpeed = walkSpeedScale;
 		// Airborne clips are cross-faded after the ground clip, so they take over while jumping.
 		if ( personController.IsJumping() )
 		{
 			if ( personController.IsCapeFlying() )
 			{
-				((Component)this).animation.CrossFade("jumpcapefly", 0.2f);
-				((Component)this).SendMessage("SyncAnimation", "jumpcapefly");
+				animation.CrossFade("jumpcapefly", 0.2f);
+				SendMessage("SyncAnimation", "jumpcapefly");
 				return;
 			}
 			if ( personController.HasJumpReachedApex() )
 			{
-				((Component)this).animation.CrossFade("jumpfall", 0.2f);
-				((Component)this).SendMessage("SyncAnimation", "jumpfall");
+				animation.CrossFade("jumpfall", 0.2f);
+				SendMessage("SyncAnimation", "jumpfall");
 				return;
 			}
-			((Component)this).animation.CrossFade("jump", 0.2f);
-			((Component)this).SendMessage("SyncAnimation", "jump");
+			animation.CrossFade("jump", 0.2f);
+			SendMessage("SyncAnimation", "jump");
 		}
 		else
 		{
@@ -80,12 +80,12 @@ public class AuthServerPersonAnimation : MonoBehaviour
 			// 0.2 s.
 			if ( !personController.IsGroundedWithTimeout() )
 			{
-				((Component)this).animation.CrossFade("ledgefall", 0.2f);
-				((Component)this).SendMessage("SyncAnimation", "ledgefall");
+				animation.CrossFade("ledgefall", 0.2f);
+				SendMessage("SyncAnimation", "ledgefall");
 			}
 			else
 			{
-				((Component)this).animation.Blend("ledgefall", (float)0, 0.2f);
+				animation.Blend("ledgefall", 0, 0.2f);
 				return;
 			}
 		}
@@ -93,8 +93,8 @@ public class AuthServerPersonAnimation : MonoBehaviour
 
 	public virtual void DidLand()
 	{
-		((Component)this).animation.Play("jumpland");
-		((Component)this).SendMessage("SyncAnimation", "jumpland");
+		animation.Play("jumpland");
+		SendMessage("SyncAnimation", "jumpland");
 	}
 
 	/// <summary>
@@ -102,7 +102,7 @@ public class AuthServerPersonAnimation : MonoBehaviour
 	/// </summary>
 	public virtual void DidPunch()
 	{
-		((Component)this).animation.CrossFadeQueued("punch", 0.3f, QueueMode.PlayNow);
+		animation.CrossFadeQueued("punch", 0.3f, QueueMode.PlayNow);
 	}
 
 	/// <summary>
@@ -110,20 +110,20 @@ public class AuthServerPersonAnimation : MonoBehaviour
 	/// </summary>
 	public virtual void DidButtStomp()
 	{
-		((Component)this).animation.CrossFade("buttstomp", 0.1f);
-		((Component)this).SendMessage("SyncAnimation", "buttstomp");
-		((Component)this).animation.CrossFadeQueued("jumpland", 0.2f);
+		animation.CrossFade("buttstomp", 0.1f);
+		SendMessage("SyncAnimation", "buttstomp");
+		animation.CrossFadeQueued("jumpland", 0.2f);
 	}
 
 	public virtual void ApplyDamage()
 	{
-		((Component)this).animation.CrossFade("gothit", 0.1f);
-		((Component)this).SendMessage("SyncAnimation", "gothit");
+		animation.CrossFade("gothit", 0.1f);
+		SendMessage("SyncAnimation", "gothit");
 	}
 
 	public virtual void DidWallJump()
 	{
-		((Component)this).animation.Play("walljump");
-		((Component)this).SendMessage("SyncAnimation", "walljump");
+		animation.Play("walljump");
+		SendMessage("SyncAnimation", "walljump");
 	}
 }

@@ -8,20 +8,20 @@ public class CastleLogic : MonoBehaviour
 	public virtual void OnGUI()
 	{
 		// Only the owner of this network view gets the button.
-		if ( ((Component)this).networkView.isMine )
+		if ( networkView.isMine )
 		{
-			if ( GUI.Button(new Rect((float)20, (float)(Screen.height - 60), (float)80, (float)19), "Grow Castle") )
+			if ( GUI.Button(new Rect(20, Screen.height - 60, 80, 19), "Grow Castle") )
 			{
-				float y = ((Component)this).transform.localScale.y + (float)1;
-				Vector3 localScale = ((Component)this).transform.localScale;
-				localScale.y = y;
-				((Component)this).transform.localScale = localScale;
+				float scaleY = transform.localScale.y + 1;
+				Vector3 localScale = transform.localScale;
+				localScale.y = scaleY;
+				transform.localScale = localScale;
 				// Each press adds 1 to y scale and sets y position to 0.66 times that scale. At
 				// scale 3, y becomes 1.98.
-				float y2 = ((Component)this).transform.localScale.y * 0.66f;
-				Vector3 position = ((Component)this).transform.position;
-				position.y = y2;
-				((Component)this).transform.position = position;
+				float positionY = transform.localScale.y * 0.66f;
+				Vector3 position = transform.position;
+				position.y = positionY;
+				transform.position = position;
 			}
 		}
 	}
