@@ -48,22 +48,22 @@ public class ServerBrowser : MonoBehaviour
 		MasterServer.RequestHostList(RuntimeServices.op_Addition(RuntimeServices.op_Addition(gameName, "-"), versionLabel.text));
 		// Old buttons are removed before new ones are built, so each refresh replaces the list
 		// instead of appending to it.
-		IEnumerator enumerator = (UnityRuntimeServices.GetEnumerator(((Component)grid).transform));
+		IEnumerator enumerator = (UnityRuntimeServices.GetEnumerator(grid.transform));
 		while (enumerator.MoveNext())
 		{
 			object current = enumerator.Current;
 			Transform child = current as Transform;
 			UnityRuntimeServices.Update(enumerator, current);
-			UnityEngine.Object.Destroy(((Component)child).gameObject);
+			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		// PollHostList returns whatever the last completed master-server reply held, not the reply
 		// to the request just sent.
 		HostData[] hostList = MasterServer.PollHostList();
 		int buttonIndex = 0;
 		// Keeps each created button's keys so the next button can link back to it.
-		UIButtonKeys[] createdKeys = new UIButtonKeys[((System.Array)hostList).Length];
+		UIButtonKeys[] createdKeys = new UIButtonKeys[hostList.Length];
 		HostData[] hosts = hostList;
-		int hostCount = ((System.Array)hosts).Length;
+		int hostCount = hosts.Length;
 		int hostIndex = 0;
 		while (hostIndex < hostCount)
 		{
@@ -71,7 +71,7 @@ public class ServerBrowser : MonoBehaviour
 			string buttonText = null;
 			string addressText = "[ ";
 			int index = 0;
-			int ipCount = ((System.Array)hostData.ip).Length;
+			int ipCount = hostData.ip.Length;
 			while (index < ipCount)
 			{
 				// Every IP gets the same port; two IPs give "[ a:p b:p / guid]".
@@ -81,12 +81,12 @@ public class ServerBrowser : MonoBehaviour
 			addressText = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(addressText, "/ "), hostData.guid), "]");
 			buttonText = RuntimeServices.op_Addition(buttonText, addressText);
 			buttonText = RuntimeServices.op_Addition(buttonText, hostData.comment);
-			GameObject buttonObject = (GameObject)UnityEngine.Object.Instantiate(serverButtonPrefab, ((Component)grid).transform.position, ((Component)grid).transform.rotation);
-			buttonObject.transform.parent = ((Component)grid).transform;
+			GameObject buttonObject = (GameObject)UnityEngine.Object.Instantiate(serverButtonPrefab, grid.transform.position, grid.transform.rotation);
+			buttonObject.transform.parent = grid.transform;
 			buttonObject.transform.localScale = new Vector3(1f, 1f, 1f);
-			((UnityEngine.Object)buttonObject).name = RuntimeServices.op_Addition(RuntimeServices.op_Addition((object)buttonIndex, "-"), ((UnityEngine.Object)buttonObject).name);
+			buttonObject.name = RuntimeServices.op_Addition(RuntimeServices.op_Addition((object)buttonIndex, "-"), buttonObject.name);
 			grid.Reposition();
-			UILabel label = ((UILabel)((Component)buttonObject.transform).GetComponentInChildren(typeof(UILabel)));
+			UILabel label = ((UILabel)buttonObject.transform.GetComponentInChildren(typeof(UILabel)));
 			label.text = buttonText;
 			UIButtonKeys keys = ((UIButtonKeys)buttonObject.GetComponentInChildren(typeof(UIButtonKeys)));
 			// Down navigation always targets downButtonKeys, and its selectOnUp is overwritten
