@@ -39,19 +39,19 @@ public class SpeakingPlayers : MonoBehaviour
     {
         string names = string.Empty;
         bool first = true;
-        string tmp = string.Empty;
-        // tmp is empty before the first listed name, so three talkers read "A, B, C" with no
-        // leading separator.
+        string separator = string.Empty;
+        // The separator is empty before the first listed name, so three talkers read "A, B, C"
+        // with no leading separator.
         foreach (USpeaker speaker in speakers)
             if (speaker.IsTalking && !speaker.Mute)
             {
                 // Every registered speaker needs a BOTCNetworkUSpeakSender on the same object to
                 // supply its player id.
-                string tmp2 = pManager.GetColoredPlayerName(((BOTCNetworkUSpeakSender)speaker.GetComponent(typeof(BOTCNetworkUSpeakSender))).playerId);
-                names += tmp + tmp2;
+                string speakerName = pManager.GetColoredPlayerName(((BOTCNetworkUSpeakSender)speaker.GetComponent(typeof(BOTCNetworkUSpeakSender))).playerId);
+                names += separator + speakerName;
                 if (first)
                 {
-                    tmp = ", ";
+                    separator = ", ";
                     first = false;
                 }
             }

@@ -57,12 +57,12 @@ public class WaitingPlayers : MonoBehaviour
 			// Places a comma separator before every name except the first; with nobody waiting the
 			// label reads just the prefix.
 			bool first = true;
-			IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(pManager.GetLocalTeamPlayers());
+			IEnumerator playerEnumerator = UnityRuntimeServices.GetEnumerator(pManager.GetLocalTeamPlayers());
 			PlayerData player;
-			while (enumerator2.MoveNext())
+			while (playerEnumerator.MoveNext())
 			{
-				object obj2 = enumerator2.Current;
-				player = ((PlayerData)(RuntimeServices.Coerce(obj2, typeof(PlayerData))));
+				object current = playerEnumerator.Current;
+				player = ((PlayerData)(RuntimeServices.Coerce(current, typeof(PlayerData))));
 				if (!playersOnShip.Contains(player.playerId))
 				{
 					if (first)
@@ -74,7 +74,7 @@ public class WaitingPlayers : MonoBehaviour
 						names = (names + ", ");
 					}
 					names = (names + player.name);
-					UnityRuntimeServices.Update(enumerator2, player);
+					UnityRuntimeServices.Update(playerEnumerator, player);
 				}
 			}
 			label.text = names;
