@@ -108,11 +108,11 @@ public class ChatPanel : MonoBehaviour {
 		if(pManager.LookupPlayerWithoutTeam(playerId).player != info.sender || (isServer && info.sender != Network.player))
 			return;
 		List<PlayerData> playerList = new List<PlayerData>();
-		if(mType == 2){
+		if(mType == (int)ChatMessageType.CREW){
 			// null when the sender is not aboard a ship: nobody gets it
 			playerList = pManager.GetPlayersInCrew(playerId) ?? playerList;
 		}
-		else if(mType == 1){
+		else if(mType == (int)ChatMessageType.TEAM){
 			PlayerData tempPlayer = pManager.LookupPlayerWithoutTeam(playerId);
 			if(tempPlayer.team == 1)
 				playerList = pManager.teamOnePlayerInfo;
@@ -121,7 +121,7 @@ public class ChatPanel : MonoBehaviour {
 			else
 				playerList = pManager.specPlayerInfo;
 		}
-		if(mType == 0){
+		if(mType == (int)ChatMessageType.ALL){
 			networkView.RPC("ReceiveChat", RPCMode.All, line, playerId, mType, isServer);
 		}
 		else{
