@@ -1065,7 +1065,7 @@ public class GameRules : MonoBehaviour {
 	public virtual void DestroyLights()
 	{
 		
-		Light[] lightList = (Light[])GameObject.FindObjectsOfType(
+		Light[] lightList = GameObject.FindObjectsOfType(
 			typeof(Light)) as Light[];
 			
 		if(lightList != null)

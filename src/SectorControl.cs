@@ -257,7 +257,7 @@ public class SectorControl : MonoBehaviour
 
         screenPos.x = screenPos.x - (playerCam.GetScreenWidth() / 2);
         screenPos.y = screenPos.y - (playerCam.GetScreenHeight() / 2);
-        float xPos = (screenPos.x / playerCam.GetScreenWidth()) * 2 * ((float)playerCam.GetScreenWidth() / (float)playerCam.GetScreenHeight());
+        float xPos = (screenPos.x / playerCam.GetScreenWidth()) * 2 * (playerCam.GetScreenWidth() / playerCam.GetScreenHeight());
         Vector3 labelPos = this.myLabel.transform.position;
         labelPos.x = xPos;
         this.myLabel.transform.position = labelPos;
