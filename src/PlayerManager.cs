@@ -486,10 +486,10 @@ public class PlayerManager : MonoBehaviour{
 	}
 	
 	[RPC]
-	public void UpdatePart(int id, string myName, int teamNum, bool nameChange, NetworkMessageInfo senderInfo){
+	public void UpdatePart(int id, string playerName, int teamNum, bool nameChange, NetworkMessageInfo senderInfo){
 		//only the player's own connection may change it
 		if(LookupPlayerWithoutTeam(id).player != senderInfo.sender) return;
-		myName = CheckName(myName, id);
+		playerName = CheckName(playerName, id);
 		List<PlayerData> teamPlayerInfo = null;
 		int kills = 0, score = 0, deaths = 0;
 		string oldName = null;
@@ -514,14 +514,14 @@ public class PlayerManager : MonoBehaviour{
 			}
 		}
 		
-		if(nameChange && myName!=oldName){ //they bought a new name and it is unique
-			chatPanel.NameChange(myName, oldName);
+		if(nameChange && playerName!=oldName){ //they bought a new name and it is unique
+			chatPanel.NameChange(playerName, oldName);
 		}
 		else if(!nameChange){
-			chatPanel.PlayerJoined(myName);
+			chatPanel.PlayerJoined(playerName);
 		}
 		
-		networkView.RPC("UpdatePlayer", RPCMode.AllBuffered, id, myName, teamNum, kills, score, deaths);
+		networkView.RPC("UpdatePlayer", RPCMode.AllBuffered, id, playerName, teamNum, kills, score, deaths);
 	}
 	
 	public string CheckName(string newName, int id){
