@@ -5,8 +5,8 @@ public class KickPlayer : MonoBehaviour {
 
 	public void OnClick() {
 		PlayerManager pManager = GameObject.Find("PlayerManager").GetComponent<PlayerManager>();
-		NetworkPlayer myPlayer = pManager.LookupPlayerWithoutTeam(listPlayer.playerId).player;
+		NetworkPlayer kickedPlayer = pManager.LookupPlayerWithoutTeam(listPlayer.playerId).player;
 		// The RPC is sent only to the selected player's connection.
-		pManager.networkView.RPC("Kicked", myPlayer);
+		pManager.networkView.RPC("Kicked", kickedPlayer);
 	}
 }
