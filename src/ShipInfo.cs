@@ -648,9 +648,9 @@ public class ShipInfo : MonoBehaviour {
 		int orderedDamageIndex = 0;
 		List<SavedDamage> orderedDamage = null;
 		if(damageDone.Count > 0) orderedDamage = CreateOrderedSavedDamageList();
+		if(!deathCamNetwork) deathCamNetwork = networkView;
 		if(players != null && players.Count > 0) {
 			BotMaster botMaster = (BotMaster)GameObject.Find("BotMaster").GetComponent(typeof(BotMaster));
-			if(!deathCamNetwork) deathCamNetwork = networkView;
 			foreach(int player in players.Values) {
 				PlayerData data = pManager.LookupPlayerId(player, team);
 				
@@ -669,7 +669,6 @@ public class ShipInfo : MonoBehaviour {
 				managerNetwork.RPC("PlayerDead", RPCMode.All, deathCamNetwork.viewID, (deathCamLength + addedSeconds), player, data.name, team, killer, weapon);
 			}
 		}else{
-			if(!deathCamNetwork) deathCamNetwork = networkView;
 			managerNetwork.RPC("PlayerDead", RPCMode.All, deathCamNetwork.viewID, (deathCamLength + addedSeconds), -1, shipName, team, killer, weapon);
 		}
 		
