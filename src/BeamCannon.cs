@@ -165,7 +165,7 @@ public class BeamCannon : MonoBehaviour
     
     public void TurnOnCrosshair()
     {
-        if(controller.enabled == true && armed)
+        if(controller.enabled && armed)
         {
             // Turn the weapons crosshair on
             crosshairControl.ActivateCrosshair( crosshairIndexes );
@@ -402,7 +402,7 @@ public class BeamCannon : MonoBehaviour
         }
         
         // Everyone also has to set their HUD
-        if(controller.enabled == true && armed) 
+        if(controller.enabled && armed) 
         {
             hudWeapon.ammo.text = string.Format("{0:000}", energy);
             hudWeapon.max.text = string.Format("{0:000}", maxEnergy);

@@ -42,7 +42,7 @@ public class DualKineticGun : MonoBehaviour
 	void  OnGUI (){
 		
 		// draw gun info
-		if (((PlayerController)GetComponent(typeof(PlayerController))).enabled == true && armed){
+		if (((PlayerController)GetComponent(typeof(PlayerController))).enabled && armed){
 		
 			GUILayout.Space(Screen.height*2/3);
 			GUILayout.BeginHorizontal();

@@ -351,7 +351,7 @@ public class GuidedMissiles : MonoBehaviour
 			}
 		
 		//Update Lock Before displaying or we get a delay
-		if (playerController.enabled == true && armed){
+		if (playerController.enabled && armed){
 			hudWeapon.ammo.text = String.Format("{0:000}",loadedMissiles);
 			hudWeapon.max.text = String.Format("{0:000}",maxMissiles);
 			hudWeapon.weaponName.text = weaponName;

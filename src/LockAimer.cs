@@ -43,7 +43,7 @@ public class LockAimer : UnityEngine.MonoBehaviour {
     }
 
     public virtual void  OnGUI() {
-        if(this.playerController.enabled == true && this.currentLockingEnemy != null) {
+        if(this.playerController.enabled && this.currentLockingEnemy != null) {
             var targetToShip = this.currentLockingEnemy.position - this.transform.position;
             var shipForward = this.shipCam.transform.TransformDirection(UnityEngine.Vector3.forward);
             var dot = UnityEngine.Vector3.Dot(shipForward, targetToShip);

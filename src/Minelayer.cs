@@ -145,7 +145,7 @@ public class Minelayer : MonoBehaviour {
 			}
 		}
 
-		if (this.controller.enabled==true && armed) {
+		if (this.controller.enabled && armed) {
 			hudWeapon.ammo.text = String.Format("{0:000}", (loadedMines));
 			hudWeapon.max.text = String.Format("{0:000}", (maxMines));
 			hudWeapon.weaponName.text = weaponName;

@@ -184,7 +184,7 @@ public float maxSpeed = 80; //max speed
 			outsideSector = true;
 		 	// The countdown label is only shown when the PlayerController is enabled. AI or remote
 		 	// copies of the ship still run the timer without any UI.
-		 	if ( GetComponent(typeof(PlayerController)) && (GetComponent(typeof(PlayerController)) as PlayerController).enabled == true ) 
+		 	if ( GetComponent(typeof(PlayerController)) && (GetComponent(typeof(PlayerController)) as PlayerController).enabled ) 
 				leavingLabel.gameObject.SetActive(true);			
 		} 
 		else currentSector = null;
@@ -193,7 +193,7 @@ public float maxSpeed = 80; //max speed
 	public virtual void EnteringSector(SectorControl sector) {
 		outsideSector = false;
 		currentSector = sector;
-		if ( leavingLabel && GetComponent(typeof(PlayerController)) && (GetComponent(typeof(PlayerController)) as PlayerController).enabled == true ) 
+		if ( leavingLabel && GetComponent(typeof(PlayerController)) && (GetComponent(typeof(PlayerController)) as PlayerController).enabled ) 
 			leavingLabel.gameObject.SetActive(false);
 	}
 	

@@ -213,7 +213,7 @@ public class ProjectileLauncher:MonoBehaviour {
 		}
 
 		//update loadedProjectiles on client
-		if (this.playerController.enabled==true && armed) {
+		if (this.playerController.enabled && armed) {
 			hudWeapon.ammo.text = String.Format("{0:000}", (loadedProjectiles));
 			hudWeapon.max.text = String.Format("{0:000}", (maxProjectiles));
 			hudWeapon.weaponName.text = weaponName;

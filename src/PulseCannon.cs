@@ -49,7 +49,7 @@ public class PulseCannon : MonoBehaviour {
 	}
 
 	public virtual void OnGUI() {
-		if (controller.enabled==true && armed) {
+		if (controller.enabled && armed) {
 			string readyText = String.Empty;
 			// The GUI reports READY above 25%, but firing needs GetEnergy() >= pulseEnergyCost,
 			// which is 150 of 600, exactly 25%; at exactly 25% it says COOLING yet can fire.

@@ -52,7 +52,7 @@ public class Rockets: MonoBehaviour{
 	
 	public void OnGUI(){
 		// Draws the ammo panel only for the controlling player while armed.
-		if( controller.enabled == true && armed){
+		if( controller.enabled && armed){
 			GUILayout.Space(Screen.height*2/3);
 			GUILayout.BeginHorizontal();
 			GUILayout.Space(Screen.width*3/4);

@@ -190,7 +190,7 @@ public class TVMissile: MonoBehaviour{
 		}
 		
 		// Confirm player is set to HUD weapon and armed
-		if( controller.enabled == true && armed){
+		if( controller.enabled && armed){
 			// Ammo reads 000 while reloading and 001 when ready, with a max of 001.
 			hudWeapon.ammo.text = string.Format("{0:000}",(reloading) ? 0 : 1);
 			hudWeapon.max.text = string.Format("{0:000}",1);
